@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Left and right lower or raise the steering return speed setting.
+/// </summary>
+public class ArrowValueChangerSteerAngleSpeedBack : ArrowValueChanger
+{
+    [SerializeField]
+    GameObject PanelGO;
+
+    GameSettingsMenu gameSettings;
+
+    void Awake()
+    {
+        // GameSettingsMenu must be on the same GameObject.
+        gameSettings = GetComponent<GameSettingsMenu>();
+        player = Rewired.ReInput.players.GetPlayer(0);
+        player1 = Rewired.ReInput.players.GetPlayer(1);
+        player2 = Rewired.ReInput.players.GetPlayer(2);
+        player3 = Rewired.ReInput.players.GetPlayer(3);
+    }
+
+    protected override void AxisRight(GameObject GO)
+    {
+        if (GO == PanelGO)
+        {
+            gameSettings.SetSteerAngleSpeedBack(true);
+        }
+    }
+
+    protected override void AxisLeft(GameObject GO)
+    {
+        if (GO == PanelGO)
+        {
+            gameSettings.SetSteerAngleSpeedBack(false);
+        }
+    }
+
+    void Update()
+    {
+        if (lastMove < Time.time)
+        {
+            if (gameObject.activeInHierarchy)
+            {
+                SelectedChecker(PanelGO);
+            }
+
+
+        }
+    }
+}

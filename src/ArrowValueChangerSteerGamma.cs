@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Left and right lower or raise the steering gamma.
+/// </summary>
+public class ArrowValueChangerSteerGamma : ArrowValueChanger
+{
+    [SerializeField]
+    GameObject PanelGO;
+
+    GameSettingsMenu gameSettings;
+
+    void Awake()
+    {
+        // GameSettingsMenu must be on the same GameObject.
+        gameSettings = GetComponent<GameSettingsMenu>();
+        player = Rewired.ReInput.players.GetPlayer(0);
+        player1 = Rewired.ReInput.players.GetPlayer(1);
+        player2 = Rewired.ReInput.players.GetPlayer(2);
+        player3 = Rewired.ReInput.players.GetPlayer(3);
+    }
+
+    protected override void AxisRight(GameObject GO)
+    {
+        if (GO == PanelGO)
+        {
+           
+            gameSettings.SetSteerGamma(true);
+        }
+    }
+
+    protected override void AxisLeft(GameObject GO)
+    {
+        if (GO == PanelGO)
+        {
+            gameSettings.SetSteerGamma(false);
+        }
+    }
+
+    void Update()
+    {
+        if (lastMove < Time.time)
+        {
+            if (gameObject.activeInHierarchy)
+            {
+                SelectedChecker(PanelGO);
+            }
+
+
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Cinemachine;
+using UnityEngine;
+
+/// <summary>
+/// Raises this virtual camera above others for 10 s when anything enters its trigger.
+/// </summary>
+public class CameraFollowTrap : MonoBehaviour
+{
+    private CinemachineVirtualCamera vCam;
+
+    private Transform target;
+
+    private void Awake()
+    {
+        vCam = GetComponent<CinemachineVirtualCamera>();
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Priority 15 and then 9 are meant to sit above and below the default camera's priority.
+        // Each entry schedules another Stop.
+        vCam.Priority = 15;
+        Invoke("Stop",10f);
+    }
+
+    private void Stop()
+    {
+        vCam.Priority = 9;
+    }
+}

@@ -1,0 +1,15 @@
+namespace UnityStandardAssets.Vehicles.Car
+{
+	/// <summary>
+	/// Has no members yet; ChangeState does not build it.
+	/// </summary>
+	public class ChangeLineState
+	{
+	    
+		public ChangeLineState()
+		{
+	        
+		}
+
+	}
+}
