@@ -2,11 +2,8 @@ using DG.Tweening;
 using FMOD.Studio;
 using FMODUnity;
 using WeldaVan.Application;
-using UI.EventSystems;
-using UI.General;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Slider = UI.General.Slider;
 
 /// <summary>
 /// Pushes the saved master and music volumes (0 to 100) into the FMOD VCAs and Unity's
@@ -24,7 +21,7 @@ public class AudioSettingsSetter : MonoBehaviour
     private int MasterVolume;
     private float outTrash;
 
-    private SGPPlayerProfile _profile;
+    private MELMERENPlayerProfile _profile;
     
     private FMOD.Studio.VCA masterVCA;
     private FMOD.Studio.VCA musicVCA;
@@ -33,13 +30,13 @@ public class AudioSettingsSetter : MonoBehaviour
 
     private void Awake()
     {
-        SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
         LevelParameters.LoadingPlayerPrefsCompleted += OnLoadingPlayerPrefsCompleted;
     }
 
     private void OnLoadingPlayerPrefsCompleted(bool value)
     {
-        Debug.Log("##OnLoadingPlayerPrefsCompleted _profile = " + _profile + " SGPPlayerProfile.Profile = " + SGPPlayerProfile.Profile);
+        Debug.Log("##OnLoadingPlayerPrefsCompleted _profile = " + _profile + " SGPPlayerProfile.Profile = " + MELMERENPlayerProfile.Profile);
         Init();
     }
 
@@ -47,7 +44,7 @@ public class AudioSettingsSetter : MonoBehaviour
     {
         // A LastScene of -1 means no earlier scene. The first load is left to the player-prefs
         // callback.
-        if (SGPSceneManager.LastScene == -1)
+        if (MELMERENSceneManager.LastScene == -1)
         {
             return;
         }
@@ -60,7 +57,7 @@ public class AudioSettingsSetter : MonoBehaviour
         masterVCA = RuntimeManager.GetVCA(masterVcaPath);
         musicVCA = RuntimeManager.GetVCA(musicVcaPath);
         
-        _profile = SGPPlayerProfile.Profile;
+        _profile = MELMERENPlayerProfile.Profile;
 
         // Unity's overloaded bool is false for a destroyed component, so the radio is looked up
         // again after a scene change. This throws if no "Radiocontroller" object exists.
@@ -107,7 +104,7 @@ public class AudioSettingsSetter : MonoBehaviour
 
     private void OnDestroy()
     {
-        SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
         LevelParameters.LoadingPlayerPrefsCompleted -= OnLoadingPlayerPrefsCompleted;
     }
 }

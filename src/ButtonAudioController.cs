@@ -51,7 +51,7 @@ public class ButtonAudioController : MonoBehaviour, ISelectHandler
 
         // TickNonPause keeps running while the game is paused; the handler is removed in
         // OnDestroy.
-        MELMEREN.TickingMachine.TickNonPause += TickNonPause;
+        SGP.TickingMachine.TickNonPause += TickNonPause;
 
         if (AudioController == null)
         {
@@ -63,7 +63,7 @@ public class ButtonAudioController : MonoBehaviour, ISelectHandler
     {
         MyButton.onClick.RemoveListener(ButtonClicked);
 
-        MELMEREN.TickingMachine.TickNonPause -= TickNonPause;
+        SGP.TickingMachine.TickNonPause -= TickNonPause;
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ public class CarCameraController : MonoBehaviour
 		this.MyShaker = base.GetComponentInChildren<global::MilkShake.Shaker>();
         this.listener= base.GetComponentInChildren<FMODUnity.StudioListener>();
 		this.Camera = this.AutoCam.CameraToSteer;
-        this._playerProfile = SGPPlayerProfile.Profile;
+        this._playerProfile = MELMERENPlayerProfile.Profile;
     }
 
 	private void Start() {
@@ -468,7 +468,7 @@ public class CarCameraController : MonoBehaviour
 	private bool work;
 
 	private bool isWorking;
-    private SGPPlayerProfile _playerProfile;
+    private MELMERENPlayerProfile _playerProfile;
 
     [SerializeField]
 	[Header("Nitro Effects")]

@@ -248,7 +248,7 @@ public class CarSeter : MonoBehaviour
         {
             levelParametersObj = LevelParameters.instance;
             int botPrefabIndex = 0;
-            if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.Races)
+            if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace)
             {
                 botPrefabIndex = RandomBotUntil(this.GameState.EnemyCarsNumbersTab.ToArray());
             }
@@ -281,7 +281,7 @@ public class CarSeter : MonoBehaviour
             // keep the prefab's value.
             switch (LevelParameters.SelectedBotSkillsLevel)
             {
-                case LevelParameters.BotSkillsLevelEnum.Dumb:
+                case LevelParameters.BotSkillsLevelEnum.Easy:
                     if (botCounter == 0)
                     {
                         carAIControl.MySkill = LevelParameters.BotSkillsLevelEnum.Medium;

@@ -4,9 +4,8 @@ using TMPro;
 using UnityStandardAssets.Vehicles.Car;
 using FMOD.Studio;
 using FMODUnity;
-using UnityStandardAssets.CrossPlatformInput;
-using MELMEREN;
-using Debug = MELMEREN.Debug;
+using SGP;
+using Debug = UnityEngine.Debug;
 
 public class CarSoundsController : MonoBehaviour
 {

@@ -86,7 +86,7 @@ public class CityTrackVariantData : IBytesSerializable
                     {
                         // Double lookup: entry i names a race by RaceToUnlock_ID, and that race's
                         // My_Variant is compared with ID.
-                        if (SceneManagment.instance.GrandPrix_RaceContionTab[SceneManagment.instance.GrandPrix_RaceContionTab[i].RaceToUnlock_ID].My_Variant == (TrackVariants)ID)
+                        if (SceneManagment.instance.GrandPrix_RaceContionTab[SceneManagment.instance.GrandPrix_RaceContionTab[i].RaceToUnlock_ID].My_Variant == (SceneManagment.VariantsEnum)ID)
                         {
                             return true;
                         }

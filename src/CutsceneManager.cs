@@ -1,7 +1,5 @@
 using DG.Tweening;
 using SGP;
-using SGP.DataModel.Extensions;
-using SGP.ShaderControl;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -67,7 +65,7 @@ public class CutsceneManager : MonoBehaviour
         // GranPrix nor Challange shows the time attack description.
         switch (LevelParameters.SelectedRaceMode)
         {
-            case LevelParameters.RaceModeEnum.Race:
+            case LevelParameters.RaceModeEnum.TimeAttackMode:
                 if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.GranPrix)
                 {
                     CutsceneOpenText.text = Assets.SimpleLocalization.LocalizationManager.Localize("MainMenu.GP_Tip"); //game mode - GP
@@ -188,7 +186,7 @@ public class CutsceneManager : MonoBehaviour
 
         switch (gameMode)
         {
-            case LevelParameters.RaceModeEnum.Race:
+            case LevelParameters.RaceModeEnum.TimeAttackMode:
 
                 if (LevelParameters.LastSelectedVariantIndex == 3 || LevelParameters.LastSelectedVariantIndex == 2)
                 {
@@ -207,7 +205,7 @@ public class CutsceneManager : MonoBehaviour
                         break;
                     }
                 }
-                if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.Circuit)
+                if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace)
                 {
                     RaceModeIcons[3].SetActive(true);
                     break;

@@ -47,13 +47,13 @@ public class DropdownAudioController : MonoBehaviour, ISelectHandler, IPointerCl
     // Start is called before the first frame update
     private void Start()
     {
-        MELMEREN.TickingMachine.TickNonPause += TickNonPause;
+        SGP.TickingMachine.TickNonPause += TickNonPause;
         isDropdownShowed = false;
     }
 
     private void OnDestroy()
     {
-        MELMEREN.TickingMachine.TickNonPause -= TickNonPause;
+        SGP.TickingMachine.TickNonPause -= TickNonPause;
     }
 
     private void TickNonPause(float DeltaTime)

@@ -36,12 +36,12 @@ public class DropdownAutoScroll : MonoBehaviour
     private void OnEnable()
     {
         // Subscribed only while enabled; OnDisable also hides the list so it is not left open.
-        MELMEREN.TickingMachine.TickNonPause += NoPause_OneFifthSecTick;
+        SGP.TickingMachine.TickNonPause += NoPause_OneFifthSecTick;
     }
 
     private void OnDisable()
     {
-        MELMEREN.TickingMachine.TickNonPause -= NoPause_OneFifthSecTick;
+        SGP.TickingMachine.TickNonPause -= NoPause_OneFifthSecTick;
 
         dropdown.Hide();
         IsOpen = false;

@@ -35,4 +35,17 @@ public static class ExtensionMethods
         yield return new WaitForSeconds(delay);
         callback.Invoke();
     }
+
+    /// <summary>
+    /// The direct children of the transform, in sibling order.
+    /// </summary>
+    public static List<Transform> GetAllChildren(this Transform transform)
+    {
+        List<Transform> children = new List<Transform>(transform.childCount);
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            children.Add(transform.GetChild(i));
+        }
+        return children;
+    }
 }

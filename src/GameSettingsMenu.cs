@@ -63,7 +63,7 @@ public class GameSettingsMenu : MonoBehaviour
     protected Player player3;
 
     // STEAM
-    private SGPPlayerProfile _profile;
+    private MELMERENPlayerProfile _profile;
 
 
     private void Awake()
@@ -78,7 +78,7 @@ public class GameSettingsMenu : MonoBehaviour
         player3 = ReInput.players.GetPlayer(3);
 
         // STEAM
-        _profile = SGPPlayerProfile.Profile;
+        _profile = MELMERENPlayerProfile.Profile;
 
         // Turned on here and again when going back from the video page, so the controls button is
         // visible on every page.

@@ -2,7 +2,6 @@ using System;
 using FMODUnity;
 using Rewired;
 using SGP;
-using SGPPlayerProfile;
 using WeldaVan;
 using WeldaVan.Application;
 using UnityEngine;
@@ -93,18 +92,18 @@ public class GameState : MonoBehaviour
 
     void Awake()
     {
-        SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
         EnemyCarsNumbersTab = new System.Collections.Generic.List<int>();
     }
 
     private void OnSceneLoaded(Scene scene)
     {
         Debug.Log("OnSceneLoaded");
-        Debug.Log(SGPSceneManager.CurrentScene);
+        Debug.Log(MELMERENSceneManager.CurrentScene);
         Debug.Log(SceneManager.GetActiveScene().buildIndex);
         // Either scene index can match, so both the manager-tracked scene and the active scene
         // start the race. Any other loaded scene is ignored.
-        if (scene.buildIndex == SGPSceneManager.CurrentScene || scene.buildIndex == SceneManager.GetActiveScene().buildIndex)
+        if (scene.buildIndex == MELMERENSceneManager.CurrentScene || scene.buildIndex == SceneManager.GetActiveScene().buildIndex)
         {
             SceneManager.SetActiveScene(scene);
 
@@ -160,7 +159,7 @@ public class GameState : MonoBehaviour
         TickingMachine.OnPauseGame -= OnPauseGame;
         TickingMachine.OnResumeGame -= OnResumeGame;
 
-        SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
         // A full collection is forced when the race is torn down.
         GC.Collect();
         Debug.Log("GameState - Destroyed");
@@ -189,7 +188,7 @@ public class GameState : MonoBehaviour
             EnemyCarsNumbersTab.Clear();
             EnemyCarsNumbersTab.AddRange(SceneManagment.instance.Challange_RaceContionTab[CurrentChallangeRaceIndex].EnemyCarsNumbersTab);
         }
-        else if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.TimeAttack)
+        else if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace)
         {
             CarSeter.FindBotCarsFited2PlayerCarCat(LevelParameters.NearestRace_CarsTuningTab[0].CarPrefab);
         }
@@ -225,7 +224,7 @@ public class GameState : MonoBehaviour
             }
             else
             {
-                if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.TimeAttack && !LevelParameters.ItIsTutorialPassed)
+                if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace && !LevelParameters.ItIsTutorialPassed)
                 {
                     TutorialGO.SetActive(true);
                 }
@@ -756,7 +755,7 @@ public class GameState : MonoBehaviour
     {
         IsCountDownStart = true;
         // An unset GraphicsHUD preference is treated as on.
-        SetHudSettup(SGPPlayerProfile.Profile.GraphicsHUD ?? true ? CurrentMode.hudSetup : LevelParameters.HudSetupEnum.Clean);
+        SetHudSettup(MELMERENPlayerProfile.Profile.GraphicsHUD ?? true ? CurrentMode.hudSetup : LevelParameters.HudSetupEnum.Clean);
         PrepareForTutorial();
         for (int i = 0; i < CarsList.Count; i++)
         {
@@ -1313,7 +1312,7 @@ public class GameState : MonoBehaviour
                         if(AchievementsManager.OnAchievementUnlock != null) AchievementsManager.OnAchievementUnlock.Invoke("finishedFullGP");
                     }
             }
-            if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.TimeAttack)
+            if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace)
             {
                 if (LevelParameters.SelectedRaceMode == LevelParameters.RaceModeEnum.TimeAttackMode)
                 {
@@ -1642,7 +1641,7 @@ public class GameState : MonoBehaviour
     {
         // Tutorial hints show only in Time Attack with the tutorial not yet passed, a tutorial
         // object present and a HUD in the given player's slot. Unknown numbers are ignored.
-        if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.TimeAttack && !LevelParameters.ItIsTutorialPassed && TutorialGO != null && hud_Controll[carOwner])
+        if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace && !LevelParameters.ItIsTutorialPassed && TutorialGO != null && hud_Controll[carOwner])
         {
             switch (tutNr)
             {

@@ -49,11 +49,11 @@ public class GraphicsSettingsMenu : MonoBehaviour
     GlobalHudController globalHud;
     GameState gamestate;
 
-    SGPPlayerProfile _profile;
+    MELMERENPlayerProfile _profile;
 
     void Awake()
     {
-        _profile = SGPPlayerProfile.Profile;
+        _profile = MELMERENPlayerProfile.Profile;
 
         if (!AudioController)
         {

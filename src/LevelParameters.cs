@@ -5,7 +5,6 @@ using Random = UnityEngine.Random;
 using System.Linq;
 
 using Rewired;
-using MoreMountains.NiceVibrations;
 using System.Collections;
 using PathCreation.Examples;
 using UnityEngine.SceneManagement;
@@ -136,7 +135,7 @@ public class LevelParameters : MonoBehaviour {
     public static LevelParameters.RaceModeEnum SelectedQRRaceMode;
     public enum SteeringControllerEnum { SteeringWheel, PS4LikePad, XboxLikePad, Keyboard, SwitchJoyCon_Vertical, SwitchDouble };
     public enum BotSkillsLevelEnum { Easy, Medium, Hard, Ghost, NoRubberbunding };
-    public enum GameplayModeEnum { QuickRace, GranPrix, Challange };
+    public enum GameplayModeEnum { QuickRace, GranPrix, Challange, Freeride };
     public enum CameraEnum { BackViewCamera, FromBumper, FromHood, FromBackClose, FromBackFar, FromBackDoor, FromDoor, FromFrontBumperBack }
     public static LevelParameters.RaceModeEnum SelectedRaceMode;
     public static LevelParameters.SteeringControllerEnum SelectedController;
@@ -174,7 +173,7 @@ public class LevelParameters : MonoBehaviour {
 
     static PlayerData _loadedPlayerData = null;
 
-    private static SGPPlayerProfile _profile;
+    private static MELMERENPlayerProfile _profile;
 
     public static UnityEngine.Events.UnityAction<bool> LoadingPlayerPrefsCompleted;
 
@@ -365,8 +364,8 @@ public class LevelParameters : MonoBehaviour {
     /// </summary>
     IEnumerator InitSGPPlayerPrefsLikeProfile()
     {
-        yield return SGPPlayerProfile.Profile.Init();
-        _profile = SGPPlayerProfile.Profile;
+        yield return MELMERENPlayerProfile.Profile.Init();
+        _profile = MELMERENPlayerProfile.Profile;
         
         LevelParameters.IsUseSteeringWheel = false;
         LevelParameters.UseRacingLineArrows = _profile.UseRacingLineArrows ?? false;
@@ -401,6 +400,7 @@ public class LevelParameters : MonoBehaviour {
             LevelParameters.SteeringLerpAngleForSec = _profile.SteeringLerpAngleForSec ?? LevelParameters.switchSteeringLerpAngleForSec;
             LevelParameters.SteeringLerpAngleForSecBack = _profile.SteeringLerpAngleForSecBack ?? LevelParameters.switchSteeringLerpAngleForSecBack;
         }
+        LoadingPlayerPrefsCompleted?.Invoke(true);
     }
     
     public static void SetPerformanceSettingsForSwitch(bool setDocked, bool IsMenu = false)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SGP.Managers;
 using System;
 using SGP;
 using TMPro;
@@ -138,7 +137,7 @@ public class LoadingScreenController : MonoBehaviour
     {
         Debug.Log("FullLoadButtonClick");
 
-        if(WeldaVan.Application.SGPSceneManager.LastScene!=-1)
+        if(WeldaVan.Application.MELMERENSceneManager.LastScene!=-1)
         {
             AudioController.PlayOnceAccept();
         }

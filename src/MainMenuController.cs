@@ -282,16 +282,16 @@ public class MainMenuController : MonoBehaviour
 
     private void OnDestroy()
     {
-        SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
         TickingMachine.TickNonPause -= FixedTick;
     }
 
     private void Awake()
     {
         Debug.Log("Awake");
-        SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
         // The intro object is shown only on first launch. Returning from a race skips it.
-        if (SGPSceneManager.LastScene == -1)
+        if (MELMERENSceneManager.LastScene == -1)
         {
             activateOnStartObject.SetActive(value: true);
         }
@@ -345,7 +345,7 @@ public class MainMenuController : MonoBehaviour
         // LastScene set to -1 means this is the first scene since the game started. In that case
         // the splash timeline runs and InvokedFirstTimeMenuOpen does the setup. Otherwise the menu
         // was reloaded after a race and resumes the mode the player came from.
-        if (SGPSceneManager.LastScene != -1)
+        if (MELMERENSceneManager.LastScene != -1)
         {
             // A double cooldown stops a button still held from the race from acting on the menu as
             // soon as it appears.
@@ -569,7 +569,7 @@ public class MainMenuController : MonoBehaviour
     {
         radio = value;
         // The radio is told whether this is the game's first launch.
-        radio.isGameStart = SGPSceneManager.LastScene == -1;
+        radio.isGameStart = MELMERENSceneManager.LastScene == -1;
     }
 
     private void SetSplitscreen(int players)
@@ -706,7 +706,7 @@ public class MainMenuController : MonoBehaviour
                 LastMove = Time.time + InputCooldownTime;
             }
         }
-        else if (UnityEngine.Input.GetKeyDown(KeyCode.F3) || (SGPPlayerProfile.Profile.CurrentLanguageId == 2 && player.GetButton("UnlockHeat") && currentActivePanel == CreditsPanel))
+        else if (UnityEngine.Input.GetKeyDown(KeyCode.F3) || (MELMERENPlayerProfile.Profile.CurrentLanguageId == 2 && player.GetButton("UnlockHeat") && currentActivePanel == CreditsPanel))
         {
             // Every variant except the last is unlocked. The demo unlocks only the variants below
             // MaxDemoGPIndex.
@@ -2121,8 +2121,8 @@ public class MainMenuController : MonoBehaviour
         UnityEngine.Debug.Log($"enviroScene= {num} logicScene= {num2}");
         // The environment scene is loaded first. The logic scene loads second with both flags set
         // to true.
-        SGPSceneManager.LoadScene(num, false, false);
-        SGPSceneManager.LoadScene(num2, true, true);
+        MELMERENSceneManager.LoadScene(num, false, false);
+        MELMERENSceneManager.LoadScene(num2, true, true);
     }
 
     public void PlaySelectedScene()

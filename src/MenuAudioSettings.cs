@@ -37,7 +37,7 @@ public class MenuAudioSettings : MonoBehaviour
 
     private float OutTrash;
 
-    private SGPPlayerProfile _profile;
+    private MELMERENPlayerProfile _profile;
 
 
     [SerializeField]
@@ -57,12 +57,12 @@ public class MenuAudioSettings : MonoBehaviour
 
 
     private void OnDestroy()
-    { SGPSceneManager.LoadingConfirmed -= OnSceneLoaded; }
+    { MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded; }
 
     private void Awake()
     {
-        _profile = SGPPlayerProfile.Profile;
-        SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        _profile = MELMERENPlayerProfile.Profile;
+        MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
 
 
         if (!AudioController)

@@ -33,13 +33,13 @@ public class MenuLocalisation : MonoBehaviour
     [SerializeField]
     private bool saveTemplateToFile;
     private int LanguageIndex;
-    private SGPPlayerProfile _profile;
+    private MELMERENPlayerProfile _profile;
 
     void Awake()
     {
         filePath = Path.Combine(Application.streamingAssetsPath, SaveLocalisationFileName);
 
-        _profile = SGPPlayerProfile.Profile;
+        _profile = MELMERENPlayerProfile.Profile;
 
         MainDict = new MyDictionary();
         // The sized array made here is replaced at once by the returned array.

@@ -16,13 +16,13 @@ public class MiniMap_EnviroObject : MonoBehaviour
 
     private void Awake()
     {
-        WeldaVan.Application.SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        WeldaVan.Application.MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
         renderer = GetComponent<Renderer>();
     }
 
     private void OnDestroy()
     {
-        WeldaVan.Application.SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        WeldaVan.Application.MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
     }
 
     /// <summary>

@@ -308,19 +308,19 @@ public class PauseMenuController : MonoBehaviour
 
         SetPanelDeactive(mainPanel);
 
-        SGPSceneManager.LoadScene(SceneUtility.GetBuildIndexByScenePath("Scenes/MainMenu"),true,false);
-        if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.Single)
+        MELMERENSceneManager.LoadScene(SceneUtility.GetBuildIndexByScenePath("Scenes/MainMenu"),true,false);
+        if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace)
         {
-            SGPSceneManager.UnloadScene(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID, () => { });
+            MELMERENSceneManager.UnloadScene(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID, () => { });
         }
         if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.GranPrix)
         {
-            SGPSceneManager.UnloadScene(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID, () => { });
+            MELMERENSceneManager.UnloadScene(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID, () => { });
         }
 
         if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.Challange)
         {
-            SGPSceneManager.UnloadScene(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID, () => { });
+            MELMERENSceneManager.UnloadScene(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID, () => { });
         }
     }
     #region Restart
@@ -333,7 +333,7 @@ public class PauseMenuController : MonoBehaviour
         gameState.globalHud.SetHudSettup(LevelParameters.HudSetupEnum.Clean, gameState.CurrentMode.PlayersNr);
         LevelParameters.WasLogicRestarted = true;
         TickingMachine.ClearMachine();
-        SGPSceneManager.ReloadCurrentScene();
+        MELMERENSceneManager.ReloadCurrentScene();
     }
     #endregion
     #region Panel manipulators (otwieranie, zamykanie)

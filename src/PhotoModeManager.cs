@@ -446,7 +446,7 @@ public class PhotoModeManager : MonoBehaviour
     public void SetHudIfYouNeed()
     {
         // A null GraphicsHUD counts as true; when it is false the value is 0 cast to the enum.
-        gameState.SetHudSettup(SGPPlayerProfile.Profile.GraphicsHUD ?? true ? gameState.CurrentMode.hudSetup : 0);
+        gameState.SetHudSettup(MELMERENPlayerProfile.Profile.GraphicsHUD ?? true ? gameState.CurrentMode.hudSetup : 0);
     }
 
     #endregion

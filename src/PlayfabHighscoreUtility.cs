@@ -165,7 +165,7 @@ public static class PlayfabHighscoreUtility
         tempTrack = track;
         tempVariant = variant;
         isDownloading = true;
-        GetAroundPlayerLeaderboards(LevelParameters.LeaderboardName(track, variant), LeaderboardAroundCatcher, LeaderboardCatcher, VisibleRecords);
+        GetAroundPlayerLeaderboards(LevelParameters.LeaderboardName(track, variant, false), LeaderboardAroundCatcher, LeaderboardCatcher, VisibleRecords);
     }
 
     public static void GetFreshChallengeLeaderboard(int track, int variant)

@@ -167,8 +167,8 @@ public class PlayfabUserSession : MonoBehaviour
                 Highscore tHighscore = new Highscore(LevelParameters.ChallengePlayerBestTimes[i], SceneManagment.instance.Challange_RaceContionTab[i].RequaredCar);
 
                 PlayfabHighscoreUtility.UpdateMyHighscore(
-                    LevelParameters.LeaderboardName(SceneManagment.instance.GlobalTrackVariants[SceneManagment.instance.Challange_RaceContionTab[i].My_Variant].Track_ID,
-                    SceneManagment.instance.GlobalTrackVariants[SceneManagment.instance.Challange_RaceContionTab[i].My_Variant].Variant_ID, true), 
+                    LevelParameters.LeaderboardName(SceneManagment.instance.GlobalTrackVariants[(int)SceneManagment.instance.Challange_RaceContionTab[i].My_Variant].Track_ID,
+                    SceneManagment.instance.GlobalTrackVariants[(int)SceneManagment.instance.Challange_RaceContionTab[i].My_Variant].Variant_ID, true), 
                     tHighscore, () => CleanBestTime_challange_NeedsSend());
                 yield return null;
             }

@@ -19,7 +19,7 @@ public class RB_collision : MonoBehaviour
     void Start()
     {
         // Checked at one hertz rather than every frame; the handler is removed in OnDestroy.
-        MELMEREN.TickingMachine.OneHzTick += NewUpdate;
+        SGP.TickingMachine.OneHzTick += NewUpdate;
 
         // Captured in Start, so movement before the first frame counts as the home pose.
         startPos = trans.position;
@@ -79,6 +79,6 @@ public class RB_collision : MonoBehaviour
     }
     private void OnDestroy()
     {
-        MELMEREN.TickingMachine.OneHzTick -= NewUpdate;
+        SGP.TickingMachine.OneHzTick -= NewUpdate;
     }
 }

@@ -45,7 +45,7 @@ public class RadioController : MonoBehaviour
 
     private GameState gameState;
 
-    SGPPlayerProfile _profile;
+    MELMERENPlayerProfile _profile;
 
     bool UseOnlySteamSave = false;
 
@@ -54,12 +54,12 @@ public class RadioController : MonoBehaviour
         atmosphereEvent = RuntimeManager.CreateInstance(atmospherePath);
         // Unsubscribed in OnDestroy; if it is left subscribed, a destroyed controller would still
         // receive scene loads.
-        SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
     }
 
     private void OnSceneLoaded(Scene scene)
     {
-        _profile = SGPPlayerProfile.Profile;
+        _profile = MELMERENPlayerProfile.Profile;
         // Any playlist coroutine from the previous scene ends here before the new scene decides
         // which music to run.
         StopAllCoroutines();
@@ -343,7 +343,7 @@ public class RadioController : MonoBehaviour
         currentSongEvent.release();
         atmosphereEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         atmosphereEvent.release();
-        SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
     }
 
     private void OnPauseGame(float deltaTime)

@@ -593,7 +593,7 @@ public class ScoreBoardController : PauseMenuController
         // start. The tick machine is cleared so no old subscribers survive into the new scene.
         LevelParameters.WasLogicRestarted = true;
         TickingMachine.ClearMachine();
-        WeldaVan.Application.SGPSceneManager.ReloadCurrentScene();
+        WeldaVan.Application.MELMERENSceneManager.ReloadCurrentScene();
     }
 
     public void SwitchToPrevPanel()

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
-using MELMEREN;
+using SGP;
 
 public class SpeedLinesFxControler : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using SGP.UI.Localization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -29,7 +28,7 @@ public class StartFinishLine : MonoBehaviour
     {
         // GameState and the trigger setup are resolved only once scene loading is confirmed, so
         // TrackLogic exists by then.
-        WeldaVan.Application.SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+        WeldaVan.Application.MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
     }
 
     private void OnSceneLoaded(Scene scene)
@@ -41,7 +40,7 @@ public class StartFinishLine : MonoBehaviour
 
     private void OnDestroy()
     {
-        WeldaVan.Application.SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        WeldaVan.Application.MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
     }
 
     // Use this for initialization

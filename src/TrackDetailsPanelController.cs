@@ -256,7 +256,7 @@ public class TrackDetailsPanelController : MonoBehaviour
             DemoVariantLockedText.SetActive(true);
             for (int i = 0; i < AchievementsManager.MaxDemoGPIndex; i++)
             {
-                if (SceneManagment.instance.GrandPrix_RaceContionTab[SceneManagment.instance.GrandPrix_RaceContionTab[i].RaceToUnlock_ID].My_Variant == TempGlobalVariant)
+                if ((int)SceneManagment.instance.GrandPrix_RaceContionTab[SceneManagment.instance.GrandPrix_RaceContionTab[i].RaceToUnlock_ID].My_Variant == TempGlobalVariant)
                 {
                     DemoVariantLockedText.SetActive(false);
                     break;
@@ -445,7 +445,7 @@ public class TrackDetailsPanelController : MonoBehaviour
     /// </summary>
     public void OnDisable()
     {
-        if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayMode.RaceMan)
+        if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.QuickRace)
         {
             if (changeBotsText != null)
             {

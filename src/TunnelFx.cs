@@ -1,6 +1,5 @@
 using UnityEngine;
 using SGP;
-using SGP.Vehicle.Controling.Player;
 
 [RequireComponent(typeof(Collider))]
 public class TunnelFx : MonoBehaviour

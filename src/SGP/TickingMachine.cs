@@ -53,7 +53,7 @@ namespace SGP
 		void Awake()
 		{
 			instance = this;
-			SGPSceneManager.LoadingConfirmed += OnSceneLoaded;
+			MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
 		}
 
 		/// <summary>
@@ -270,7 +270,7 @@ namespace SGP
 
 		void OnDestroy()
 		{
-			SGPSceneManager.LoadingConfirmed -= OnSceneLoaded;
+			MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
 			ClearMachine();
 		}
 	}

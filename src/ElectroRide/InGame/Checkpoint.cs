@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
-using ElectroRide.Misc;
 
 namespace ElectroRide.InGame
 {

@@ -1,5 +1,5 @@
 using System;
-using MELMEREN;
+using SGP;
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
 namespace UnityStandardAssets.Cameras

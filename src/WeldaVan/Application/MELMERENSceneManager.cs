@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MELMEREN;
+using SGP;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

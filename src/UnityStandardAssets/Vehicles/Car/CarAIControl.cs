@@ -9,7 +9,7 @@ using TMPro;
 
 
 
-using MELMEREN;
+using SGP;
 
 namespace UnityStandardAssets.Vehicles.Car
 {

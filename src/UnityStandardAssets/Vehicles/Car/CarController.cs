@@ -1,4 +1,4 @@
-using MELMEREN;
+using SGP;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -625,7 +625,7 @@ namespace UnityStandardAssets.Vehicles.Car
 
 				if (checkpointNr == BestSectorTimesInRace.Length-1)
 				{
-					Hud.ShowLapOrSectorTimeText_OnMeta(CurrentSectorTime, isLapTime: false, NotUsedRacePosition: 0, currentLap == 1 ? 0 : 1);
+					Hud.ShowLapOrSectorTimeText_OnMeta(CurrentSectorTime, isLapTime: false, time_postMeta: 0, currentLap == 1 ? 0 : 1);
 				}
 				else
 				{
@@ -638,7 +638,7 @@ namespace UnityStandardAssets.Vehicles.Car
 
 				if (checkpointNr == BestSectorTimesInRace.Length-1)
 				{
-					Hud.ShowLapOrSectorTimeText_OnMeta(CurrentSectorTime, isLapTime: false, NotUsedRacePosition: 0, currentLap == 1 ? 0 : -1);
+					Hud.ShowLapOrSectorTimeText_OnMeta(CurrentSectorTime, isLapTime: false, time_postMeta: 0, currentLap == 1 ? 0 : -1);
 				}
 				else
 				{

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityStandardAssets.Utility;
+using SGP;
 
 namespace UnityStandardAssets.Vehicles.Car {
   /// <summary>

@@ -40,7 +40,7 @@ namespace UnityStandardAssets.Vehicles.Car {
 
     private void SetKeyset() {
       // Wheel and both pad types count as analog steering; the keyboard and anything else do not.
-      if (gameState.CurrentMode.controlerType == LevelParameters.SteeringControllerEnum.Wheel ||
+      if (gameState.CurrentMode.controlerType == LevelParameters.SteeringControllerEnum.SteeringWheel ||
         gameState.CurrentMode.controlerType == LevelParameters.SteeringControllerEnum.XboxLikePad ||
         gameState.CurrentMode.controlerType == LevelParameters.SteeringControllerEnum.PS4LikePad) {
         IsSteeringWheel = true;
@@ -102,7 +102,7 @@ namespace UnityStandardAssets.Vehicles.Car {
       }
 #endregion
 
-      if (LevelParameters.SelectedController == LevelParameters.SteeringControllerEnum.Wheel ||
+      if (LevelParameters.SelectedController == LevelParameters.SteeringControllerEnum.SteeringWheel ||
         LevelParameters.SelectedController == LevelParameters.SteeringControllerEnum.PS4LikePad) {
         carController.isSteeringWheel = true;
         // On these devices each pedal seems to rest at -1, so while both read nonzero they are

@@ -1,7 +1,6 @@
 using Assets.Scripts.AI;
 using DG.Tweening;
-using Rewired.Utils.Libraries.TinyJson;
-using MELMEREN;
+using SGP;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;

@@ -1,5 +1,5 @@
 using Assets.Scripts.AI;
-using MELMEREN;
+using SGP;
 using UnityEngine;
 
 namespace UnityStandardAssets.Vehicles.Car {
