@@ -1,0 +1,10 @@
+// The host's part: the main menu scene with what the menu's scripts look up.
+namespace GameHost
+{
+    public static class MainMenuScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}
