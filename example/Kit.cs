@@ -1,7 +1,9 @@
 // The host's scene-building helpers: what the editor's serialisation does in Unity.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace GameHost
 {
@@ -26,6 +28,14 @@ namespace GameHost
             return Obj(name, parent, active).AddComponent<T>();
         }
 
+        // A UI text (placeholder art, real words).
+        public static UnityEngine.UI.Text Label(string name, Transform parent, string text)
+        {
+            var label = Add<UnityEngine.UI.Text>(name, parent);
+            label.text = text;
+            return label;
+        }
+
         // Sets a serialised field, public or private, declared anywhere up the class chain.
         public static void Set(object target, string field, object value)
         {
@@ -35,6 +45,83 @@ namespace GameHost
         public static T Get<T>(object target, string field)
         {
             return (T)Field(target.GetType(), field).GetValue(target);
+        }
+
+        // What loading a scene does to the game's serialised fields that the scene left empty:
+        // strings read "", arrays and lists are empty, [Serializable] classes are made. Builders
+        // call it at their end (prefab makers on their prefab roots).
+        public static void Deserialise(int buildIndex)
+        {
+            foreach (var root in SceneManager.GetSceneByBuildIndex(buildIndex).GetRootGameObjects())
+            {
+                Deserialise(root);
+            }
+        }
+
+        public static void Deserialise(GameObject root)
+        {
+            foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                if (c.GetType().Assembly == typeof(LevelParameters).Assembly)
+                {
+                    Fill(c, 0);
+                }
+            }
+        }
+
+        static void Fill(object target, int depth)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    {
+                        continue;
+                    }
+                    var value = f.GetValue(target);
+                    if (value == null)
+                    {
+                        f.SetValue(target, value = Empty(f.FieldType));
+                    }
+                    if (depth < 7 && value is Array array && Plain(f.FieldType.GetElementType()))
+                    {
+                        for (int i = 0; i < array.Length; i++)
+                        {
+                            array.SetValue(array.GetValue(i) ?? Empty(f.FieldType.GetElementType()), i);
+                            Fill(array.GetValue(i), depth + 1);
+                        }
+                    }
+                    else if (depth < 7 && value != null && Plain(f.FieldType))
+                    {
+                        Fill(value, depth + 1);
+                    }
+                }
+            }
+        }
+
+        static object Empty(Type type)
+        {
+            if (type == typeof(string))
+            {
+                return "";
+            }
+            if (type.IsArray && type.GetArrayRank() == 1)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) || Plain(type))
+            {
+                return Activator.CreateInstance(type);
+            }
+            return null;
+        }
+
+        static bool Plain(Type type)
+        {
+            return type.IsClass && type.IsSerializable && !type.IsAbstract && !type.IsArray && type != typeof(string)
+                && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                && type.Assembly != typeof(object).Assembly && type.GetConstructor(Type.EmptyTypes) != null;
         }
 
         static FieldInfo Field(Type type, string name)

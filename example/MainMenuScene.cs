@@ -1,10 +1,174 @@
 // The host's part: the main menu scene with what the menu's scripts look up.
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.UI;
+using static GameHost.Kit;
+
 namespace GameHost
 {
     public static class MainMenuScene
     {
+        static readonly string[] SlotNames = { "Body", "FrontWheels", "RearWheels", "FrontBumper", "RearBumper", "Spoiler", "Hood", "Roof", "Mirrors", "Skirts", "Exhaust", "Lights", "Grill", "Fenders", "Decals", "Windows", "Plate" };
+        static readonly string[] PartNames = { "Stock", "Street", "Sport", "Race" };
+
+        // Objects before the menu cameras: the start screen camera is the last one enabled, so it is
+        // the live one when the intro ends (MenuCameraSwitch.SetStartPosCam switches from the live one).
         public static void Build()
         {
+            var canvasFolder = BuildGrandPrixBoard();
+            var cars = BuildMenuCars();
+
+            var rig = Obj("MenuCameras");
+            var brain = Add<CinemachineBrain>("MainCamera", rig.transform);
+            brain.gameObject.AddComponent<Camera>();
+            var mainCam = Add<CinemachineVirtualCamera>("MainMenuCam", rig.transform, false);
+            var tableCam = Add<CinemachineVirtualCamera>("MapTableCam", rig.transform, false);
+            var startCam = Add<CinemachineVirtualCamera>("StartScreenCam", rig.transform);
+
+            var trackSelect = Add<MenuCameraSwitch>("TrackSelect");
+            Set(trackSelect, "MainCam", brain);
+            Set(trackSelect, "startScreenCameraTransform", startCam.transform);
+            Set(trackSelect, "mainMenuCameraTransform", mainCam.transform);
+            Set(trackSelect, "mapTableMenuCameraTransform", tableCam.transform);
+            Set(trackSelect, "LeftArrow", Add<Image>("LeftArrow", trackSelect.transform));
+            Set(trackSelect, "RightArrow", Add<Image>("RightArrow", trackSelect.transform));
+            var carSelect = Obj("CarSelectQuickRace", null, false);
+            carSelect.AddComponent<MenuCameraScript>();
+            var carSelectCamera = Add<CinemachineVirtualCamera>("CarSelectCamera").gameObject;
+
+            var canvas = Obj("___MenuCanvas");
+            canvas.AddComponent<Canvas>();
+            var menu = canvas.AddComponent<MainMenuController>();
+            menu.AudioController = canvas.AddComponent<UIAudioController>();
+            menu.CanvasFolder = canvasFolder;
+            menu.menuQuickRaceCarsTab = cars;
+            menu.RaceModeNames = new[] { "MainMenu.RaceMode.TimeAttack", "MainMenu.RaceMode.LastManStand" };
+            Set(menu, "carSelectQuickRaceGO", carSelect);
+            Set(menu, "carSelectCameraGO", carSelectCamera);
+            Set(menu, "trackSelectGO", trackSelect.gameObject);
+            Set(menu, "activateOnStartObject", Obj("Intro"));
+
+            var start = Panel(menu, "playAtStartPanel", "PressToStartPanel", false);
+            Label("PressStartText", start.transform, "PRESS START");
+            var main = Panel(menu, "mainPanel", "MainPanel", true);
+            Set(menu, "WalletValueText", new[] { Label("WalletValue", main.transform, "") });
+            menu.SettingsPanel = Panel(menu, null, "SettingsPanel", true);
+            menu.ControlsMappingPanel = Panel(menu, null, "SettingsControlsMapper", true);
+            Panel(menu, "quitPanel", "QuitPanel", false);
+            Panel(menu, "carSelectPanel", "CarSelectPanel", false);
+            Panel(menu, "GranPrix_MainPanel", "GranPrix_MainPanel", false);
+            Panel(menu, "GranPrix_DetailPanel", "GranPrix_DetailPanel", false).gameObject.AddComponent<GrandPrixDetailsPanelController>();
+            Panel(menu, "LoadingPanel", "LoadingPanel", false);
+            Panel(menu, "QuickRace_Panel", "QuickRacePanel", false);
+            Panel(menu, "QuickRace_GameMode_Panel", "QuickRaceGamemodePanel", false);
+            Panel(menu, "QuickRace_Track_Panel", "QuickRaceTrackPanel", false);
+            Panel(menu, "Challenge_Category_Panel", "ChallangeCategoryPanel", false);
+            Panel(menu, "Challenge_TrackDetail_Panel", "ChallangeTrackDetailPanel", false);
+            Panel(menu, "CreditsPanel", "CreditsPanel", false);
+            Panel(menu, "LeaderboardsPanel", "LeaderboardsPanel", false);
+            menu.VisualTuningPanel = Panel(menu, "TuningPartsPanel", "TuningPartsPanel", false).gameObject.AddComponent<VisualTuningPanelController>();
+            Panel(menu, "CongratulationsPanel", "CongratulationsPanel", false);
+            Panel(menu, "Splitscreen_ControllerPopup_Panel", "SplitscreenControllerPopupPanel", false);
+            Panel(menu, "DemoThanksPanel", "DemoThanksPanel", false);
+            Panel(menu, "DemoAvailableInFullPanel", "DemoAvaliablePanel", false);
+
+            Set(menu, "lockedCarWarningAnim", Add<Animator>("LockedCarWarning", canvas.transform));
+            Set(menu, "cheatInfoText", Label("CheatInfoText", canvas.transform, "Cheat: tracks, cars and money unlocked").gameObject);
+            Set(menu, "demoMarkOnStart", Obj("DemoMarkOnStart", start.transform));
+            Set(menu, "demoMarkOnCredits", Obj("DemoMarkOnCredits", canvas.transform));
+            Set(menu, "demoWhishlistAndDiscordButtons", Obj("DemoButtons", main.transform));
+            var labels = new GameObject[4];
+            for (int i = 0; i < labels.Length; i++)
+            {
+                labels[i] = Label("Player" + (i + 1) + "Label", canvas.transform, "Player " + (i + 1)).gameObject;
+                labels[i].SetActive(false);
+            }
+            Set(menu, "currentPlayerLabels", labels);
+            Deserialise(Game.MainMenuSceneIndex);
+        }
+
+        // A panel under the menu canvas; field is MainMenuController's field for it (null: set by the caller).
+        public static PanelController Panel(MainMenuController menu, string field, string name, bool active)
+        {
+            var panel = Add<PanelController>(name, menu.transform, active);
+            Set(panel, "isMainMenuScene", true);
+            if (field != null)
+            {
+                Set(menu, field, panel);
+            }
+            return panel;
+        }
+
+        // The Grand Prix board: one world canvas a race with its camera (following its locked panel).
+        static GameObject BuildGrandPrixBoard()
+        {
+            var folder = Obj("CanvasFolder");
+            for (int j = 0; j < SceneManagment.instance.GrandPrix_RaceContionTab.Length; j++)
+            {
+                var card = Add<GrandPrixWorldCanvasController>("GPCanvas_" + (j + 1), folder.transform);
+                card.gameObject.AddComponent<Canvas>();
+                card.LockedPanel = Obj("LockedPanel", card.transform);
+                Set(card, "SecretCarIcon", Obj("SecretCarIcon", card.transform));
+                Set(card, "SecretTrackIcon", Obj("SecretTrackIcon", card.transform));
+                Set(card, "trackcarBG", Obj("TrackCarBG", card.transform));
+                Set(card, "LockedInDemoPanel", Obj("LockedInDemoPanel", card.transform, false));
+                Set(card, "Stars", new[] { Obj("Star1", card.transform), Obj("Star2", card.transform), Obj("Star3", card.transform) });
+                Set(card, "StarsShadows", new[] { Obj("StarShadow1", card.transform), Obj("StarShadow2", card.transform), Obj("StarShadow3", card.transform) });
+                Set(card, "MyGPRaceNR", Label("RaceNumber", card.transform, ""));
+                Set(card, "TextName", Label("RaceName", card.transform, ""));
+                Set(card, "lockedWarningAnim", Add<Animator>("LockedWarning", card.transform));
+                Set(card, "unlockingStatesAnim", card.gameObject.AddComponent<Animator>());
+                Add<CinemachineVirtualCamera>("GPCamera", card.transform);
+            }
+            return folder;
+        }
+
+        // The showroom: one place a car (MainMenuController.CarNames order), each car with its
+        // tuning slots (LevelParameters.MaxTuningSlots), parts and a camera a slot.
+        static MenuCarController[] BuildMenuCars()
+        {
+            var garage = Obj("MenuCars");
+            var places = new MenuCarController[LevelParameters.MaxCarsNumber];
+            var paint = new Material(Shader.Find("Standard")) { name = "CarPaint" };
+            var colors = new Color[LevelParameters.MaxCarColors];
+            for (int c = 0; c < colors.Length; c++)
+            {
+                colors[c] = Color.HSVToRGB(c / (float)colors.Length, 0.8f, 0.9f);
+            }
+            for (int id = 0; id < places.Length; id++)
+            {
+                var place = places[id] = Add<MenuCarController>("MenuCar_" + id, garage.transform);
+                var car = Add<VisualTuningController_Menu>("Car", place.transform);
+                Set(place, "menuCar", car.gameObject);
+                Set(place, "clothCover", Obj("ClothCover", place.transform, false));
+                Set(place, "GaragePlaceLights", new[] { Obj("Light", place.transform) });
+                place.VisualTuning = car;
+                car.CarID = id;
+                Set(car, "Colors", colors);
+                car.TuningSlots = new VisualTuningController_Menu.TuningSlot[SlotNames.Length];
+                car.ImAWheel = new bool[SlotNames.Length];
+                car.TuningSlotsVcams = new CinemachineVirtualCamera[SlotNames.Length];
+                for (int s = 0; s < SlotNames.Length; s++)
+                {
+                    car.ImAWheel[s] = s == 1 || s == 2;
+                    int parts = s == 0 ? 1 : car.ImAWheel[s] ? 2 * PartNames.Length : PartNames.Length;
+                    var slot = car.TuningSlots[s] = new VisualTuningController_Menu.TuningSlot
+                    {
+                        Parts = new GameObject[parts], PartsNames = new string[parts], PartsPrice = new int[parts], CanColor = new bool[parts]
+                    };
+                    for (int p = 0; p < parts; p++)
+                    {
+                        int grade = car.ImAWheel[s] ? p / 2 : p;
+                        slot.Parts[p] = Obj(SlotNames[s] + "_" + p, car.transform, p == 0);
+                        slot.Parts[p].AddComponent<MeshRenderer>().sharedMaterial = paint;
+                        slot.PartsNames[p] = PartNames[grade];
+                        slot.PartsPrice[p] = grade * (100 + 25 * s);
+                        slot.CanColor[p] = s == 0 || !car.ImAWheel[s];
+                    }
+                    car.TuningSlotsVcams[s] = Add<CinemachineVirtualCamera>(SlotNames[s] + "Cam", car.transform, false);
+                }
+            }
+            return places;
         }
     }
 }

@@ -345,8 +345,7 @@ public class LevelParameters : MonoBehaviour {
         #region Game save
 
         
-        // If no save data is returned, the static progress arrays stay unassigned. SaveGameData
-        // would then fail on them.
+        // With no save file yet (a first start), a clean save is written and loaded.
         LoadPlayerSaveData();
         
         #endregion
@@ -527,8 +526,9 @@ public class LevelParameters : MonoBehaviour {
     public static void LoadPlayerSaveData()
     {
         var result = PlayerDataProvider.GetPlayerData();
-        if (result != null)
-            ProcessLoadedProfileData(result);
+        if (result == null)
+            PlayerDataProvider.SavePlayerData(result = PlayerDataProvider.GetCleanGameData());
+        ProcessLoadedProfileData(result);
     }
     /// <summary>
     /// Makes the given data the live save and copies it into the static session arrays. Order

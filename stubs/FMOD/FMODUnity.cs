@@ -41,6 +41,7 @@ namespace FMODUnity
         {
             public float length;
             public readonly Dictionary<string, string> properties = new Dictionary<string, string>();
+            public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         }
 
         internal sealed class InstanceState
@@ -92,6 +93,7 @@ namespace FMODUnity
         public static EventInstance CreateInstance(string path)
         {
             var s = new InstanceState { handle = new IntPtr(nextHandle++), path = path ?? "" };
+            if (EventInfo(path) is EventData d) foreach (var p in d.parameters) s.parameters[p.Key] = p.Value;
             instances[s.handle] = s;
             var instance = new EventInstance { handle = s.handle };
             live.Add(instance);
@@ -145,6 +147,9 @@ namespace FMODUnity
         public static void SetEventLength(string path, float seconds) => Event(path).length = seconds;
 
         public static void SetEventUserProperty(string path, string name, string value) => Event(path).properties[name] = value;
+
+        // A parameter the event defines in its bank, with its initial value.
+        public static void SetEventParameter(string path, string name, float initial) => Event(path).parameters[name] = initial;
 
         public static void Reset()
         {
