@@ -15,7 +15,8 @@ namespace GameHost
         public static void Run(TextReader input, TextWriter output)
         {
             string line;
-            while ((line = input.ReadLine()) != null)
+            // Application.Quit (the quit popup's Yes) ends the player, as end of input does.
+            while (!Host.QuitRequested && (line = input.ReadLine()) != null)
             {
                 var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0 || words[0].StartsWith("#"))
@@ -77,7 +78,10 @@ namespace GameHost
                     Show(w[1], output);
                     break;
                 default:
-                    output.WriteLine("Unknown command: " + w[0]);
+                    if (!RaceStart.Execute(w, output))
+                    {
+                        output.WriteLine("Unknown command: " + w[0]);
+                    }
                     break;
             }
         }

@@ -21,6 +21,8 @@ namespace GameHost
             var rig = Obj("MenuCameras");
             var brain = Add<CinemachineBrain>("MainCamera", rig.transform);
             brain.gameObject.AddComponent<Camera>();
+            // MenuCameraSwitch cuts to a race's camera DefaultBlendTime (0.5 s) after the table blend.
+            brain.m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 0.5f);
             var mainCam = Add<CinemachineVirtualCamera>("MainMenuCam", rig.transform, false);
             var tableCam = Add<CinemachineVirtualCamera>("MapTableCam", rig.transform, false);
             var startCam = Add<CinemachineVirtualCamera>("StartScreenCam", rig.transform);
@@ -33,7 +35,7 @@ namespace GameHost
             Set(trackSelect, "LeftArrow", Add<Image>("LeftArrow", trackSelect.transform));
             Set(trackSelect, "RightArrow", Add<Image>("RightArrow", trackSelect.transform));
             var carSelect = Obj("CarSelectQuickRace", null, false);
-            carSelect.AddComponent<MenuCameraScript>();
+            var browser = carSelect.AddComponent<MenuCameraScript>();
             var carSelectCamera = Add<CinemachineVirtualCamera>("CarSelectCamera").gameObject;
 
             var canvas = Obj("___MenuCanvas");
@@ -42,6 +44,13 @@ namespace GameHost
             menu.AudioController = canvas.AddComponent<UIAudioController>();
             menu.CanvasFolder = canvasFolder;
             menu.menuQuickRaceCarsTab = cars;
+            menu.menuCarsPrefabsTab = new GameObject[cars.Length];
+            for (int id = 0; id < cars.Length; id++)
+            {
+                menu.menuCarsPrefabsTab[id] = MenuCar(id, null).gameObject;
+                Deserialise(menu.menuCarsPrefabsTab[id]);
+                Host.MakePrefab(menu.menuCarsPrefabsTab[id]);
+            }
             menu.RaceModeNames = new[] { "MainMenu.RaceMode.TimeAttack", "MainMenu.RaceMode.LastManStand" };
             Set(menu, "carSelectQuickRaceGO", carSelect);
             Set(menu, "carSelectCameraGO", carSelectCamera);
@@ -53,6 +62,7 @@ namespace GameHost
             var main = Panel(menu, "mainPanel", "MainPanel", true);
             Set(menu, "WalletValueText", new[] { Label("WalletValue", main.transform, "") });
             menu.SettingsPanel = Panel(menu, null, "SettingsPanel", true);
+            SettingsPages.Build(menu.SettingsPanel, menu.MapingControllsButton, menu.BackToSettingsButton);
             menu.ControlsMappingPanel = Panel(menu, null, "SettingsControlsMapper", true);
             Panel(menu, "quitPanel", "QuitPanel", false);
             Panel(menu, "carSelectPanel", "CarSelectPanel", false);
@@ -66,11 +76,16 @@ namespace GameHost
             Panel(menu, "Challenge_TrackDetail_Panel", "ChallangeTrackDetailPanel", false);
             Panel(menu, "CreditsPanel", "CreditsPanel", false);
             Panel(menu, "LeaderboardsPanel", "LeaderboardsPanel", false);
+            Leaderboards.Build(Get<PanelController>(menu, "LeaderboardsPanel").transform, true);
             menu.VisualTuningPanel = Panel(menu, "TuningPartsPanel", "TuningPartsPanel", false).gameObject.AddComponent<VisualTuningPanelController>();
             Panel(menu, "CongratulationsPanel", "CongratulationsPanel", false);
             Panel(menu, "Splitscreen_ControllerPopup_Panel", "SplitscreenControllerPopupPanel", false);
             Panel(menu, "DemoThanksPanel", "DemoThanksPanel", false);
             Panel(menu, "DemoAvailableInFullPanel", "DemoAvaliablePanel", false);
+            MenuPanels.Build(menu);
+            MenuQuickRace.Build(menu);
+            MenuGarage.Build(menu, browser, SlotNames);
+            MenuProgress.Build(menu);
 
             Set(menu, "lockedCarWarningAnim", Add<Animator>("LockedCarWarning", canvas.transform));
             Set(menu, "cheatInfoText", Label("CheatInfoText", canvas.transform, "Cheat: tracks, cars and money unlocked").gameObject);
@@ -107,15 +122,15 @@ namespace GameHost
             {
                 var card = Add<GrandPrixWorldCanvasController>("GPCanvas_" + (j + 1), folder.transform);
                 card.gameObject.AddComponent<Canvas>();
-                card.LockedPanel = Obj("LockedPanel", card.transform);
-                Set(card, "SecretCarIcon", Obj("SecretCarIcon", card.transform));
-                Set(card, "SecretTrackIcon", Obj("SecretTrackIcon", card.transform));
-                Set(card, "trackcarBG", Obj("TrackCarBG", card.transform));
-                Set(card, "LockedInDemoPanel", Obj("LockedInDemoPanel", card.transform, false));
-                Set(card, "Stars", new[] { Obj("Star1", card.transform), Obj("Star2", card.transform), Obj("Star3", card.transform) });
-                Set(card, "StarsShadows", new[] { Obj("StarShadow1", card.transform), Obj("StarShadow2", card.transform), Obj("StarShadow3", card.transform) });
                 Set(card, "MyGPRaceNR", Label("RaceNumber", card.transform, ""));
                 Set(card, "TextName", Label("RaceName", card.transform, ""));
+                card.LockedPanel = MenuPanels.Sign("LockedPanel", card.transform, "LOCKED");
+                Set(card, "trackcarBG", Obj("TrackCarBG", card.transform));
+                Set(card, "SecretCarIcon", MenuPanels.Sign("SecretCarIcon", card.transform, "+ a new car"));
+                Set(card, "SecretTrackIcon", MenuPanels.Sign("SecretTrackIcon", card.transform, "+ the next race"));
+                Set(card, "LockedInDemoPanel", MenuPanels.Sign("LockedInDemoPanel", card.transform, "Full game only", false));
+                Set(card, "Stars", new[] { MenuPanels.Sign("Star1", card.transform, "*"), MenuPanels.Sign("Star2", card.transform, "*"), MenuPanels.Sign("Star3", card.transform, "*") });
+                Set(card, "StarsShadows", new[] { Obj("StarShadow1", card.transform), Obj("StarShadow2", card.transform), Obj("StarShadow3", card.transform) });
                 Set(card, "lockedWarningAnim", Add<Animator>("LockedWarning", card.transform));
                 Set(card, "unlockingStatesAnim", card.gameObject.AddComponent<Animator>());
                 Add<CinemachineVirtualCamera>("GPCamera", card.transform);
@@ -123,52 +138,65 @@ namespace GameHost
             return folder;
         }
 
-        // The showroom: one place a car (MainMenuController.CarNames order), each car with its
-        // tuning slots (LevelParameters.MaxTuningSlots), parts and a camera a slot.
+        // The showroom: one place a car (MainMenuController.CarNames order), its car covered while
+        // locked.
         static MenuCarController[] BuildMenuCars()
         {
             var garage = Obj("MenuCars");
             var places = new MenuCarController[LevelParameters.MaxCarsNumber];
+            for (int id = 0; id < places.Length; id++)
+            {
+                var place = places[id] = Add<MenuCarController>("MenuCar_" + id, garage.transform);
+                var car = MenuCar(id, place.transform);
+                Set(place, "menuCar", car.gameObject);
+                Set(place, "clothCover", Obj("ClothCover", place.transform, false));
+                Set(place, "GaragePlaceLights", new[] { Obj("Light", place.transform) });
+                place.VisualTuning = car;
+            }
+            return places;
+        }
+
+        // A menu car with its tuning slots (LevelParameters.MaxTuningSlots), parts and a camera a
+        // slot. The bodywork's three parts are always fitted; a wheel slot's parts come in pairs.
+        static VisualTuningController_Menu MenuCar(int id, Transform parent)
+        {
+            var car = Add<VisualTuningController_Menu>("Car", parent);
             var paint = new Material(Shader.Find("Standard")) { name = "CarPaint" };
             var colors = new Color[LevelParameters.MaxCarColors];
             for (int c = 0; c < colors.Length; c++)
             {
                 colors[c] = Color.HSVToRGB(c / (float)colors.Length, 0.8f, 0.9f);
             }
-            for (int id = 0; id < places.Length; id++)
+            car.CarID = id;
+            Set(car, "Colors", colors);
+            car.TuningSlots = new VisualTuningController_Menu.TuningSlot[SlotNames.Length];
+            car.ImAWheel = new bool[SlotNames.Length];
+            car.TuningSlotsVcams = new CinemachineVirtualCamera[SlotNames.Length];
+            for (int s = 0; s < SlotNames.Length; s++)
             {
-                var place = places[id] = Add<MenuCarController>("MenuCar_" + id, garage.transform);
-                var car = Add<VisualTuningController_Menu>("Car", place.transform);
-                Set(place, "menuCar", car.gameObject);
-                Set(place, "clothCover", Obj("ClothCover", place.transform, false));
-                Set(place, "GaragePlaceLights", new[] { Obj("Light", place.transform) });
-                place.VisualTuning = car;
-                car.CarID = id;
-                Set(car, "Colors", colors);
-                car.TuningSlots = new VisualTuningController_Menu.TuningSlot[SlotNames.Length];
-                car.ImAWheel = new bool[SlotNames.Length];
-                car.TuningSlotsVcams = new CinemachineVirtualCamera[SlotNames.Length];
-                for (int s = 0; s < SlotNames.Length; s++)
+                car.ImAWheel[s] = s == 1 || s == 2;
+                int parts = s == 0 ? 3 : car.ImAWheel[s] ? 2 * PartNames.Length : PartNames.Length;
+                var slot = car.TuningSlots[s] = new VisualTuningController_Menu.TuningSlot
                 {
-                    car.ImAWheel[s] = s == 1 || s == 2;
-                    int parts = s == 0 ? 1 : car.ImAWheel[s] ? 2 * PartNames.Length : PartNames.Length;
-                    var slot = car.TuningSlots[s] = new VisualTuningController_Menu.TuningSlot
+                    Parts = new GameObject[parts], PartsNames = new string[parts], PartsPrice = new int[parts], CanColor = new bool[parts]
+                };
+                for (int p = 0; p < parts; p++)
+                {
+                    int grade = s == 0 ? 0 : car.ImAWheel[s] ? p / 2 : p;
+                    slot.Parts[p] = Obj(SlotNames[s] + "_" + p, car.transform, s == 0 || p == 0 || car.ImAWheel[s] && p == 1);
+                    slot.Parts[p].AddComponent<MeshRenderer>().sharedMaterial = paint;
+                    // A name plate on the placeholder of a bought part: `show` lists those fitted.
+                    if (grade > 0)
                     {
-                        Parts = new GameObject[parts], PartsNames = new string[parts], PartsPrice = new int[parts], CanColor = new bool[parts]
-                    };
-                    for (int p = 0; p < parts; p++)
-                    {
-                        int grade = car.ImAWheel[s] ? p / 2 : p;
-                        slot.Parts[p] = Obj(SlotNames[s] + "_" + p, car.transform, p == 0);
-                        slot.Parts[p].AddComponent<MeshRenderer>().sharedMaterial = paint;
-                        slot.PartsNames[p] = PartNames[grade];
-                        slot.PartsPrice[p] = grade * (100 + 25 * s);
-                        slot.CanColor[p] = s == 0 || !car.ImAWheel[s];
+                        slot.Parts[p].AddComponent<Text>().text = SlotNames[s] + ": " + PartNames[grade];
                     }
-                    car.TuningSlotsVcams[s] = Add<CinemachineVirtualCamera>(SlotNames[s] + "Cam", car.transform, false);
+                    slot.PartsNames[p] = PartNames[grade];
+                    slot.PartsPrice[p] = grade * (100 + 25 * s);
+                    slot.CanColor[p] = s == 0 || !car.ImAWheel[s];
                 }
+                car.TuningSlotsVcams[s] = Add<CinemachineVirtualCamera>(SlotNames[s] + "Cam", car.transform, false);
             }
-            return places;
+            return car;
         }
     }
 }

@@ -29,11 +29,12 @@ public class AutoDemoMode : TimeAttackMode
     {
         raceType = LevelParameters.RaceTypeEnum.Circuit;
         botSkillsLevel = botLvl;
-        hudSetup = LevelParameters.HudSetupEnum.Clean;
+        hudSetup = LevelParameters.HudSetupEnum.AutoDemo;
         IsMulti = IsGhost = false;
         Laps = laps;
         Bots = bots;
-        // No input and zero players, so the race is run by bots alone on a clean HUD.
+        // No input and zero players, so the race is run by bots alone; the AutoDemo HUD setup makes
+        // the first bot the demo car that takes the player's HUD and camera.
         IsPlayableInput = false;
         PlayersNr = 0;
     }

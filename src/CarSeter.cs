@@ -259,7 +259,7 @@ public class CarSeter : MonoBehaviour
                 // 4) takes index 1.
                 if (SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars.Length > 0)
                 {
-                    botPrefabIndex = LevelParameters.BossCarsNr[botCounter % LevelParameters.BossCarsNr.Length];
+                    botPrefabIndex = SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars[botCounter % SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars.Length];
                 }
                 else
                 {
@@ -276,7 +276,7 @@ public class CarSeter : MonoBehaviour
             CarController carController = tempCar.GetComponentInChildren<CarController>();
             CarAIControl carAIControl = tempCar.GetComponentInChildren<CarAIControl>();
 
-            // Skill is set by grid order, strongest first. Dumb gives Medium then Easy; Medium
+            // Skill is set by grid order, strongest first. Easy gives Medium then Easy; Medium
             // gives Hard, Medium, then Easy; Hard gives every bot NoRubberbunding. Other levels
             // keep the prefab's value.
             switch (LevelParameters.SelectedBotSkillsLevel)

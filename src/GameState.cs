@@ -314,9 +314,9 @@ public class GameState : MonoBehaviour
         }
         LevelParameters.SelectedRaceMode = value;
         // Split screen, player count and ghost settings are copied from LevelParameters every time
-        // the mode changes.
+        // the mode changes; a mode with no playable input (the auto demo) keeps its zero players.
         CurrentMode.IsMulti = LevelParameters.isSplitscreen;
-        CurrentMode.PlayersNr = LevelParameters.SelectedPlayers;
+        CurrentMode.PlayersNr = CurrentMode.IsPlayableInput ? LevelParameters.SelectedPlayers : 0;
         CurrentMode.IsGhost = LevelParameters.isGhost;
     }
 
@@ -860,11 +860,11 @@ public class GameState : MonoBehaviour
         carInfo.Lap = car.CurrentLap;
         carInfo.LapProgress = car.ProgressTracker.LapProgress;
         carInfo.Id = IDnr;
-        if (car.CarOwnerID == -1)
+        if (car.CarOwnerID < 0)
         {
-            // Bots are indexed by the global registration counter, not by a bot-only counter. Bots
-            // are registered before players (see InitRace), so a bot's index matches its count
-            // among the bots.
+            // Bots (the auto demo's car, owner -3, too) are indexed by the global registration
+            // counter, not by a bot-only counter. Bots are registered before players (see
+            // InitRace), so a bot's index matches its count among the bots.
             carInfo.DriverName = BotNames[IDnr];
         }
         else
@@ -1083,7 +1083,8 @@ public class GameState : MonoBehaviour
         }
         else
         {
-            this.ScoreBoardController.LoadInfoToScoreboard(FinishedCarsList, finishedPlayerCar.CarOwnerID, CarsList.Count);
+            // A ghost race shows the ghost's entry as one car more, as EndOfRaceForBot does.
+            this.ScoreBoardController.LoadInfoToScoreboard(FinishedCarsList, finishedPlayerCar.CarOwnerID, CarsList.Count + (CurrentMode.IsGhost ? 1 : 0));
             // Outside LastManStand the shown position comes from the order of finishing: index in
             // FinishedCarsList plus one.
             SetVictoryScreen(carInFinishedCarsList + 1,

@@ -144,16 +144,16 @@ public class GraphicsSettingsMenu : MonoBehaviour
         lastUsedWitdh = _profile.ResolutionWidth ?? Screen.currentResolution.width;
         lastUsedHeight = _profile.ResolutionHeight ?? Screen.currentResolution.height;
         int i = 0;
-        for (; i < Screen.resolutions.Length; i++)
+        for (; i < ResWidth.Length; i++)
         {
-            if (Screen.resolutions[i].height == lastUsedHeight && Screen.resolutions[i].width == lastUsedWitdh)
+            if (ResHeight[i] == lastUsedHeight && ResWidth[i] == lastUsedWitdh)
             {
                 break;
             }
         }
 
-        // A saved dropdown index takes priority over the searched index. If nothing matches, the
-        // search ends at Screen.resolutions.Length.
+        // A saved dropdown index takes priority over the searched one (both index the filtered
+        // dropdown list). If nothing matches, the search ends past the list.
         currentResolutionIndex = _profile.ResolutionIndex ?? i;
         FPS_limit_Value = _profile.FPSLimit ?? 60;
 

@@ -370,9 +370,9 @@ public class LevelParameters : MonoBehaviour {
         LevelParameters.UseRacingLineArrows = _profile.UseRacingLineArrows ?? false;
         LevelParameters.UseWindEffect = _profile.UseWindEffect ?? true;
         LevelParameters.SelectedSpeedType = _profile.SpeedUnits ?? 0;
-        // Missing width or height falls back to the current screen resolution, always in
-        // fullscreen.
-        Screen.SetResolution(_profile.ResolutionWidth ?? Screen.currentResolution.width, _profile.ResolutionHeight ?? Screen.currentResolution.height, true);
+        // Missing width or height falls back to the current screen resolution, and a missing
+        // fullscreen choice to fullscreen.
+        Screen.SetResolution(_profile.ResolutionWidth ?? Screen.currentResolution.width, _profile.ResolutionHeight ?? Screen.currentResolution.height, _profile.Fullscreen ?? true);
         QualitySettings.SetQualityLevel(_profile.GraphicsQuality ?? 0, true);
         Application.targetFrameRate = _profile.FPSLimit ?? 60;
 

@@ -213,9 +213,7 @@ public class MELMERENPlayerProfile : MonoBehaviour
     {
         get
         {
-            // Also keyed on ResolutionWidth: FPSLimit reads as present once a width is stored,
-            // whether or not FPSLimit was.
-            if (!_save.HasInt("ResolutionWidth")) { return null; }
+            if (!_save.HasInt("FPSLimit")) { return null; }
             return _save.GetInt("FPSLimit");
         }
         // A null assignment stores 60.

@@ -1115,10 +1115,12 @@ public class MainMenuController : MonoBehaviour
         TempGlobalVariant = (int)SceneManagment.instance.Quick_RaceContionTab[trackClickCounter * 2].My_Variant;
         // The selection moves only when one of the track's two variants is unlocked. Otherwise the
         // counter moves, but the last track that can be raced stays selected.
-        if (LevelParameters.VariantsData(TempGlobalVariant).Unlocked(TempGlobalVariant) || LevelParameters.VariantsData(trackClickCounter * 2 + 1).Unlocked(trackClickCounter * 2 + 1))
+        int secondVariant = (int)SceneManagment.instance.Quick_RaceContionTab[trackClickCounter * 2 + 1].My_Variant;
+        if (LevelParameters.VariantsData(TempGlobalVariant).Unlocked(TempGlobalVariant) || LevelParameters.VariantsData(secondVariant).Unlocked(secondVariant))
         {
             LevelParameters.LastSelected_My_GlobalVariantID = TempGlobalVariant;
             LevelParameters.LastSelectedTrackIndex = SceneManagment.instance.GlobalTrackVariants[TempGlobalVariant].Track_ID;
+            LevelParameters.LastSelectedVariantIndex = SceneManagment.instance.GlobalTrackVariants[TempGlobalVariant].Variant_ID;
         }
         return trackClickCounter;
     }
@@ -1368,6 +1370,8 @@ public class MainMenuController : MonoBehaviour
             SetPanelDeactive(currentActivePanel);
             mainPanel.gameObject.SetActive(value: true);
             currentActivePanel = mainPanel;
+            // Without this the menu would still take the main panel for the credits.
+            SetCurrentPanelEnum(currentActivePanel);
             menuCameraSwitch.SetMainMenuCam();
         }
         else if (CurrentPanel == MainMenuPanelEnum.GranPrix_MainPanel)
@@ -1535,6 +1539,8 @@ public class MainMenuController : MonoBehaviour
             LevelParameters.LastSelectedTrackIndex = LevelParameters.LastSelectedQRTrackIndex;
             LevelParameters.LastSelectedVariantIndex = LevelParameters.LastSelectedQRVariantIndex;
             LevelParameters.SelectedLapsNr = LevelParameters.SelectedQRLapsNr;
+            // The lap count the summary's track card shows (a menu loaded after a race starts at 0).
+            Laps = LevelParameters.SelectedQRLapsNr;
             LevelParameters.SelectedBotsNr = LevelParameters.SelectedQRBotsNr;
             LevelParameters.SelectedRaceMode = LevelParameters.SelectedQRRaceMode;
             LevelParameters.LastSelected_My_GlobalVariantID = LevelParameters.LastSelected_My_GlobalVariantID_QR;

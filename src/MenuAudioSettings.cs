@@ -175,9 +175,8 @@ public class MenuAudioSettings : MonoBehaviour
 
         ProcMusicVolume = this.MusicVolume / 100f;
         musicVCA.setVolume(ProcMusicVolume);
-        // Uses the master fraction last set by SetMasterVolume, which stays 0 until master has
-        // been changed once in this session.
-        AudioListener.volume = ProcMasterVolume;
+        // Unity's own audio stays at the master setting.
+        AudioListener.volume = MasterVolume / 100f;
         MusicVolumeText.text = MusicVolume.ToString();
         MusicVolumeText.text += " %";
 

@@ -265,10 +265,9 @@ public class MenuCameraScript : MonoBehaviour
             }
             else
             {
-                // Converts by dividing by 1.6, e.g. 160 km shows as "100mi"; top speed gets only
-                // the unit label, not a conversion.
+                // Converts by dividing by 1.6, e.g. 160 km shows as "100mi" and 160 km/h as "100mph".
                 DistanceText.text = string.Format("{0}mi", (LevelParameters.PlayerOwned_CarsTuningTab(Nr).Distance) / 1.6f);
-                VmaxText.text = BalanceManager.GetCarsBalanceStringValue(menuController.CarNames[CurrentCameraPosNr], "topSpeed") + "mph";
+                VmaxText.text = Mathf.RoundToInt(BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[CurrentCameraPosNr], "topSpeed") / 1.6f) + "mph";
             }
             RacesText.text = LevelParameters.PlayerOwned_CarsTuningTab(Nr).Races.ToString();
             PodiumsText.text = LevelParameters.PlayerOwned_CarsTuningTab(Nr).Podiums.ToString();

@@ -188,7 +188,7 @@ public class MenuLocalisation : MonoBehaviour
 
     /// <summary>
     /// Reloads the file on every change; a missing file leaves all texts unchanged. The choice is
-    /// saved only when it differs from the startup language.
+    /// saved when it differs from the saved one.
     /// </summary>
     public void ChangeLanguage(int value)
     {
@@ -196,7 +196,7 @@ public class MenuLocalisation : MonoBehaviour
         LoadFromFile();
         LoadTextFromDictionary();
 
-        if (value != LanguageIndex)
+        if (value != _profile.CurrentLanguageId)
         {
             _profile.CurrentLanguageId = value;
             _profile.Save();

@@ -113,9 +113,8 @@ public class NeonClockController : MonoBehaviour
             digits[6] = (Mathf.FloorToInt(1000 * toConvert % 1000)) % 100 % 10;
         
 
-        // Walks from the last millisecond digit towards minutes and stops at the first digit that
-        // did not change, so higher digits are only repainted when a lower one changed in the same
-        // call.
+        // Walks from the last millisecond digit towards minutes and repaints only the digits that
+        // changed.
         for (int i = 6; i >= 0; i--)
         {
             if (digits[i] != lastDigits[i])
@@ -131,7 +130,7 @@ public class NeonClockController : MonoBehaviour
             }
             else
             {
-                return;
+                continue;
             }
         }
     }

@@ -221,6 +221,9 @@ public class PlayfabUserSession : MonoBehaviour
                 StopCoroutine(SyncOldOfflineStats());
                 yield return null;
                 yield return StartCoroutine(SyncOldOfflineStats());
+                // Before login PlayFab's calls throw, which left is_LBRequestWorking and the handle
+                // (that stops the table's Offline line) set for good: give up until logged in.
+                if (!ImLoginToPlayfab) { is_LBRequestWorking = false; lastWorkingNetCheckAndGetLB_Coroutine = null; OnPlayfabUnloged(); yield break; }
                 PlayFabClientAPI.GetLeaderboardAroundPlayer(request, OnLeaderboardObtained, OnPlayfabError);
                 PlayFabClientAPI.GetLeaderboard(request_TOP, OnLeaderboardObtained_TOP, OnPlayfabError_empty);
                 

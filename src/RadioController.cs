@@ -55,6 +55,8 @@ public class RadioController : MonoBehaviour
         // Unsubscribed in OnDestroy; if it is left subscribed, a destroyed controller would still
         // receive scene loads.
         MELMERENSceneManager.LoadingConfirmed += OnSceneLoaded;
+        SGP.TickingMachine.OnPauseGame += OnPauseGame;
+        SGP.TickingMachine.OnResumeGame += OnResumeGame;
     }
 
     private void OnSceneLoaded(Scene scene)
@@ -76,6 +78,8 @@ public class RadioController : MonoBehaviour
             currentSongEvent.release();           
 
             stationChangeEvent = RuntimeManager.CreateInstance(stationChangePath);
+            // The menu releases the ambience after a race, so a later race makes it again.
+            if (!atmosphereEvent.isValid()) atmosphereEvent = RuntimeManager.CreateInstance(atmospherePath);
             atmosphereEvent.start();
             InputHint.SetActive(true);
         }
@@ -344,6 +348,8 @@ public class RadioController : MonoBehaviour
         atmosphereEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         atmosphereEvent.release();
         MELMERENSceneManager.LoadingConfirmed -= OnSceneLoaded;
+        SGP.TickingMachine.OnPauseGame -= OnPauseGame;
+        SGP.TickingMachine.OnResumeGame -= OnResumeGame;
     }
 
     private void OnPauseGame(float deltaTime)

@@ -29,6 +29,8 @@ public class SoundtrackEmitter : MonoBehaviour
     {
         atmosphereEvent = RuntimeManager.CreateInstance(atmospherePath);
         music = RuntimeManager.CreateInstance(musicPath);
+        SGP.TickingMachine.OnPauseGame += OnPauseGame;
+        SGP.TickingMachine.OnResumeGame += OnResumeGame;
 
         if (isMenu)
         {
@@ -58,6 +60,8 @@ public class SoundtrackEmitter : MonoBehaviour
         music.release();
         atmosphereEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         atmosphereEvent.release();
+        SGP.TickingMachine.OnPauseGame -= OnPauseGame;
+        SGP.TickingMachine.OnResumeGame -= OnResumeGame;
     }
     private void OnPauseGame(float deltaTime)
     {

@@ -58,9 +58,9 @@ public class SteamAchievements : Achievements
 
         try
         {
-            // Reporting progress 1 of 1 makes Steam treat the achievement as complete. Failures
-            // are logged instead of being thrown to the caller.
-            SteamUserStats.IndicateAchievementProgress(achievementName, 1, 1);
+            // Triggering unlocks the achievement (indicating progress 1 of 1 only showed Steam's
+            // pop-up and unlocked nothing). Failures are logged instead of being thrown to the caller.
+            new Achievement(achievementName).Trigger();
         }
         catch(Exception e)
         {

@@ -26,9 +26,9 @@ public class SteamDEMO_Achievements : Achievements
     /// <param name="achievementName"></param>
     public override void SetAchievement(string achievementName)
     {
-        // When the static demo flag is set, this returns before anything else runs, including the
-        // base call.
-        if (AchievementsManager.IsSTEAM_DEMO == true)
+        // Only the demo unlocks through this backend: outside the demo this returns before anything
+        // else runs, including the base call.
+        if (AchievementsManager.IsSTEAM_DEMO == false)
         {
             return;
         }
@@ -58,7 +58,7 @@ public class SteamDEMO_Achievements : Achievements
             {
                 // Demo achievements are registered under the full-game codename plus "_Demo", e.g.
                 // "finishedQR" becomes "finishedQR_Demo". Exceptions are swallowed silently.
-                SteamUserStats.IndicateAchievementProgress(achievementName + "_Demo", 1, 1);
+                new Achievement(achievementName + "_Demo").Trigger();
             }
             catch (Exception e)
             {

@@ -93,6 +93,9 @@ public class TrackDetailsPanelController : MonoBehaviour
     }
     private void OnEnable()
     {
+        // The card on show is the one the menu pings (PingBots) and reads (TempGlobalVariant);
+        // Awake runs only at a card's first opening.
+        mainMenuController.trackDetailControler = this;
         Debug.Log("LevelParameters.SelectedLapsNr = " + LevelParameters.SelectedLapsNr);
         if (changeLapText)
         {
@@ -180,8 +183,10 @@ public class TrackDetailsPanelController : MonoBehaviour
     /// </summary>
     public void ChangeTrackVisual(int value)
     {
-        // Switching track always resets to the first variant before the visuals are refreshed.
-        mainMenuController.variantClickCounter = 0;
+        // Switching track resets to the first variant before the visuals are refreshed; reopening
+        // the panel on the same track (OnEnable) keeps the chosen variant.
+        if (value != selectedTrack)
+            mainMenuController.variantClickCounter = 0;
 
         TempGlobalVariant = (int)SceneManagment.instance.Quick_RaceContionTab[value * 2].My_Variant;
         int TempGlobalVariant2 = (int)SceneManagment.instance.Quick_RaceContionTab[value * 2 + 1].My_Variant;

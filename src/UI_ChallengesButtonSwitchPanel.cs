@@ -19,7 +19,8 @@ public class UI_ChallengesButtonSwitchPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves by step cards, wrapping at either end, and refreshes the card shown.
+    /// Moves by step cards, wrapping at either end, and refreshes the card shown; the card of
+    /// today's challenge (LevelParameters.DailyChallangeIndex) is marked as the daily one.
     /// </summary>
     public void ShiftCards(int step)
     {
@@ -27,6 +28,7 @@ public class UI_ChallengesButtonSwitchPanel : MonoBehaviour
         for (int i = 0; i < cards.Length; i++)
         {
             cards[i].gameObject.SetActive(i == currentSelectedIndex);
+            cards[i].ImDailyChallenge = i == LevelParameters.DailyChallangeIndex;
         }
         cards[currentSelectedIndex].Reload();
     }

@@ -85,7 +85,8 @@ public class BootTests
         game.RunToStartPanel();
         int confirmed = 0;
         MELMERENSceneManager.LoadingConfirmed += _ => confirmed++;
-        MELMERENSceneManager.UnloadScene(Game.MainMenuSceneIndex, () => MELMERENSceneManager.LoadScene(Game.MainMenuSceneIndex, true, true));
+        // The menu's Play loads the race's scenes behind the loading screen's start button.
+        RaceStart.QuickRace(LevelParameters.RaceModeEnum.TimeAttackMode, 1, 0);
 
         Host.Run(5f);
         Assert.Equal(0, confirmed);

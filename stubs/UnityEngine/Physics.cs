@@ -588,8 +588,9 @@ namespace UnityEngine
             s_Grid.Clear(); s_Big.Clear(); s_Dynamic.Clear();
             foreach (var c in s_Colliders)
             {
-                if (c is WheelCollider || c.m_Destroyed || c.m_GameObject == null || c.m_GameObject.m_IsPrefab) continue;
+                if (c.m_Destroyed || c.m_GameObject == null || c.m_GameObject.m_IsPrefab) continue;
                 if (c.Rb != null) { s_Dynamic.Add(c); continue; }
+                if (c is WheelCollider) continue;
                 c.m_GridKey = c.transform.PoseVersion;
                 if (!Cells(c.FastBounds, out int x0, out int z0, out int x1, out int z1) || (long)(x1 - x0 + 1) * (z1 - z0 + 1) > 256) { s_Big.Add(c); continue; }
                 for (int x = x0; x <= x1; x++)
@@ -886,6 +887,8 @@ namespace UnityEngine
                     if (now.ContainsKey(key) || s_Ignored.Contains(key)) continue;
                     if (s_LayerIgnore[a.m_GameObject.layer, b.m_GameObject.layer]) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
+                    // A wheel collider touches triggers only; its contact with the ground is the wheel model's.
+                    if (!trigger && (a is WheelCollider || b is WheelCollider)) continue;
                     if (!trigger && ra.isKinematic && (rbb == null || rbb.isKinematic)) continue;
                     if (!Overlap(a, b)) continue;
                     now[key] = trigger;

@@ -71,7 +71,7 @@ namespace Assets.Scripts.AI
             // If both edges are the same point, this becomes a zero vector and Dist is 0, so the
             // method returns LeftEdge.
             LtoR.Normalize();
-            float ProjOntoOne = Vector2.Dot(position - LeftEdge, LtoR);
+            float ProjOntoOne = Vector3.Dot(position - LeftEdge, LtoR);
             if (ProjOntoOne < 0)
                 ProjOntoOne = 0;
 

@@ -220,14 +220,17 @@ namespace UnityStandardAssets.Vehicles.Car
 
 			m_Target = waypointProgressTracker.Target;
 			Start_m_Target = m_Target;
+			// CarSeter picks MySkill after Awake built the behaviour with the prefab's skill, so the
+			// chosen skill's rubber-banding is applied here.
+			SetBotSkill(MySkill);
 
-			playersPositions = new Transform[gameState.CurrentMode.PlayersNr];
-			PlayerCars = new CarController[gameState.CurrentMode.PlayersNr];
+			playersPositions = new Transform[Mathf.Max(1, gameState.CurrentMode.PlayersNr)];
+			PlayerCars = new CarController[Mathf.Max(1, gameState.CurrentMode.PlayersNr)];
 			int counter = 0;
-			// In AutoDemo no car needs a human owner, so car zero stands in as the player to
-			// track. Otherwise every car whose CarOwner is not -1 counts as a player, in CarsList
-			// order. The arrays are sized by PlayersNr, so more owned cars than that overflows
-			// them.
+			// In AutoDemo no car needs a human owner (there are no players), so car zero stands in
+			// as the player to track in the one slot. Otherwise every car whose CarOwner is not -1
+			// counts as a player, in CarsList order. The arrays are sized by PlayersNr, so more
+			// owned cars than that overflows them.
 			if (LevelParameters.SelectedRaceMode != LevelParameters.RaceModeEnum.AutoDemo)
 			{
 

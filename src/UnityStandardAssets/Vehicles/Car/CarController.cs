@@ -658,7 +658,7 @@ namespace UnityStandardAssets.Vehicles.Car
 			{
 				if (CarOwnerID != -1)
 				{ 
-					PingSectorTime(checkpointNr, 0);
+					PingSectorTime(checkpointNr, CurrentLap);
 					this.GameState.globalSoundsController.PlayCheckpointSound();
 				}
 			}
@@ -1012,9 +1012,7 @@ namespace UnityStandardAssets.Vehicles.Car
 				{
 					if (IsCarUsingNitro)
 					{
-						// thrustTorque is still zero at this point, so this multiplication has no
-						// effect; only the added force toward boostZoneForward takes effect.
-						thrustTorque *= nitroFactor;
+						// Nitro also multiplies the thrust set just below by nitroFactor.
 						M_Rigidbody.AddForce(boostZoneForward * nitroFactor * 2.0f);
 					}
 
@@ -1026,6 +1024,8 @@ namespace UnityStandardAssets.Vehicles.Car
 					{
 						thrustTorque = m_FullTorqueOverAllWheels * accel;
 					}
+					if (IsCarUsingNitro)
+						thrustTorque *= nitroFactor;
 
 
 					brakeTorqueTab[0] = m_BrakeTorque * footbrake * brakeBalance;

@@ -98,6 +98,7 @@ namespace UnityStandardAssets.Vehicles.Car {
             bandingDistanceBack = rubberbandingSettings.bandingDistanceBack;
             maxHandicap = rubberbandingSettings.maxHandicap;
             maxSpeedup = rubberbandingSettings.maxSpeedup;
+            cautiousSpeedFactor = rubberbandingSettings.CautiousSpeedFactor;
             AIController.m_AccelWanderSpeed = rubberbandingSettings.AccelWanderAmount;
             AIController.m_LateralWanderSpeed = rubberbandingSettings.LateralWanderSpeed;
             NormalDriving_LateralWanderDistance = rubberbandingSettings.NormalDriving_LateralWanderDistance;
@@ -299,7 +300,6 @@ namespace UnityStandardAssets.Vehicles.Car {
 
         float lastStuckCheck;
         bool wasCollision;
-        public float distanceDiff;
 
         protected override void ImplOnCollisionStay (Collision col) {
 

@@ -1,0 +1,110 @@
+// Leaderboards (issue 6): the boot's PlayfabUserSession logs in, a race's best lap is uploaded as
+// a Highscore, and LeaderboardMain draws PlayFab's answers; other players' scores are seeded only
+// through the PlayFab stand-in's host entry.
+using System.IO;
+using Assets.SimpleLocalization;
+using System.Linq;
+using GameHost;
+using PlayFab;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public class OnlineLeaderboardTests
+{
+    const string Board = "track_0_0";
+
+    static GameState State => GameObject.Find("TrackLogic").GetComponent<GameState>();
+
+    static string[] Show(string name)
+    {
+        var output = new StringWriter();
+        Commands.Show(name, output);
+        return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    // A one-lap time attack on Beach A in car 2, driven to the finish; returns the best lap.
+    internal static float Race(TestGame g)
+    {
+        Assert.True(RaceStart.Execute("race TimeAttackMode 1 0".Split(' '), TextWriter.Null));
+        g.Do("press Submit", "wait 9.5", "drive 45");
+        var player = State.CarsList.First(c => c.CarOwner == 0);
+        Assert.True(player.isFinished);
+        return player.BestLapTime;
+    }
+
+    // A board row as LeaderboardMain writes it: place, name, car, time (as PlayFab keeps it).
+    static string[] Row(int place, string name, int car, float time)
+    {
+        var lb = Object.FindObjectOfType<LeaderboardMain>();
+        return new[] { place.ToString(), name, LocalizationManager.Localize(State.CarNames[car]), lb.FloatToTime(new Highscore(new Highscore(time, car).ToInt()).Time) };
+    }
+
+    [Fact]
+    public void BestLapIsUploadedAndTheRaceBoardShowsTheRowsAroundThePlayerGloballyAndByCarWithTheWorldBest()
+    {
+        using var g = new TestGame();
+        SteamHost.PlayerName = "Kasia";
+        g.RunToStartPanel();
+        PlayFabHost.SetStatistic("Zoe", Board, new Highscore(30f, 5).ToInt());
+        PlayFabHost.SetStatistic("Boris", Board, new Highscore(59.25f, 7).ToInt());
+        PlayFabHost.SetStatistic("Piotr", Board, new Highscore(45.5f, 2).ToInt());
+        PlayFabHost.SetStatistic("Anna", "track_1_0", new Highscore(50f, 2).ToInt());
+
+        float best = Race(g);
+        // Sent: the lap and the car packed into one int, under the variant's statistic.
+        Assert.Equal(new Highscore(best, 2).ToInt(), PlayFabHost.GetStatistic(PlayFabHost.LoggedInPlayFabId, Board));
+        Assert.Equal(-1, LevelParameters.VariantsData(0).BestTime_NeedsSend);
+
+        g.Do("wait 2", "press Submit", "wait 1", "click RaceBoardNext");
+        Assert.Equal(new[] { "Loading...", "Continue" }, Show("LeaderboardPanel"));
+        g.Do("wait 0.5");
+        var rows = new[] { Row(1, "Zoe", 5, 30f), Row(2, "Kasia", 2, best), Row(3, "Piotr", 2, 45.5f), Row(4, "Boris", 7, 59.25f) };
+        Assert.Equal(rows.SelectMany(r => r).Append("Continue"), Show("LeaderboardPanel"));
+        var table = Object.FindObjectOfType<LeaderboardMain>();
+        Assert.Equal(Color.yellow, table.DriverName[1].color);
+        Assert.Equal(Color.white, table.DriverName[0].color);
+        // The world best follows the board's top row, better than the player's own lap.
+        Assert.Equal(30f, LevelParameters.VariantsData(0).WorldBestTime, 2);
+
+        g.Do("click LeaderboardByCar", "wait 0.5");
+        Assert.Equal(new[] { Row(1, "Kasia", 2, best), Row(2, "Piotr", 2, 45.5f) }.SelectMany(r => r).Append("Continue"), Show("LeaderboardPanel"));
+    }
+
+    [Fact]
+    public void OfflineTheBoardSaysOfflineAndTheBestLapSavedThenIsSentAfterTheNextLogin()
+    {
+        string folder;
+        float best;
+        using (var g = new TestGame())
+        {
+            PlayFabHost.Offline = true;
+            g.RunToStartPanel();
+            Assert.False(PlayfabUserSession.ImLoginToPlayfab);
+            best = Race(g);
+            Assert.Null(PlayFabHost.GetStatistic(PlayFabHost.LoggedInPlayFabId ?? "", Board));
+            Assert.Equal(2, LevelParameters.VariantsData(0).BestTime_NeedsSend);
+
+            // The board asks, finds no login and says so; asking again works the same way (the
+            // request no longer throws and leaves is_LBRequestWorking set).
+            g.Do("wait 2", "press Submit", "wait 1", "click RaceBoardNext", "wait 0.5", "click LeaderboardGlobal", "wait 0.5");
+            Assert.Equal(new[] { "Offline", "Continue" }, Show("LeaderboardPanel"));
+            Assert.False(PlayfabUserSession.instance.is_LBRequestWorking);
+            Assert.DoesNotContain(g.Log, l => l.Contains("PlayFabException"));
+            folder = g.SaveFolder;
+        }
+        using (var g = new TestGame(folder))
+        {
+            g.RunToStartPanel();
+            PlayFabHost.SetStatistic("Boris", Board, new Highscore(59.25f, 7).ToInt());
+            LevelParameters.LastSelected_My_GlobalVariantID = 0;
+            g.Menu.ButtonLeaderboards();
+            g.Do("wait 0.5");
+            Assert.Equal(new Highscore(best, 2).ToInt(), PlayFabHost.GetStatistic(PlayFabHost.LoggedInPlayFabId, Board));
+            Assert.Equal(-1, LevelParameters.VariantsData(0).BestTime_NeedsSend);
+            var menu = g.Menu;
+            string time(float t) => menu.FloatToTime(new Highscore(new Highscore(t, 2).ToInt()).Time);
+            Assert.Equal(new[] { "1", "Player", LocalizationManager.Localize(menu.CarNames[2]), time(best), "2", "Boris", LocalizationManager.Localize(menu.CarNames[7]), menu.FloatToTime(59.25f) }, Show("LeaderboardsPanel"));
+        }
+    }
+}

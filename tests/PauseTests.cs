@@ -1,0 +1,134 @@
+// Pause menu, photo mode and the race's radio (issue 5): a quick race started as the menu starts one,
+// then driven with the example's commands.
+using System.IO;
+using System.Linq;
+using FMOD.Studio;
+using GameHost;
+using SGP;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class PauseTests
+{
+    static GameState State => GameObject.Find("TrackLogic").GetComponent<GameState>();
+
+    static RadioController Radio => GameObject.Find("Radiocontroller").GetComponent<RadioController>();
+
+    static TestGame Race()
+    {
+        var g = new TestGame();
+        g.RunToStartPanel();
+        Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
+        g.Do("press Submit", "wait 9.5", "drive 3");
+        return g;
+    }
+
+    static string[] Show(string name)
+    {
+        var output = new StringWriter();
+        Commands.Show(name, output);
+        return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    static PLAYBACK_STATE Playback(Object owner, string field)
+    {
+        Kit.Get<EventInstance>(owner, field).getPlaybackState(out PLAYBACK_STATE state);
+        return state;
+    }
+
+    [Fact]
+    public void PauseStopsTheRaceThenResumesRestartsOrQuitsToTheMenu()
+    {
+        using var g = Race();
+        var car = State.CarsList.First(c => c.CarOwner == 0).Car;
+        g.Do("press Pause");
+        Assert.True(TickingMachine.isPause);
+        Assert.Equal(new[] { "PAUSE", "Resume", "Restart", "Back to menu", "Photo mode", "Settings" }, Show("PauseMenu"));
+        float time = State.GlobalTime;
+        var at = car.transform.position;
+        g.Do("wait 2");
+        Assert.Equal((time, at), (State.GlobalTime, car.transform.position));
+        Assert.True(car.M_Rigidbody.isKinematic);
+        Assert.Equal(PLAYBACK_STATE.STOPPED, Playback(Radio, "atmosphereEvent"));
+        var famfar = Object.FindObjectOfType<SoundtrackEmitter>(true);
+        Assert.Equal(PLAYBACK_STATE.STOPPED, Playback(famfar, "atmosphereEvent"));
+
+        // The settings open from the pause menu and Cancel comes back.
+        g.Do("click SettingsButton", "wait 0.3");
+        Assert.Equal("SETTINGS", Show("PauseMenu")[0]);
+        g.Do("press Cancel", "wait 0.3");
+        Assert.Equal("PAUSE", Show("PauseMenu")[0]);
+
+        g.Do("click ResumeButton");
+        Assert.False(TickingMachine.isPause);
+        Assert.False(car.M_Rigidbody.isKinematic);
+        Assert.True(car.M_Rigidbody.velocity.magnitude > 5f);
+        Assert.Equal(PLAYBACK_STATE.PLAYING, Playback(Radio, "atmosphereEvent"));
+        g.Do("drive 1");
+        Assert.True(State.GlobalTime > time + 0.9f);
+
+        var race = State;
+        g.Do("press Pause", "click RestartButton");
+        Assert.True(LevelParameters.WasLogicRestarted);
+        g.Do("wait 3");
+        Assert.NotSame(race, State);
+        Assert.Equal(0f, State.GlobalTime);
+
+        g.Do("press Pause", "click BackToMenuButton", "wait 5");
+        Assert.NotNull(g.Menu);
+        Assert.Null(GameObject.Find("TrackLogic"));
+        Assert.False(SceneManager.GetSceneByBuildIndex(Game.TrackSceneIndex(SceneManagment.VariantsEnum.Beach_A)).isLoaded);
+        Assert.Empty(g.Errors);
+    }
+
+    [Fact]
+    public void PhotoModeFliesTheFreeCameraHidesTheUiSavesAShotAndReturnsToThePause()
+    {
+        using var g = Race();
+        g.Do("press Pause", "click PhotoModeButton", "wait 0.1");
+        Assert.True(State.IsPhotomode);
+        Assert.Null(GameObject.Find("PauseMenu"));
+        Assert.Equal(new[] { "PHOTO MODE", "unfreeze", "Slow mode" }, Show("PhotoMode"));
+        var fly = Object.FindObjectOfType<FreeFlyCamera>().transform;
+        var from = fly.position;
+        g.Do("hold Photomode_Vertical 1", "wait 1", "release Photomode_Vertical", "wait 0.1");
+        Assert.InRange(Vector3.Dot(fly.position - from, fly.forward), 0.5f, 1.5f);
+
+        g.Do("press CameraBack");
+        Assert.Empty(Show("PhotoMode"));
+        g.Do("press CameraBack");
+        Assert.Equal("PHOTO MODE", Show("PhotoMode")[0]);
+        // A shot hides the UI first, then saves the picture.
+        g.Do("press NextRadiostation");
+        Assert.Empty(Show("PhotoMode"));
+        Assert.Single(Directory.GetFiles(g.SaveFolder, "Screenshot_*.png"));
+
+        g.Do("press CameraBack", "press Pause");
+        Assert.Equal(new[] { "Quit photo mode?", "Yes", "No" }, Show("PhotoMode"));
+        g.Do("click QuitYesButton");
+        Assert.False(State.IsPhotomode);
+        Assert.True(TickingMachine.isPause);
+        Assert.Equal("PAUSE", Show("PauseMenu")[0]);
+        Assert.Empty(g.Errors);
+    }
+
+    [Fact]
+    public void TheRadioPlaysItsStationsAndTheChosenOneIsKeptForTheNextRace()
+    {
+        using var g = Race();
+        var radio = Radio;
+        Assert.StartsWith("Night Drive Track", radio.CurrentTitle);
+        g.Do("press NextRadiostation", "wait 0.1");
+        Assert.Equal(0, radio.CurrentRadiostation);
+        Assert.Equal(0, MELMERENPlayerProfile.Profile.Radiostation);
+        Assert.Equal("Neon FM", Show("RadioCanvas")[3]);
+
+        g.Do("press Pause", "click BackToMenuButton", "wait 5");
+        Assert.StartsWith("Menu Track", radio.CurrentTitle);
+        Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
+        g.Do("press Submit", "wait 9.5");
+        Assert.StartsWith("Neon FM Track", radio.CurrentTitle);
+        Assert.Equal(PLAYBACK_STATE.PLAYING, Playback(radio, "atmosphereEvent"));
+    }
+}
