@@ -235,8 +235,8 @@ public class CarEngine : MonoBehaviour
 
 
         AcceleratorPedal = Mathf.Clamp01(Mathf.Lerp(AcceleratorPedal, carController.AccelInput, Time.deltaTime / InputSmooth));
-        // This overwrites the Air value set above, so in the event "Air" follows the pedal.
-        engine.setParameterByName("Air", AcceleratorPedal);
+        // The carburettor depth follows the pedal.
+        engine.setParameterByName("CarbDepth", AcceleratorPedal);
 
         CalculateRevs();
         GearChanging();

@@ -270,6 +270,10 @@ public class RaceTests
         var flight = car.GetComponent<FlightScript>();
         int landings = Shakes(car.CarCamera, "landingShakePreset");
         DriveUntil(g, () => flight.IsFlying, 5);
+        g.Do("wait 0.05");
+        // In the air the engine sound takes its "Air" part; the pedal drives the carburettor depth.
+        Kit.Get<FMOD.Studio.EventInstance>(car.GetComponent<CarEngine>(), "engine").getParameterByName("Air", out float air);
+        Assert.Equal(1f, air);
         DriveUntil(g, () => !flight.IsFlying, 3);
         Assert.Equal(landings + 1, Shakes(car.CarCamera, "landingShakePreset"));
         Assert.True(pad.GetVibration(1) > 0f);
