@@ -254,6 +254,8 @@ public class GameState : MonoBehaviour
     {
         radio = value;
         radio.isGameStart = false;
+        // The race's radio loads the saved station (and stores the profile), as the menu starts its own.
+        radio.StartRadio();
 
     }
 

@@ -114,21 +114,31 @@ public class PauseTests
     }
 
     [Fact]
-    public void TheRadioPlaysItsStationsAndTheChosenOneIsKeptForTheNextRace()
+    public void TheRadioPlaysItsStationsAndTheChosenOneIsKeptForTheNextStart()
     {
-        using var g = Race();
-        var radio = Radio;
-        Assert.StartsWith("Night Drive Track", radio.CurrentTitle);
-        g.Do("press NextRadiostation", "wait 0.1");
-        Assert.Equal(0, radio.CurrentRadiostation);
-        Assert.Equal(0, MELMERENPlayerProfile.Profile.Radiostation);
-        Assert.Equal("Neon FM", Show("RadioCanvas")[3]);
-
-        g.Do("press Pause", "click BackToMenuButton", "wait 5");
-        Assert.StartsWith("Menu Track", radio.CurrentTitle);
-        Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
-        g.Do("press Submit", "wait 9.5");
-        Assert.StartsWith("Neon FM Track", radio.CurrentTitle);
-        Assert.Equal(PLAYBACK_STATE.PLAYING, Playback(radio, "atmosphereEvent"));
+        string folder;
+        using (var g = Race())
+        {
+            folder = g.SaveFolder;
+            // No saved station yet: the race starts on the first one.
+            Assert.StartsWith("Neon FM Track", Radio.CurrentTitle);
+            g.Do("press NextRadiostation", "wait 0.1");
+            Assert.Equal(1, Radio.CurrentRadiostation);
+            Assert.Equal("Retro Wave", Show("RadioCanvas")[3]);
+            g.Do("press Pause", "click BackToMenuButton", "wait 5");
+            Assert.StartsWith("Menu Track", Radio.CurrentTitle);
+            // The next race reads the station from the profile and writes the profile.
+            Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
+            g.Do("press Submit", "wait 9.5");
+            Assert.StartsWith("Retro Wave Track", Radio.CurrentTitle);
+        }
+        using (var g = new TestGame(folder))
+        {
+            g.RunToStartPanel();
+            Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
+            g.Do("press Submit", "wait 9.5");
+            Assert.StartsWith("Retro Wave Track", Radio.CurrentTitle);
+            Assert.Equal(PLAYBACK_STATE.PLAYING, Playback(Radio, "atmosphereEvent"));
+        }
     }
 }
