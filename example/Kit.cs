@@ -29,11 +29,26 @@ namespace GameHost
         }
 
         // A UI text (placeholder art, real words).
-        public static UnityEngine.UI.Text Label(string name, Transform parent, string text)
+        public static UnityEngine.UI.Text Label(string name, Transform parent, string text, bool active = true)
         {
-            var label = Add<UnityEngine.UI.Text>(name, parent);
+            var label = Add<UnityEngine.UI.Text>(name, parent, active);
             label.text = text;
             return label;
+        }
+
+        // A UI button with its onClick wired as the scene would, and its caption (none when text is null).
+        public static UnityEngine.UI.Button UIButton(string name, Transform parent, string text, UnityEngine.Events.UnityAction onClick, string textName = "Text")
+        {
+            var button = Add<UnityEngine.UI.Button>(name, parent);
+            if (onClick != null)
+            {
+                button.onClick.AddListener(onClick);
+            }
+            if (text != null)
+            {
+                Label(textName, button.transform, text);
+            }
+            return button;
         }
 
         // Sets a serialised field, public or private, declared anywhere up the class chain.

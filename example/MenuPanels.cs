@@ -12,13 +12,8 @@ namespace GameHost
         // A button in its panel's column (row 0 on top, so Vertical moves between the rows).
         public static Button Btn(string name, Transform parent, string text, UnityAction onClick, int row)
         {
-            var button = Add<Button>(name, parent);
+            var button = UIButton(name, parent, text, onClick);
             button.transform.localPosition = new Vector3(0f, -40f * row, 0f);
-            Label("Text", button.transform, text);
-            if (onClick != null)
-            {
-                button.onClick.AddListener(onClick);
-            }
             return button;
         }
 

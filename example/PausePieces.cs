@@ -38,16 +38,7 @@ namespace GameHost
 
         static Button ButtonIn(Transform parent, string name, string text, UnityAction onClick)
         {
-            var b = Add<Button>(name, parent);
-            if (onClick != null)
-            {
-                b.onClick.AddListener(onClick);
-            }
-            if (text != null)
-            {
-                Label(name.Replace("Button", "Text"), b.transform, text);
-            }
-            return b;
+            return UIButton(name, parent, text, onClick, name.Replace("Button", "Text"));
         }
     }
 }

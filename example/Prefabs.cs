@@ -82,13 +82,6 @@ namespace GameHost
             return r;
         }
 
-        public static Text Txt(string name, Transform parent, string text, bool active = true)
-        {
-            var t = Add<Text>(name, parent, active);
-            t.text = text;
-            return t;
-        }
-
         // A race car: the body collider "caroseria" on the Car layer and four wheel colliders over a
         // rigidbody; the player's car is driven by CarUserControl, a bot's by CarAIControl.
         static GameObject Car(int id, bool bot)
@@ -226,41 +219,41 @@ namespace GameHost
             var panel = Obj("RacePanel", t);
             Set(hud, "racePanel", panel);
             var p = panel.transform;
-            Set(hud, "speedText", Txt("Speed", p, "0"));
-            Set(hud, "speedUnitsText", Txt("SpeedUnits", p, "km/h"));
-            Set(hud, "lapTimerText", Txt("LapTime", p, ""));
-            Set(hud, "bestLapTimerText", Txt("BestLap", p, ""));
-            Set(hud, "lapsText", Txt("Laps", p, ""));
-            Set(hud, "positionText", Txt("Position", p, ""));
-            Set(hud, "carsInRaceText", Txt("CarsInRace", p, ""));
-            Set(hud, "rpmOutline", Txt("RpmOutline", p, "RPM", false).gameObject);
-            Set(hud, "wrongWay", Txt("WrongWay", p, "WRONG WAY", false).gameObject);
+            Set(hud, "speedText", Label("Speed", p, "0"));
+            Set(hud, "speedUnitsText", Label("SpeedUnits", p, "km/h"));
+            Set(hud, "lapTimerText", Label("LapTime", p, ""));
+            Set(hud, "bestLapTimerText", Label("BestLap", p, ""));
+            Set(hud, "lapsText", Label("Laps", p, ""));
+            Set(hud, "positionText", Label("Position", p, ""));
+            Set(hud, "carsInRaceText", Label("CarsInRace", p, ""));
+            Set(hud, "rpmOutline", Label("RpmOutline", p, "RPM", false).gameObject);
+            Set(hud, "wrongWay", Label("WrongWay", p, "WRONG WAY", false).gameObject);
 
-            Set(hud, "playerIDText", Txt("PlayerID", t, "", false));
-            Set(hud, "checkpointTimeText", Txt("CheckpointTime", t, "", false));
-            var meta = Txt("MetaTime", t, "", false);
+            Set(hud, "playerIDText", Label("PlayerID", t, "", false));
+            Set(hud, "checkpointTimeText", Label("CheckpointTime", t, "", false));
+            var meta = Label("MetaTime", t, "", false);
             Set(hud, "metaTimeText", meta);
-            Set(hud, "metaLapLabel", Txt("LapLabel", meta.transform, "LAP").gameObject);
-            Set(hud, "metaSectorLabel", Txt("SectorLabel", meta.transform, "SECTOR").gameObject);
-            Set(hud, "eliminatedCarText", Txt("Eliminated", t, "", false));
-            Set(hud, "bestLapNotice", Txt("BestLapNotice", t, "BEST LAP", false).gameObject);
-            Set(hud, "finalLapNotice", Txt("FinalLapNotice", t, "FINAL LAP", false).gameObject);
-            Set(hud, "resetingHint", Txt("ResetingHint", t, "RESETTING", false).gameObject);
+            Set(hud, "metaLapLabel", Label("LapLabel", meta.transform, "LAP").gameObject);
+            Set(hud, "metaSectorLabel", Label("SectorLabel", meta.transform, "SECTOR").gameObject);
+            Set(hud, "eliminatedCarText", Label("Eliminated", t, "", false));
+            Set(hud, "bestLapNotice", Label("BestLapNotice", t, "BEST LAP", false).gameObject);
+            Set(hud, "finalLapNotice", Label("FinalLapNotice", t, "FINAL LAP", false).gameObject);
+            Set(hud, "resetingHint", Label("ResetingHint", t, "RESETTING", false).gameObject);
             string[] hints = { "Hold the gas", "Cross the line", "Catch a colour", "Brake", "Change the camera", "Press reset", "Use the handbrake" };
             var tutorials = new GameObject[hints.Length];
             for (int i = 0; i < hints.Length; i++)
             {
-                tutorials[i] = Txt("Tutorial" + i, t, hints[i], false).gameObject;
+                tutorials[i] = Label("Tutorial" + i, t, hints[i], false).gameObject;
             }
             Set(hud, "tutorials", tutorials);
 
             var victory = Obj("Victory", t, false);
             Set(hud, "victoryPanel", victory);
-            Set(hud, "victoryPositionText", Txt("VictoryPosition", victory.transform, ""));
-            Set(hud, "victoryNameText", Txt("VictoryName", victory.transform, ""));
-            Set(hud, "victoryTimeText", Txt("VictoryTime", victory.transform, ""));
-            Set(hud, "victoryEliminated", Txt("VictoryEliminated", victory.transform, "ELIMINATED", false).gameObject);
-            Set(hud, "quitRaceMultiPanel", Txt("QuitRaceMulti", t, "Quit the race?", false).gameObject);
+            Set(hud, "victoryPositionText", Label("VictoryPosition", victory.transform, ""));
+            Set(hud, "victoryNameText", Label("VictoryName", victory.transform, ""));
+            Set(hud, "victoryTimeText", Label("VictoryTime", victory.transform, ""));
+            Set(hud, "victoryEliminated", Label("VictoryEliminated", victory.transform, "ELIMINATED", false).gameObject);
+            Set(hud, "quitRaceMultiPanel", Label("QuitRaceMulti", t, "Quit the race?", false).gameObject);
 
             var map = Add<MiniMap>("MiniMap", t);
             var viewport = Add<RectTransform>("Viewport", map.transform);
@@ -282,7 +275,7 @@ namespace GameHost
 
             // Active in the prefab: its Awake hides it when the HUD is made.
             hud.joystickDisconnected = Add<JoystickDisconnectedPanelController>("JoystickDisconnected", t);
-            Txt("Message", hud.joystickDisconnected.transform, "Controller disconnected - press Pause");
+            Label("Message", hud.joystickDisconnected.transform, "Controller disconnected - press Pause");
             return root;
         }
 
@@ -301,7 +294,7 @@ namespace GameHost
             }
             Set(g, "hudPanel", panel);
             Set(g, "playersLayouts", layouts);
-            Set(g, "countDownText", Txt("CountDown", root.transform, "", false));
+            Set(g, "countDownText", Label("CountDown", root.transform, "", false));
             if (multi)
             {
                 Add<Camera>("HudCamera", root.transform);

@@ -178,10 +178,10 @@ namespace GameHost
             director.playableAsset.duration = 3;
             Set(manager, "directorControl", director);
             var t = cut.transform;
-            Set(manager, "CutsceneOpenText", Txt("OpenText", t, ""));
-            Set(manager, "CutsceneLocationText", Txt("Location", t, ""));
-            Set(manager, "CutsceneLocationText2", Txt("Location2", t, ""));
-            Set(manager, "CutsceneVariantText", Txt("Variant", Obj("VariantPanel", t).transform, ""));
+            Set(manager, "CutsceneOpenText", Label("OpenText", t, ""));
+            Set(manager, "CutsceneLocationText", Label("Location", t, ""));
+            Set(manager, "CutsceneLocationText2", Label("Location2", t, ""));
+            Set(manager, "CutsceneVariantText", Label("Variant", Obj("VariantPanel", t).transform, ""));
             string[] icons = { "Icon2vs2", "IconChallenge", "IconVs", "IconTimeAttack", "IconLastManStand", "IconGhost" };
             var iconObjects = new GameObject[icons.Length];
             for (int i = 0; i < icons.Length; i++)
@@ -200,9 +200,7 @@ namespace GameHost
 
         static Button Btn(string name, PanelController panel, UnityEngine.Events.UnityAction onClick, string label)
         {
-            var b = Add<Button>(name, panel.transform);
-            b.onClick.AddListener(onClick);
-            Txt("Text", b.transform, label);
+            var b = UIButton(name, panel.transform, label, onClick);
             if (panel.FirstSelected == null)
             {
                 panel.FirstSelected = b.gameObject;
@@ -234,7 +232,7 @@ namespace GameHost
             root.AddComponent<UIAudioController>();
             var t = root.transform;
             var main = Panel("MainPanel", t);
-            Txt("Title", main.transform, "PAUSE");
+            Label("Title", main.transform, "PAUSE");
             Btn("ResumeButton", main, pause.ResumeButton, "Resume");
             Btn("RestartButton", main, pause.RestartButton, "Restart");
             Btn("BackToMenuButton", main, pause.BackToMenuButton, "Back to menu");
@@ -257,7 +255,7 @@ namespace GameHost
             root.AddComponent<UIAudioController>();
             var t = root.transform;
             var main = Panel("MainPanel", t);
-            Txt("Title", main.transform, "RACE FINISHED");
+            Label("Title", main.transform, "RACE FINISHED");
             Btn("NextButton", main, board.SwitchToNextPanel, "Continue");
             var race = Panel("RaceBoardPanel", t, false);
             Btn("RaceBoardNext", race, board.SwitchToNextPanel, "Continue");
@@ -274,12 +272,12 @@ namespace GameHost
             {
                 board.Tiles[i] = Add<Image>("Row" + (i + 1), race.transform);
                 var r = board.Tiles[i].transform;
-                board.Numbers[i] = Txt("Number", r, (i + 1) + ".");
-                board.DriverName[i] = Txt("Driver", r, "");
-                board.CarName[i] = Txt("Car", r, "");
-                board.BestTime[i] = Txt("BestLap", r, "");
-                board.TimeText[i] = Txt("Time", r, "");
-                board.EliminatedTexts[i] = Txt("Eliminated", r, "ELIMINATED");
+                board.Numbers[i] = Label("Number", r, (i + 1) + ".");
+                board.DriverName[i] = Label("Driver", r, "");
+                board.CarName[i] = Label("Car", r, "");
+                board.BestTime[i] = Label("BestLap", r, "");
+                board.TimeText[i] = Label("Time", r, "");
+                board.EliminatedTexts[i] = Label("Eliminated", r, "ELIMINATED");
                 board.EliminatedTexts[i].enabled = false;
                 board.RecordTimeIcons[i] = Add<Image>("RecordIcon", r);
             }
@@ -301,14 +299,14 @@ namespace GameHost
                 board.CarRewandImages[i] = Add<Image>("CarImage" + i, rt);
             }
             board.RewandCarPanel = Obj("CarPanel", rt);
-            board.CarRewandNames = Txt("CarName", board.RewandCarPanel.transform, "");
+            board.CarRewandNames = Label("CarName", board.RewandCarPanel.transform, "");
             board.RewandTrackPanel = Obj("TrackPanel", rt);
             board.TrackVariantsRewandImage = Add<Image>("TrackImage", board.RewandTrackPanel.transform);
-            board.TrackRewandNames = Txt("TrackName", board.RewandTrackPanel.transform, "");
+            board.TrackRewandNames = Label("TrackName", board.RewandTrackPanel.transform, "");
             board.RewandMoneyPanel = Obj("MoneyPanel", rt);
-            board.MoneyRewandValue = Txt("Money", board.RewandMoneyPanel.transform, "");
+            board.MoneyRewandValue = Label("Money", board.RewandMoneyPanel.transform, "");
             board.RewandStarsPanel = Obj("StarsPanel", rt);
-            board.StarsCurrentTrackRewandNames = Txt("StarsTrack", board.RewandStarsPanel.transform, "");
+            board.StarsCurrentTrackRewandNames = Label("StarsTrack", board.RewandStarsPanel.transform, "");
             board.StarsTab = new[] { Obj("Star1", board.RewandStarsPanel.transform), Obj("Star2", board.RewandStarsPanel.transform), Obj("Star3", board.RewandStarsPanel.transform) };
             board.RewandAnim = rt.gameObject.AddComponent<Animator>();
         }
