@@ -9,6 +9,7 @@ using Rewired;
 using SGP;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 using Panel = MainMenuController.MainMenuPanelEnum;
 
 public class MenuTests
@@ -17,15 +18,6 @@ public class MenuTests
     static readonly string[] Up = { "press Vertical", "wait 0.3" };
     static readonly string[] Left = { "hold Horizontal -1", "wait 0.1", "release Horizontal", "wait 0.4" };
     static readonly string[] Right = { "press Horizontal", "wait 0.4" };
-
-    static string[] Times(int n, string[] steps) => Enumerable.Repeat(steps, n).SelectMany(s => s).ToArray();
-
-    static string[] Show(string name)
-    {
-        var output = new StringWriter();
-        Commands.Show(name, output);
-        return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray();
-    }
 
     // The value shown after its caption (captions and values are texts one after another).
     static string After(string name, string caption)

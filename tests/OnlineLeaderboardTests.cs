@@ -9,19 +9,13 @@ using PlayFab;
 using Steamworks;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class OnlineLeaderboardTests
 {
     const string Board = "track_0_0";
 
     static GameState State => GameObject.Find("TrackLogic").GetComponent<GameState>();
-
-    static string[] Show(string name)
-    {
-        var output = new StringWriter();
-        Commands.Show(name, output);
-        return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
-    }
 
     // A one-lap time attack on Beach A in car 2, driven to the finish; returns the best lap.
     internal static float Race(TestGame g)

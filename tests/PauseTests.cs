@@ -8,6 +8,7 @@ using SGP;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestGame;
 
 public class PauseTests
 {
@@ -17,18 +18,9 @@ public class PauseTests
 
     static TestGame Race()
     {
-        var g = new TestGame();
-        g.RunToStartPanel();
-        Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
-        g.Do("press Submit", "wait 9.5", "drive 3");
+        var g = TestGame.Race("TimeAttackMode 2 2");
+        g.Do("drive 3");
         return g;
-    }
-
-    static string[] Show(string name)
-    {
-        var output = new StringWriter();
-        Commands.Show(name, output);
-        return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     static PLAYBACK_STATE Playback(Object owner, string field)

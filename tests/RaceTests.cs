@@ -6,35 +6,13 @@ using GameHost;
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
+using static TestGame;
 
 public class RaceTests
 {
     static GameState State => GameObject.Find("TrackLogic").GetComponent<GameState>();
 
     static GameState.CarInfo Car(int owner) => State.CarsList.First(c => c.CarOwner == owner);
-
-    // Boots to the menu, plugs pads into the first players' hands, starts the race as the `race`
-    // command does and confirms the loading screen; returns at the green light (loading 2 s, intro
-    // 3 s, countdown 4 s).
-    static TestGame Race(string race, string folder = null, int pads = 0)
-    {
-        var g = new TestGame(folder);
-        g.RunToStartPanel();
-        for (int p = 0; p < pads; p++)
-        {
-            RaceStart.Plug(p);
-        }
-        Assert.True(RaceStart.Execute(("race " + race).Split(' '), TextWriter.Null));
-        g.Do("press Submit", "wait 9.5");
-        return g;
-    }
-
-    static string[] Show(string name)
-    {
-        var output = new StringWriter();
-        Commands.Show(name, output);
-        return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
-    }
 
     static string Time(float seconds) => State.ScoreBoardController.FloatToTime(seconds);
 

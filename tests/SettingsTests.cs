@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
+using static TestGame;
 
 public class SettingsTests
 {
@@ -29,15 +30,6 @@ public class SettingsTests
     }
 
     static string Selected => EventSystem.current.currentSelectedGameObject?.name;
-
-    static string[] Show(string name)
-    {
-        var output = new StringWriter();
-        GameHost.Commands.Show(name, output);
-        return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
-    }
-
-    static string[] Times(int n, string[] commands) => Enumerable.Repeat(commands, n).SelectMany(c => c).ToArray();
 
     static float Vca(string path)
     {

@@ -45,6 +45,35 @@ public sealed class TestGame : IDisposable
         return output.ToString();
     }
 
+    // The active texts under that object, a line each (what the example's `show` prints).
+    public static string[] Show(string name)
+    {
+        var output = new StringWriter();
+        Commands.Show(name, output);
+        return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray();
+    }
+
+    public static string[] Times(int n, string[] commands) => Enumerable.Repeat(commands, n).SelectMany(c => c).ToArray();
+
+    // Boots to the start panel, plugs pads into the first players' hands, starts a race with the
+    // example's `race` command and confirms the loading screen; returns at the green light
+    // (loading 2 s, intro 3 s, countdown 4 s).
+    public static TestGame Race(string race, string folder = null, int pads = 0)
+    {
+        var g = new TestGame(folder);
+        g.RunToStartPanel();
+        for (int p = 0; p < pads; p++)
+        {
+            RaceStart.Plug(p);
+        }
+        if (!RaceStart.Execute(("race " + race).Split(' '), TextWriter.Null))
+        {
+            throw new ArgumentException("Not a race: " + race);
+        }
+        g.Do("press Submit", "wait 9.5");
+        return g;
+    }
+
     // Quits the player (objects destroyed, OnDestroy saves); the folder stays for a next TestGame.
     public void Quit()
     {
