@@ -8,9 +8,6 @@ namespace GameHost
 {
     public static class MainMenuScene
     {
-        static readonly string[] SlotNames = { "Body", "FrontWheels", "RearWheels", "FrontBumper", "RearBumper", "Spoiler", "Hood", "Roof", "Mirrors", "Skirts", "Exhaust", "Lights", "Grill", "Fenders", "Decals", "Windows", "Plate" };
-        static readonly string[] PartNames = { "Stock", "Street", "Sport", "Race" };
-
         // Objects before the menu cameras: the start screen camera is the last one enabled, so it is
         // the live one when the intro ends (MenuCameraSwitch.SetStartPosCam switches from the live one).
         public static void Build()
@@ -84,7 +81,7 @@ namespace GameHost
             Panel(menu, "DemoAvailableInFullPanel", "DemoAvaliablePanel", false);
             MenuPanels.Build(menu);
             MenuQuickRace.Build(menu);
-            MenuGarage.Build(menu, browser, SlotNames);
+            MenuGarage.Build(menu, browser, Prefabs.SlotNames);
             MenuProgress.Build(menu);
 
             Set(menu, "lockedCarWarningAnim", Add<Animator>("LockedCarWarning", canvas.transform));
@@ -156,45 +153,15 @@ namespace GameHost
             return places;
         }
 
-        // A menu car with its tuning slots (LevelParameters.MaxTuningSlots), parts and a camera a
-        // slot. The bodywork's three parts are always fitted; a wheel slot's parts come in pairs.
+        // A menu car: the race car's tuning slots and parts (Prefabs.Tuning), and a camera a slot.
         static VisualTuningController_Menu MenuCar(int id, Transform parent)
         {
-            var car = Add<VisualTuningController_Menu>("Car", parent);
-            var paint = new Material(Shader.Find("Standard")) { name = "CarPaint" };
-            var colors = new Color[LevelParameters.MaxCarColors];
-            for (int c = 0; c < colors.Length; c++)
-            {
-                colors[c] = Color.HSVToRGB(c / (float)colors.Length, 0.8f, 0.9f);
-            }
+            var car = Prefabs.Tuning<VisualTuningController_Menu>(parent);
             car.CarID = id;
-            Set(car, "Colors", colors);
-            car.TuningSlots = new VisualTuningController_Menu.TuningSlot[SlotNames.Length];
-            car.ImAWheel = new bool[SlotNames.Length];
-            car.TuningSlotsVcams = new CinemachineVirtualCamera[SlotNames.Length];
-            for (int s = 0; s < SlotNames.Length; s++)
+            car.TuningSlotsVcams = new CinemachineVirtualCamera[Prefabs.SlotNames.Length];
+            for (int s = 0; s < Prefabs.SlotNames.Length; s++)
             {
-                car.ImAWheel[s] = s == 1 || s == 2;
-                int parts = s == 0 ? 3 : car.ImAWheel[s] ? 2 * PartNames.Length : PartNames.Length;
-                var slot = car.TuningSlots[s] = new VisualTuningController_Menu.TuningSlot
-                {
-                    Parts = new GameObject[parts], PartsNames = new string[parts], PartsPrice = new int[parts], CanColor = new bool[parts]
-                };
-                for (int p = 0; p < parts; p++)
-                {
-                    int grade = s == 0 ? 0 : car.ImAWheel[s] ? p / 2 : p;
-                    slot.Parts[p] = Obj(SlotNames[s] + "_" + p, car.transform, s == 0 || p == 0 || car.ImAWheel[s] && p == 1);
-                    slot.Parts[p].AddComponent<MeshRenderer>().sharedMaterial = paint;
-                    // A name plate on the placeholder of a bought part: `show` lists those fitted.
-                    if (grade > 0)
-                    {
-                        slot.Parts[p].AddComponent<Text>().text = SlotNames[s] + ": " + PartNames[grade];
-                    }
-                    slot.PartsNames[p] = PartNames[grade];
-                    slot.PartsPrice[p] = grade * (100 + 25 * s);
-                    slot.CanColor[p] = s == 0 || !car.ImAWheel[s];
-                }
-                car.TuningSlotsVcams[s] = Add<CinemachineVirtualCamera>(SlotNames[s] + "Cam", car.transform, false);
+                car.TuningSlotsVcams[s] = Add<CinemachineVirtualCamera>(Prefabs.SlotNames[s] + "Cam", car.transform, false);
             }
             return car;
         }

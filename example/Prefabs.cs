@@ -25,6 +25,9 @@ namespace GameHost
             "MainMenu.CarName.melkus", "MainMenu.CarName.p70", "MainMenu.CarName.moskwicz", "MainMenu.CarName.uaz", "MainMenu.CarName.samara", "MainMenu.CarName.wolga"
         };
 
+        public static readonly string[] SlotNames = { "Body", "FrontWheels", "RearWheels", "FrontBumper", "RearBumper", "Spoiler", "Hood", "Roof", "Mirrors", "Skirts", "Exhaust", "Lights", "Grill", "Fenders", "Decals", "Windows", "Plate" };
+        static readonly string[] PartNames = { "Stock", "Street", "Sport", "Race" };
+
         public static GameObject[] PlayerCars = new GameObject[0];
         public static GameObject[] BotCars = new GameObject[0];
         public static GameObject[] GhostCars = new GameObject[0];
@@ -119,6 +122,8 @@ namespace GameHost
                 meshes[i] = Obj("WheelMesh" + i, t);
             }
 
+            Tuning<VisualTuningController>(t);
+
             var car = root.AddComponent<CarController>();
             car.CarName = CarNames[id];
             car.CarOwnerID = bot ? -1 : 0;
@@ -196,6 +201,46 @@ namespace GameHost
             ai.RightRaycastPos = At("SensorRight", t, 1f, 0.8f, 0).transform;
             ai.debugTextMesh = Add<TMPro.TextMeshPro>("AIDebug", t);
             return root;
+        }
+
+        // A car's tuning (menu and race car alike): the slots (LevelParameters.MaxTuningSlots) and
+        // their parts. The bodywork's three parts are always fitted; a wheel slot's parts come in pairs.
+        public static T Tuning<T>(Transform parent) where T : VisualTuningController
+        {
+            var car = Add<T>("Car", parent);
+            var paint = new Material(Shader.Find("Standard")) { name = "CarPaint" };
+            var colors = new Color[LevelParameters.MaxCarColors];
+            for (int c = 0; c < colors.Length; c++)
+            {
+                colors[c] = Color.HSVToRGB(c / (float)colors.Length, 0.8f, 0.9f);
+            }
+            Set(car, "Colors", colors);
+            car.TuningSlots = new VisualTuningController.TuningSlot[SlotNames.Length];
+            car.ImAWheel = new bool[SlotNames.Length];
+            for (int s = 0; s < SlotNames.Length; s++)
+            {
+                car.ImAWheel[s] = s == 1 || s == 2;
+                int parts = s == 0 ? 3 : car.ImAWheel[s] ? 2 * PartNames.Length : PartNames.Length;
+                var slot = car.TuningSlots[s] = new VisualTuningController.TuningSlot
+                {
+                    Parts = new GameObject[parts], PartsNames = new string[parts], PartsPrice = new int[parts], CanColor = new bool[parts]
+                };
+                for (int p = 0; p < parts; p++)
+                {
+                    int grade = s == 0 ? 0 : car.ImAWheel[s] ? p / 2 : p;
+                    slot.Parts[p] = Obj(SlotNames[s] + "_" + p, car.transform, s == 0 || p == 0 || car.ImAWheel[s] && p == 1);
+                    slot.Parts[p].AddComponent<MeshRenderer>().sharedMaterial = paint;
+                    // A name plate on the placeholder of a bought part: `show` lists those fitted.
+                    if (grade > 0)
+                    {
+                        slot.Parts[p].AddComponent<Text>().text = SlotNames[s] + ": " + PartNames[grade];
+                    }
+                    slot.PartsNames[p] = PartNames[grade];
+                    slot.PartsPrice[p] = grade * (100 + 25 * s);
+                    slot.CanColor[p] = s == 0 || !car.ImAWheel[s];
+                }
+            }
+            return car;
         }
 
         // A ghost: only the look of the car, moved by CarsRecorder along the recorded lap.

@@ -159,6 +159,7 @@ public class CarSeter : MonoBehaviour
             CarController carController = tempCar.GetComponentInChildren<CarController>();
             carController.CarOwnerID = playerID;
             carController.PrefabID = LevelParameters.NearestRace_CarsTuningTab[playerID].CarPrefab;
+            carController.VisualTuningController.SetFullTuningOnCar(LevelParameters.NearestRace_CarsTuningTab[playerID].TuningElements, LevelParameters.NearestRace_CarsTuningTab[playerID].ElementsColor);
 
             Vector3 spawnPoint = startPositionsList[placeCounter].position;
             Quaternion spawnRotation = startPositionsList[placeCounter].rotation;

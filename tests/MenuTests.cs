@@ -364,6 +364,10 @@ public class MenuTests
         Assert.Equal(1, LevelParameters.NearestRace_CarsTuningTab[0].TuningElements[3]);
         var saved = PlayerDataProvider.GetPlayerData().PlayerCarsList[0];
         Assert.Equal((1, 1, 625), (saved.TuningElements[3], saved.ElementsColor[0], PlayerDataProvider.GetPlayerData().Money));
+        // The race car carries the part and the paint (CarSeter fits the seat's tuning).
+        var tuning = Start(g).Car.VisualTuningController;
+        Assert.Equal(new[] { "FrontBumper: Street" }, Show(tuning.transform.parent.name));
+        Assert.Equal(Kit.Get<Color[]>(tuning, "Colors")[1], tuning.TuningSlots[0].Parts[0].GetComponent<Renderer>().material.color);
         Assert.Empty(g.Errors);
     }
 
