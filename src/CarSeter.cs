@@ -258,7 +258,7 @@ public class CarSeter : MonoBehaviour
                 // In Grand Prix, boss cars are used when the race defines them; otherwise enemies
                 // are cycled by botCounter. For example, with 3 enemies the fifth bot (botCounter
                 // 4) takes index 1.
-                if (SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars.Length > 0)
+                if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.GranPrix && SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars.Length > 0)
                 {
                     botPrefabIndex = SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars[botCounter % SceneManagment.instance.GrandPrix_RaceContionTab[this.GameState.CurrentGPRaceIndex].BossCars.Length];
                 }

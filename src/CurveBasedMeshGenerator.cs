@@ -129,10 +129,11 @@ public class CurveBasedMeshGenerator : MonoBehaviour
                     NewElement = Instantiate(EmptyGeneratorElement, this.transform);
                     BuildZoneMesh(NewElement, fromPoint, toPoint);
                     RebuildMeshCollider(NewElement.GetComponent<MeshCollider>());
-                    // Added once; later builds find the existing component.
-                    if (gameObject.GetComponent<ColorBoostZone>() == null)
+                    // The zone goes on the element that holds the collider, where the car's probe
+                    // finds it; the template may already carry one.
+                    if (NewElement.GetComponent<ColorBoostZone>() == null)
                     {
-                        gameObject.AddComponent<ColorBoostZone>();
+                        NewElement.AddComponent<ColorBoostZone>();
                     }
                     NewElement.isStatic = true;
                 }
@@ -180,9 +181,9 @@ public class CurveBasedMeshGenerator : MonoBehaviour
                     }
                     BuildZoneMesh(updateModeElement, 0, curve.PointsToMake - 1);
                     RebuildMeshCollider(updateModeElement.GetComponent<MeshCollider>());
-                    if (gameObject.GetComponent<ColorBoostZone>() == null)
+                    if (updateModeElement.GetComponent<ColorBoostZone>() == null)
                     {
-                        gameObject.AddComponent<ColorBoostZone>();
+                        updateModeElement.AddComponent<ColorBoostZone>();
                     }
                 }
                 // Clearing this keeps a pending one-shot request from building a second copy on a

@@ -956,6 +956,8 @@ public class GameState : MonoBehaviour
         {
             if (CarsList[i].Id == car.CarID)
             {
+                // A car already out (eliminated) does not finish again.
+                if (!CarsList[i].IsAlive) return;
                 CarsList[i].isFinished = true;
                 break;
             }

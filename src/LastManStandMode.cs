@@ -77,9 +77,8 @@ public class LastManStandMode : GameMode
 
         Gamestate.CarsList[n].RaceTime = lineTime;
 
-        // When the leader finishes, the second car is eliminated; needs at least two cars in
-        // CarsList.
-        if (n == 0 && Gamestate.CarsList[0].IsAlive == true && Gamestate.CarsList[1].IsAlive == true)
+        // When the leader finishes, the second car (if there is one) is eliminated.
+        if (n == 0 && Gamestate.CarsList.Count > 1 && Gamestate.CarsList[0].IsAlive == true && Gamestate.CarsList[1].IsAlive == true)
         {
             EliminateCar(Gamestate.CarsList[1].Car, 1);
         }
@@ -135,8 +134,8 @@ public class LastManStandMode : GameMode
 
             UnityEngine.Debug.Log("Ja żyje na pozycji =" + (n).ToString());
             UnityEngine.Debug.Log("Czy gość za mną żyje na pozycji =" + (n + 1).ToString());
-            // CarsList[n + 1] throws when the crossing car is last in the list.
-            if (Gamestate.CarsList[n + 1].IsAlive == true)
+            // No car behind the last one in the list.
+            if (n + 1 < Gamestate.CarsList.Count && Gamestate.CarsList[n + 1].IsAlive == true)
             {
                 // Elimination only happens once the crossing car is second to last among cars
                 // left; example: 5 in race, n 3 or more.

@@ -373,7 +373,7 @@ public class LevelParameters : MonoBehaviour {
         // Missing width or height falls back to the current screen resolution, and a missing
         // fullscreen choice to fullscreen.
         Screen.SetResolution(_profile.ResolutionWidth ?? Screen.currentResolution.width, _profile.ResolutionHeight ?? Screen.currentResolution.height, _profile.Fullscreen ?? true);
-        QualitySettings.SetQualityLevel(_profile.GraphicsQuality ?? 0, true);
+        QualitySettings.SetQualityLevel(_profile.GraphicsQuality ?? 2, true);
         Application.targetFrameRate = _profile.FPSLimit ?? 60;
 
         // The controller is fixed to Keyboard just before the branches, so only the keyboard

@@ -14,7 +14,7 @@ public class PlayerData : IBytesSerializable
     /// and StartingCarID.
     /// </summary>
     public int Money = LevelParameters.MoneyForStart;
-    public int SinglePlayer_CurrentCar;
+    public int SinglePlayer_CurrentCar = LevelParameters.StartingCarID;
     public int MoneySpendedInGP;
     public bool[] SinglePlayer_UnlockedCars;
     public CityTrackData[] CityTrackTab;

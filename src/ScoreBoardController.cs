@@ -90,6 +90,12 @@ public class ScoreBoardController : PauseMenuController
         SetPanelDeactive(LeaderboardPanel);
         SetPanelDeactive(RewardPanel);
         SetPanelDeactive(loadingPanel);
+        // The cups are faded here: Start runs only once GameState enables the board, after it has
+        // filled the rows.
+        for (int i = 0; i < RecordTimeIcons.Length; i++)
+        {
+            CleanCup(i);
+        }
 
 
 
@@ -108,11 +114,6 @@ public class ScoreBoardController : PauseMenuController
 
         eventSystem = EventSystem.current;
         SetPanelActive(mainPanel);
-
-        for (int i = 0; i < RecordTimeIcons.Length; i++)
-        {
-            CleanCup(i);
-        }
 
         player = ReInput.players.GetPlayer(0);
 
@@ -628,9 +629,10 @@ public class ScoreBoardController : PauseMenuController
             CarName[position].text = "-";
         }
 
-        // Both colours are taken from the icon's current alpha. If the icon was already faded, the
-        // "active" colour is transparent too.
+        // Both colours are the icon's own, opaque when active and transparent when not (Awake has
+        // already faded every cup).
         activeRecordIconColor = recordIcon.color;
+        activeRecordIconColor.a = 1f;
         deactiveRecordIconColor = recordIcon.color;
         deactiveRecordIconColor.a = 0f;
 

@@ -96,8 +96,11 @@ public class StartFinishLine : MonoBehaviour
                     if (collCar.AllCheckpointWasVisited() == true) // проверяем, прошел ли он все чекпоинты
                     {
                         racersLapsDict[collCar.CarID] = gameState.CurrentMode.Laps + 1;
-                        gameState.CarOnFinish(collCar, gameState.GlobalTime);  // достиг финиша
+                        // The final lap's last sector is timed as the modes time it on every other
+                        // lap, and the optimal lap is summed before the finish stores it.
+                        if (collCar.Hud && collCar.CarOwnerID != -1) collCar.PingSectorTime(gameState.CheckpointsNumber, collCar.CurrentLap);
                         collCar.ResetCheckpoints();
+                        gameState.CarOnFinish(collCar, gameState.GlobalTime);  // достиг финиша
                     }
                 }
             }

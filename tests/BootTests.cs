@@ -41,6 +41,8 @@ public class BootTests
         game.Do("press Submit");
         Assert.Equal(MainMenuController.MainMenuPanelEnum.MainPanel, game.Menu.CurrentPanel);
         Assert.NotNull(GameObject.Find("MainPanel"));
+        // A fresh save starts on the starting car, with the quality the video page shows (High).
+        Assert.Equal((LevelParameters.StartingCarID, 2), (LevelParameters.LastSelected_My_TunedCarID, QualitySettings.GetQualityLevel()));
         Assert.Empty(game.Errors);
     }
 

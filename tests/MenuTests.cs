@@ -231,7 +231,7 @@ public class MenuTests
             g.Do(Left);
             g.Do("wait 0.3", "press Submit", "wait 0.3");
             Assert.Equal(Panel.GranPrix_DetailPanel, g.Menu.CurrentPanel);
-            Assert.Equal(new[] { "Grand Prix 2", "Beach", "Laps", "3", "Car", "126p" }, Show("GranPrix_DetailPanel").Skip(2).Take(6));
+            Assert.Equal(new[] { "Grand Prix 2", "Beach", "Laps", "3", "Car", "Polonez" }, Show("GranPrix_DetailPanel").Skip(2).Take(6));
             Assert.Equal(("02:45:000", "1100CR", "03:18:000", "330CR"), (After("GranPrix_DetailPanel", "*** under"), After("GranPrix_DetailPanel", "*** reward"), After("GranPrix_DetailPanel", "* under"), After("GranPrix_DetailPanel", "* reward")));
             Assert.Equal(new[] { "+ a new car", "+ the next race" }, Show("GranPrix_DetailPanel").TakeLast(2));
 
@@ -253,7 +253,7 @@ public class MenuTests
             Assert.Equal(800 + paid, LevelParameters.Money);
             Assert.True(LevelParameters.UnlockedCars[3]);
             g.Do("wait 2.5", "press Cancel", "wait 0.6", "click ButtonQuickRace", "wait 0.3", "click ButtonCar", "wait 0.3");
-            g.Do(Times(3, Right.Take(1).Append("wait 1.1").ToArray()));
+            g.Do(Right.Take(1).Append("wait 1.1").ToArray());
             Assert.Equal(("Syrena", "PL"), (Show("CarNames")[0], After("CarSelectPanel", "Country")));
             Assert.Empty(g.Errors);
         }

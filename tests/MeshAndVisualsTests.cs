@@ -1,6 +1,7 @@
-// Issue 7: the track mesh generator and the visual components. They are in none of the boot, menu
-// or race scenes' jobs, so each test builds a small scene through the Host holding only the objects
-// and serialised fields the components read (the host's part, as the editor's serialisation).
+// Issue 7: the track mesh generator, run on a race's track as the editor runs it, and the visual
+// components. These are in none of the boot, menu or race scenes' jobs, so the components' test
+// builds a small scene through the Host holding only the objects and serialised fields they read
+// (the host's part, as the editor's serialisation).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,7 +61,8 @@ public class MeshAndVisualsTests : IDisposable
         return mesh;
     }
 
-    // The empty element the generator copies: MeshFilter, MeshRenderer, MeshCollider (+ a sprite for a zone).
+    // The empty element the generator copies: MeshFilter, MeshRenderer, MeshCollider (+ a sprite and
+    // the boost zones' layer for a zone).
     static GameObject Element(string name, bool sprite)
     {
         var go = Kit.Obj(name);
@@ -69,6 +71,7 @@ public class MeshAndVisualsTests : IDisposable
         go.AddComponent<MeshCollider>();
         if (sprite)
         {
+            go.layer = Prefabs.NitroZoneLayer;
             Kit.Add<SpriteRenderer>("Glow", go.transform).sharedMaterial = new Material(Shader.Find("Sprites/Default"));
         }
         Host.MakePrefab(go);
@@ -76,44 +79,42 @@ public class MeshAndVisualsTests : IDisposable
     }
 
     [Fact]
-    public void CurveBasedMeshGenerator_BuildsTheRoadAlongTheCurveAndTheBoostZone()
+    public void CurveBasedMeshGenerator_BuildsTheRoadAlongTheCurveAndTheBoostZoneThatBoostsACar()
     {
-        GeneratorCurve curve = null;
-        CurveBasedMeshGenerator road = null, zone = null;
+        // In a race: the generators stand on the start straight ahead of the grid, the slab's top
+        // level with the ground; the curve runs along the straight (+x), then turns away.
+        using var g = TestGame.Race("TimeAttackMode 1 0");
+        var car = GameObject.Find("TrackLogic").GetComponent<GameState>().CarsList[0].Car;
+        var site = Kit.Obj("Generated").transform;
+        site.position = TrackScenes.Centre + new Vector3(0, -0.75f, -60);
         var asphalt = new PhysicMaterial();
         var roadMaterial = new Material(Shader.Find("Road"));
-        var controlPoints = new[] { new Vector3(0, 0, 0), new Vector3(0, 0, 30), new Vector3(30, 0, 60), new Vector3(60, 0, 60) };
-        Scene(() =>
+        var controlPoints = new[] { new Vector3(0, 0, 0), new Vector3(30, 0, 0), new Vector3(60, 0, -30), new Vector3(60, 0, -60) };
+        var curve = Kit.Add<GeneratorCurve>("Curve", site);
+        foreach (var p in controlPoints)
         {
-            var palette = Kit.Add<ColorPaleteScript>("ColorPalete");
-            Kit.Set(palette, "colorsTab", new Color32[] { new Color32(255, 0, 80, 255), new Color32(0, 200, 255, 255) });
+            Kit.Obj("Point", curve.transform).transform.localPosition = p;
+        }
+        Kit.Set(curve, "updateMode", true);
+        Kit.Set(curve, "CurveResolution", 4);
+        curve.Points = curve.transform.GetAllChildren(); // the editor's OnValidate fills and saves this list
 
-            curve = Kit.Add<GeneratorCurve>("Curve");
-            foreach (var p in controlPoints)
-            {
-                Kit.Obj("Point", curve.transform).transform.localPosition = p;
-            }
-            Kit.Set(curve, "updateMode", true);
-            Kit.Set(curve, "CurveResolution", 4);
-            curve.Points = curve.transform.GetAllChildren(); // the editor's OnValidate fills and saves this list
+        var source = Kit.Obj("RoadTemplate");
+        source.AddComponent<MeshFilter>().sharedMesh = Slab();
+        source.AddComponent<MeshRenderer>();
 
-            var source = Kit.Obj("RoadTemplate");
-            source.AddComponent<MeshFilter>().sharedMesh = Slab();
-            source.AddComponent<MeshRenderer>();
-
-            road = Kit.Add<CurveBasedMeshGenerator>("Asphalt Road");
-            zone = Kit.Add<CurveBasedMeshGenerator>("BoostZone");
-            var fields = new Dictionary<string, object> { ["createElement"] = true, ["curve"] = curve, ["RoadWidth"] = 3f, ["sourceGO"] = source, ["sourceMaterial"] = roadMaterial, ["asphaltMaterial"] = asphalt };
-            foreach (var f in fields) { Kit.Set(road, f.Key, f.Value); Kit.Set(zone, f.Key, f.Value); }
-            Kit.Set(road, "imTrackElement", true);
-            Kit.Set(road, "EmptyGeneratorElement", Element("RoadElement", false));
-            Kit.Set(zone, "imZoneElement", true);
-            Kit.Set(zone, "fromPoint", 2);
-            Kit.Set(zone, "toPoint", 6);
-            Kit.Set(zone, "EmptyGeneratorElement", Element("ZoneElement", true));
-        });
-        Host.Run(0.1f);
-        Assert.Empty(errors);
+        var road = Kit.Add<CurveBasedMeshGenerator>("Asphalt Road", site);
+        var zone = Kit.Add<CurveBasedMeshGenerator>("BoostZone", site);
+        var fields = new Dictionary<string, object> { ["createElement"] = true, ["curve"] = curve, ["RoadWidth"] = 3f, ["sourceGO"] = source, ["sourceMaterial"] = roadMaterial, ["asphaltMaterial"] = asphalt };
+        foreach (var f in fields) { Kit.Set(road, f.Key, f.Value); Kit.Set(zone, f.Key, f.Value); }
+        Kit.Set(road, "imTrackElement", true);
+        Kit.Set(road, "EmptyGeneratorElement", Element("RoadElement", false));
+        Kit.Set(zone, "imZoneElement", true);
+        Kit.Set(zone, "fromPoint", 2);
+        Kit.Set(zone, "toPoint", 6);
+        Kit.Set(zone, "EmptyGeneratorElement", Element("ZoneElement", true));
+        g.Do("wait 0.1");
+        Assert.Empty(g.Errors);
 
         // The Catmull-Rom curve passes through every control point: 4 samples a segment, the last
         // segment stretched to reach its end.
@@ -160,8 +161,7 @@ public class MeshAndVisualsTests : IDisposable
         Assert.True(collider.sharedMesh == mesh && collider.material == asphalt && element.isStatic);
         Assert.Same(roadMaterial, element.GetComponent<MeshRenderer>().sharedMaterial);
 
-        // The boost zone: segments 2..5 only, v in metres along the curve, and a ColorBoostZone on
-        // the generator lit in the palette's first colour.
+        // The boost zone: segments 2..5 only, v in metres along the curve.
         var zoneMesh = zone.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
         Vector3[] zv = zoneMesh.vertices;
         Vector2[] zuv = zoneMesh.uv;
@@ -174,8 +174,15 @@ public class MeshAndVisualsTests : IDisposable
             zoneLength += (c[s + 3] - c[s + 2]).magnitude;
         }
         Assert.Equal(zoneLength, zoneV, 3);
-        Assert.True(zone.CompareTag("BoostZone") && zone.GetComponent<ColorBoostZone>().isBoostActive);
-        Assert.Equal((Color)new Color32(255, 0, 80, 255), zone.GetComponentInChildren<SpriteRenderer>().color);
+
+        // A car driven onto the zone (its colour, the palette's first, is the car's on the grid)
+        // is boosted before it reaches the track's own colour collectible and zone.
+        for (int i = 0; i < 50 && !car.IsCarUsingNitro; i++)
+        {
+            g.Do("drive 0.1");
+        }
+        Assert.True(car.IsCarUsingNitro);
+        Assert.Equal(0, car.ColorController.CurrentColNr);
     }
 
     // SGP.TickingMachine raises its ticks only once the boot scene's manager confirms a race load,

@@ -151,6 +151,32 @@ public class RaceTests
     }
 
     [Fact]
+    public void LastManStandingAloneFinishesWithItsRecordsAndAnEliminatedPlayerDoesNotFinishAgain()
+    {
+        using (var g = Race("LastManStand 1 0"))
+        {
+            var player = Car(0);
+            DriveUntil(g, () => player.isFinished, 60);
+            Assert.Equal(new[] { "1", "Player", Time(player.RaceTime) }, Show("Victory"));
+            // The optimal lap sums the best sectors, the finish sector of the last lap among them.
+            Assert.InRange(LevelParameters.VariantsData(0).PlayerOptimalTime, 20f, player.BestLapTime);
+            // A new record lights the cup on the board's first row.
+            g.Do("press Submit", "wait 1");
+            Assert.Equal(1f, State.ScoreBoardController.RecordTimeIcons[0].color.a);
+            Assert.Empty(g.Errors);
+        }
+        using (var g = Race("LastManStand 2 1"))
+        {
+            g.Do("wait 50");
+            var player = Car(0);
+            Assert.False(player.IsAlive);
+            // Driven on over the line: the race has ended for it already.
+            g.Do("drive 100");
+            Assert.Equal((1, 1), (State.FinishedCarsList.Count(c => c == player), LevelParameters.PlayerOwned_CarsTuningTab(player.Car.PrefabID).Races));
+        }
+    }
+
+    [Fact]
     public void GhostRaceRecordsTheBestLapAndTheNextGhostRaceReplaysIt()
     {
         string folder;
@@ -360,17 +386,34 @@ public class RaceTests
         Assert.Same(demo.Car.transform, demo.Car.CarCamera.AutoCam.Target);
         g.Do("wait 45");
         Assert.Equal(2, demo.Car.CurrentLap);
+        Assert.Equal("2/" + State.MaxLaps, Kit.Get<UnityEngine.UI.Text>(demo.Car.Hud, "lapsText").text);
         Assert.Equal(Time(demo.BestLapTime), Kit.Get<UnityEngine.UI.Text>(demo.Car.Hud, "bestLapTimerText").text);
         Assert.Equal(demo.Car.CurrentPlayerRacePosition.ToString(), Kit.Get<UnityEngine.UI.Text>(demo.Car.Hud, "positionText").text);
     }
 
     [Fact]
-    public void AGrandPrixRaceWithBossCarsFieldsThem()
+    public void AGrandPrixRaceWithBossCarsFieldsThemAndAChallengeItsOwnRivals()
     {
-        using var g = Race("gp 19");
-        var bosses = SceneManagment.instance.GrandPrix_RaceContionTab[19].BossCars;
-        var bots = State.CarsList.Where(c => c.CarOwner == -1).ToList();
-        Assert.Equal(SceneManagment.instance.GrandPrix_RaceContionTab[19].Bots, bots.Count);
-        Assert.All(bots, b => Assert.Contains(b.Car.PrefabID, bosses));
+        using (var g = Race("gp 19"))
+        {
+            var bosses = SceneManagment.instance.GrandPrix_RaceContionTab[19].BossCars;
+            var bots = State.CarsList.Where(c => c.CarOwner == -1).ToList();
+            Assert.Equal(SceneManagment.instance.GrandPrix_RaceContionTab[19].Bots, bots.Count);
+            Assert.All(bots, b => Assert.Contains(b.Car.PrefabID, bosses));
+        }
+        // After F3 the next start's menu stands on the last Grand Prix race.
+        string folder;
+        using (var g = new TestGame())
+        {
+            folder = g.SaveFolder;
+            g.RunToStartPanel();
+            g.Do("press Submit", "wait 0.3", "key F3", "wait 0.3");
+        }
+        using (var g = Race("challenge 1", folder))
+        {
+            Assert.Equal(19, State.CurrentGPRaceIndex);
+            var rivals = SceneManagment.instance.Challange_RaceContionTab[1].EnemyCarsNumbersTab;
+            Assert.All(State.CarsList.Where(c => c.CarOwner == -1), b => Assert.Contains(b.Car.PrefabID, rivals));
+        }
     }
 }

@@ -566,7 +566,7 @@ namespace UnityStandardAssets.Vehicles.Car
 		public void UpdatePlayerLaps()
 		{
 			CurrentLap++;
-			if (this.CarOwnerID >= 0)
+			if (this.CarOwnerID != -1)
 			{
 				Hud.UpdatePlayerLaps(CurrentLap);
 			}
