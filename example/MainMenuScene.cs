@@ -61,6 +61,8 @@ namespace GameHost
             menu.SettingsPanel = Panel(menu, null, "SettingsPanel", true);
             SettingsPages.Build(menu.SettingsPanel, menu.MapingControllsButton, menu.BackToSettingsButton);
             menu.ControlsMappingPanel = Panel(menu, null, "SettingsControlsMapper", true);
+            // The game ignores Cancel on the mapper: its own button leads back to the settings.
+            menu.ControlsMappingPanel.FirstSelected = UIButton("ControlsBackButton", menu.ControlsMappingPanel.transform, "Back", menu.BackToSettingsButton).gameObject;
             Panel(menu, "quitPanel", "QuitPanel", false);
             Panel(menu, "carSelectPanel", "CarSelectPanel", false);
             Panel(menu, "GranPrix_MainPanel", "GranPrix_MainPanel", false);

@@ -240,7 +240,9 @@ namespace GameHost
             Set(pause, "currentActivePanel", main);
             Set(pause, "loadingPanel", Panel("LoadingPanel", t));
             Set(pause, "settingsPanel", Panel("SettingsPanel", t));
-            Set(pause, "ControlsMappingPanel", Panel("ControlsMappingPanel", t, false));
+            var mapper = Panel("ControlsMappingPanel", t, false);
+            Btn("ControlsBackButton", mapper, pause.BackToSettingsButton, "Back");
+            Set(pause, "ControlsMappingPanel", mapper);
             Set(pause, "photoMode", photo);
             Set(photo, "pauseMenuController", pause);
             PausePieces.Build(pause, photo);

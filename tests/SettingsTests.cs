@@ -9,6 +9,7 @@ using FMODUnity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityStandardAssets.Vehicles.Car;
+using SGP;
 using Xunit;
 using static TestGame;
 
@@ -110,6 +111,22 @@ public class SettingsTests
         Assert.False(MELMERENPlayerProfile.Profile.GraphicsHUD);
         next.Do("press Leaderboard", "wait 0.3", "press Leaderboard", "wait 0.3");
         Assert.Equal(new[] { "VIDEO", "Resolution", "1600 x 900", "Quality", "Medium", "FPS limit", "60 FPS", "Fullscreen", "HUD" }, Show("VideoPage"));
+    }
+
+    [Fact]
+    public void TheControlsPageLeadsBackToTheSettingsThroughItsButtonFromTheMenuAndFromThePause()
+    {
+        using (var g = Settings())
+        {
+            // Cancel is ignored on the controls page; its button (selected) leads back.
+            g.Do("click ControlsButton", "wait 0.5", "press Cancel", "wait 0.5", "press Submit", "wait 0.5");
+            Assert.Equal(MainMenuController.MainMenuPanelEnum.SettingsPanel, g.Menu.CurrentPanel);
+        }
+        using var race = Race("TimeAttackMode 1 0");
+        race.Do("press Pause", "click SettingsButton", "click ControlsButton", "wait 0.3", "press Cancel", "wait 0.3", "press Submit", "wait 0.3");
+        Assert.Equal("SETTINGS", Show("PauseMenu")[0]);
+        race.Do("press Cancel", "wait 0.3", "click ResumeButton");
+        Assert.False(TickingMachine.isPause);
     }
 
     [Fact]
