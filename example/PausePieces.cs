@@ -1,6 +1,7 @@
-// The host's part: what the race's pause menu and photo mode hold besides the track scene's own
-// panels: the pause menu's settings and photo mode buttons with the settings pages, the photo mode's
-// panels and labels, and the free camera's rigidbody (it flies by velocity, without gravity).
+// The host's part: what the race's pause menu and photo mode hold besides their own panels
+// (TrackScenes.BuildPauseMenu): the pause menu's settings and photo mode buttons with the settings
+// pages, the photo mode's panels and labels, and the free camera's rigidbody (it flies by velocity,
+// without gravity).
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -324,8 +324,8 @@ namespace GameHost
             return root;
         }
 
-        // The shared HUD: the countdown and one layout a player count; the split-screen variant
-        // draws through its own camera.
+        // The shared HUD: the countdown, one layout a player count, the pause menu and photo mode;
+        // the split-screen variant draws through its own camera.
         static GameObject Global(bool multi)
         {
             var root = Obj(multi ? "GlobalHudMulti" : "GlobalHud");
@@ -344,6 +344,7 @@ namespace GameHost
             {
                 Add<Camera>("HudCamera", root.transform);
             }
+            TrackScenes.BuildPauseMenu(root.transform);
             return root;
         }
 

@@ -111,9 +111,30 @@ namespace GameHost
             var row = Navigable<Button>(page, name + "Row");
             Label(name + "Title", row.transform, title);
             value = Label(name + "Value", row.transform, "");
-            Arrow(row.transform, name + "Left", () => step(false));
-            Arrow(row.transform, name + "Right", () => step(true));
+            Arrow(row.transform, name + "Left", Step(row, step, false));
+            Arrow(row.transform, name + "Right", Step(row, step, true));
             return row.gameObject;
+        }
+
+        // A click that calls step with its argument, kept as a scene keeps a call's argument, so a
+        // copy of the page (the race's pause menu is part of the HUD prefab) steps its own settings.
+        public sealed class StepCall : MonoBehaviour
+        {
+            public UnityEvent<bool> step = new UnityEvent<bool>();
+            public bool up;
+
+            public void Click()
+            {
+                step.Invoke(up);
+            }
+        }
+
+        static UnityAction Step(Button row, UnityAction<bool> step, bool up)
+        {
+            var call = row.gameObject.AddComponent<StepCall>();
+            call.step.AddListener(step);
+            call.up = up;
+            return call.Click;
         }
 
         static T Navigable<T>(Transform page, string name) where T : Selectable

@@ -1,6 +1,7 @@
 // The host's part: the track scenes of the build. Every track shares one circuit (no art): the
 // environment scene holds the road, walls and ramp and the minimap plane; each variant's race logic
-// scene holds TrackLogic, the circuit, the line and checkpoints, the race's menus and track objects.
+// scene holds TrackLogic, the circuit, the line and checkpoints, the cutscene, the scoreboard and
+// track objects (the pause menu comes with the HUD prefab: BuildPauseMenu).
 using ElectroRide.InGame;
 using SGP;
 using UnityEngine;
@@ -161,8 +162,6 @@ namespace GameHost
             Box("Checkpoint2", checkpoints, P(-Straight - Radius, 2, 0), new Vector3(2 * HalfWidth + 4, 4, 2), true).gameObject.AddComponent<Checkpoint>();
 
             BuildCutscene();
-            var photo = BuildPhotoMode();
-            BuildPauseMenu(photo);
             BuildScoreBoard();
             BuildTrackObjects(gs);
         }
@@ -208,9 +207,9 @@ namespace GameHost
             return b;
         }
 
-        static PhotoModeManager BuildPhotoMode()
+        static PhotoModeManager BuildPhotoMode(Transform hud)
         {
-            var root = Obj("PhotoMode");
+            var root = Obj("PhotoMode", hud);
             var photo = root.AddComponent<PhotoModeManager>();
             photo.AudioController = root.AddComponent<UIAudioController>();
             Add<FreeFlyCamera>("FreeFlyCamera", root.transform, false).gameObject.AddComponent<Camera>();
@@ -224,9 +223,12 @@ namespace GameHost
             return photo;
         }
 
-        static void BuildPauseMenu(PhotoModeManager photo)
+        // The race's pause menu and photo mode sit under the shared HUD (Prefabs.Global), as in the
+        // game: the video page finds the race through its GlobalHudController.
+        public static void BuildPauseMenu(Transform hud)
         {
-            var root = Obj("PauseMenu");
+            var photo = BuildPhotoMode(hud);
+            var root = Obj("PauseMenu", hud);
             root.AddComponent<Canvas>();
             var pause = root.AddComponent<PauseMenuController>();
             root.AddComponent<UIAudioController>();

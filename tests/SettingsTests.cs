@@ -1,7 +1,8 @@
 // Settings (issue 5): the main menu's settings pages (GameSettingsMenu, MenuAudioSettings,
 // GraphicsSettingsMenu and their ArrowValueChanger rows, LocalisationController, MenuLocalisation)
 // driven with the example's commands; each setting is used at once, saved in the profile and applied
-// by the next start in the same save folder.
+// by the next start in the same save folder. The race's pause menu holds the same pages (issue 12:
+// the controls page's way back, the HUD row in a race).
 using System.IO;
 using System.Linq;
 using Assets.SimpleLocalization;
@@ -127,6 +128,18 @@ public class SettingsTests
         Assert.Equal("SETTINGS", Show("PauseMenu")[0]);
         race.Do("press Cancel", "wait 0.3", "click ResumeButton");
         Assert.False(TickingMachine.isPause);
+    }
+
+    [Fact]
+    public void HudOffOnTheRacePauseVideoPageHidesTheRacePanel()
+    {
+        using var race = Race("TimeAttackMode 1 0");
+        Assert.NotNull(GameObject.Find("RacePanel"));
+        race.Do("press Pause", "click SettingsButton", "press Leaderboard", "wait 0.3", "press Leaderboard", "wait 0.3");
+        ExecuteEvents.Execute(GameObject.Find("HudToggle"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        race.Do("press Cancel", "wait 0.3", "click ResumeButton", "wait 0.5");
+        Assert.Null(GameObject.Find("RacePanel"));
+        Assert.False(MELMERENPlayerProfile.Profile.GraphicsHUD);
     }
 
     [Fact]
