@@ -170,6 +170,22 @@ namespace GameHost
             Set(colors, "catchFx", Add<ParticleSystemMultiplier>("CatchFx", t));
             Set(colors, "immuteCaroseriaProjector", Add<Projector>("ImmuneProjector", t));
 
+            // The effects the car's scripts find on it: the two brake trails at the back, the speed
+            // lines on the pivot they turn along the travel, and the neon strips in the car's colour.
+            var trails = At("BrakeTrails", t, 0, 0.6f, -2.1f);
+            trails.AddComponent<TrailsFxControler>();
+            At("TrailL", trails.transform, -0.7f, 0, 0).AddComponent<TrailRenderer>();
+            At("TrailR", trails.transform, 0.7f, 0, 0).AddComponent<TrailRenderer>();
+            Fx("SpeedLines", At("SpeedLinesPivot", t, 0, 1f, 0).transform).gameObject.AddComponent<SpeedLinesFxControler>();
+            var neons = Obj("Neons", t);
+            neons.AddComponent<CollisionNeonsController>();
+            for (int i = 0; i < 4; i++)
+            {
+                var neon = At("Neon" + i, neons.transform, i % 2 == 0 ? -0.9f : 0.9f, 0.3f, i < 2 ? 1.8f : -1.8f);
+                neon.AddComponent<Animator>();
+                neon.AddComponent<NeonInstance>();
+            }
+
             // The car's tuning comes from the balance table, as the editor's "update balance from
             // CSV" switch bakes it into the prefab (CarController.OnValidate).
             Set(car, "UpdateBalanceFromCSV", true);

@@ -213,7 +213,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void TrackObjectsColourAndBoostSurfacesTutorialResetFlightAndCollisionsWork()
+    public void TrackObjectsColourAndBoostSurfacesTutorialResetFlightCollisionsAndCarEffectsWork()
     {
         using var g = Race("TimeAttackMode 2 0", pads: 1);
         var car = Car(0).Car;
@@ -223,6 +223,7 @@ public class RaceTests
         // The collectible gives its colour; the boost zone of that colour gives nitro.
         DriveUntil(g, () => car.IsCarUsingNitro, 10);
         Assert.Equal(2, car.ColorController.CurrentColNr);
+        Assert.Equal(new[] { 2, 2, 2, 2 }, car.GetComponentsInChildren<NeonInstance>().Select(n => n.BlinkingAnim.GetInteger("CurrentColor")));
         Assert.Equal(car.m_FullTorqueOverAllWheels / 2 * 1.75f, car.m_WheelColliders[2].motorTorque, 1);
 
         // Into the barrier: the camera shakes and the pad rumbles; reset puts the car on the road.
@@ -255,6 +256,14 @@ public class RaceTests
         DriveUntil(g, () => !flight.IsFlying, 3);
         Assert.Equal(landings + 1, Shakes(car.CarCamera, "landingShakePreset"));
         Assert.True(pad.GetVibration(1) > 0f);
+
+        // The car's effects: speed lines at speed, the brake trails while braking.
+        var lines = car.GetComponentInChildren<SpeedLinesFxControler>().GetComponent<ParticleSystem>();
+        var trails = car.GetComponentsInChildren<TrailRenderer>();
+        DriveUntil(g, () => lines.isEmitting, 10);
+        Assert.True(car.CurrentSpeed > 70f && trails.Length == 2 && !trails.Any(t => t.enabled));
+        g.Do("hold Brake", "wait 0.2");
+        Assert.True(trails.All(t => t.enabled));
     }
 
     [Fact]
