@@ -27,15 +27,17 @@ public class OnlineLeaderboardTests
         return player.BestLapTime;
     }
 
-    // A board row as LeaderboardMain writes it: place, name, car, time (as PlayFab keeps it).
+    // A board row as LeaderboardMain writes it: place, name, car (the race's or the menu's names),
+    // time (as PlayFab keeps it).
     static string[] Row(int place, string name, int car, float time)
     {
         var lb = Object.FindObjectOfType<LeaderboardMain>();
-        return new[] { place.ToString(), name, LocalizationManager.Localize(State.CarNames[car]), lb.FloatToTime(new Highscore(new Highscore(time, car).ToInt()).Time) };
+        var cars = lb.IsMainMenu ? lb.MenuController.CarNames : lb.GameState.CarNames;
+        return new[] { place.ToString(), name, LocalizationManager.Localize(cars[car]), lb.FloatToTime(new Highscore(new Highscore(time, car).ToInt()).Time) };
     }
 
     [Fact]
-    public void BestLapIsUploadedAndTheRaceBoardShowsTheRowsAroundThePlayerGloballyAndByCarWithTheWorldBest()
+    public void BestLapIsUploadedAndTheRaceBoardShowsTheRowsAroundThePlayerGloballyAndByCarWithTheWorldBestAndTheNextStartShowsThemToo()
     {
         using var g = new TestGame();
         SteamHost.PlayerName = "Kasia";
@@ -53,8 +55,8 @@ public class OnlineLeaderboardTests
         g.Do("wait 2", "press Submit", "wait 1", "click RaceBoardNext");
         Assert.Equal(new[] { "Loading...", "Continue" }, Show("LeaderboardPanel"));
         g.Do("wait 0.5");
-        var rows = new[] { Row(1, "Zoe", 5, 30f), Row(2, "Kasia", 2, best), Row(3, "Piotr", 2, 45.5f), Row(4, "Boris", 7, 59.25f) };
-        Assert.Equal(rows.SelectMany(r => r).Append("Continue"), Show("LeaderboardPanel"));
+        string[] Rows() => new[] { Row(1, "Zoe", 5, 30f), Row(2, "Kasia", 2, best), Row(3, "Piotr", 2, 45.5f), Row(4, "Boris", 7, 59.25f) }.SelectMany(r => r).ToArray();
+        Assert.Equal(Rows().Append("Continue"), Show("LeaderboardPanel"));
         var table = Object.FindObjectOfType<LeaderboardMain>();
         Assert.Equal(Color.yellow, table.DriverName[1].color);
         Assert.Equal(Color.white, table.DriverName[0].color);
@@ -63,6 +65,14 @@ public class OnlineLeaderboardTests
 
         g.Do("click LeaderboardByCar", "wait 0.5");
         Assert.Equal(new[] { Row(1, "Kasia", 2, best), Row(2, "Piotr", 2, 45.5f) }.SelectMany(r => r).Append("Continue"), Show("LeaderboardPanel"));
+
+        // The next start (same folder) finds the rows on the server: the menu's board shows them.
+        g.Quit();
+        using var next = new TestGame(g.SaveFolder);
+        SteamHost.PlayerName = "Kasia";
+        next.RunToStartPanel();
+        next.Do("press Submit", "wait 1", "click ButtonLeaderboards", "wait 0.5");
+        Assert.Equal(Rows(), Show("LeaderboardsPanel"));
     }
 
     [Fact]

@@ -1,7 +1,9 @@
-// Stand-in for the PlayFab client SDK: PlayFabClientAPI with an in-memory title, answers one frame later (see README).
+// Stand-in for the PlayFab client SDK: PlayFabClientAPI with a title kept in a file under persistentDataPath, answers one frame later (see README).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using PlayFab.ClientModels;
 using UnityEngine;
 
@@ -49,11 +51,12 @@ namespace PlayFab
             {
                 if (string.IsNullOrEmpty(request.CustomId)) return PlayFabHost.Fail(PlayFabErrorCode.InvalidParams, "CustomId is required");
                 bool created = false;
-                if (!PlayFabHost.accounts.TryGetValue(request.CustomId, out string id))
+                if (!PlayFabHost.Title.accounts.TryGetValue(request.CustomId, out string id))
                 {
                     if (request.CreateAccount != true) return PlayFabHost.Fail(PlayFabErrorCode.AccountNotFound, "User not found");
                     id = PlayFabHost.NewPlayer(null);
-                    PlayFabHost.accounts[request.CustomId] = id;
+                    PlayFabHost.Title.accounts[request.CustomId] = id;
+                    PlayFabHost.Save();
                     created = true;
                 }
                 return new LoginResult { PlayFabId = id, NewlyCreated = created, SessionTicket = id + "-ticket" };
@@ -66,8 +69,9 @@ namespace PlayFab
             {
                 string name = request.DisplayName;
                 if (name == null || name.Length < 3 || name.Length > 25) return PlayFabHost.Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
-                if (PlayFabHost.names.Any(kv => kv.Value == name && kv.Key != PlayFabHost.session)) return PlayFabHost.Fail(PlayFabErrorCode.NameNotAvailable, "Name not available");
-                PlayFabHost.names[PlayFabHost.session] = name;
+                if (PlayFabHost.Title.names.Any(kv => kv.Value == name && kv.Key != PlayFabHost.session)) return PlayFabHost.Fail(PlayFabErrorCode.NameNotAvailable, "Name not available");
+                PlayFabHost.Title.names[PlayFabHost.session] = name;
+                PlayFabHost.Save();
                 return new UpdateUserTitleDisplayNameResult { DisplayName = name };
             });
         }
@@ -110,18 +114,33 @@ namespace PlayFab
         }
     }
 
-    // Stand-in only (not PlayFab's API): the title's server side, kept in memory, and the host's switches.
+    // Stand-in only (not PlayFab's API): the title's server side and the host's switches. What a
+    // server keeps (accounts, display names, statistics) is one JSON file under persistentDataPath,
+    // read on first use after a start and written on each change.
     public static class PlayFabHost
     {
         sealed class Pending { public int frame; public Action deliver; }
 
-        internal static readonly Dictionary<string, string> accounts = new Dictionary<string, string>();
-        internal static readonly Dictionary<string, string> names = new Dictionary<string, string>();
-        static readonly Dictionary<string, Dictionary<string, (int value, long order)>> stats = new Dictionary<string, Dictionary<string, (int, long)>>();
+        internal sealed class Server
+        {
+            public Dictionary<string, string> accounts = new Dictionary<string, string>();
+            public Dictionary<string, string> names = new Dictionary<string, string>();
+            public Dictionary<string, Dictionary<string, (int value, long order)>> stats = new Dictionary<string, Dictionary<string, (int, long)>>();
+            public int players;
+            public long order;
+        }
+
+        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
         static readonly List<Pending> pending = new List<Pending>();
+        static Server title;
         internal static string session;
-        static int frame, players;
-        static long order;
+        static int frame;
+
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayFabTitle.json");
+
+        internal static Server Title => title ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Server>(File.ReadAllText(FilePath), json) : new Server();
+
+        internal static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Title, json));
 
         static PlayFabHost()
         {
@@ -142,37 +161,35 @@ namespace PlayFab
         }
 
         public static int? GetStatistic(string playFabId, string statisticName) =>
-            stats.TryGetValue(statisticName, out var s) && s.TryGetValue(playFabId, out var v) ? v.value : (int?)null;
+            Title.stats.TryGetValue(statisticName, out var s) && s.TryGetValue(playFabId, out var v) ? v.value : (int?)null;
 
         public static void Reset()
         {
             Offline = false;
-            accounts.Clear();
-            names.Clear();
-            stats.Clear();
+            title = null;
             pending.Clear();
             session = null;
-            players = 0;
         }
 
         internal static string NewPlayer(string displayName)
         {
-            string id = (0x5A1E0000L + ++players).ToString("X16");
-            if (displayName != null) names[id] = displayName;
+            string id = (0x5A1E0000L + ++Title.players).ToString("X16");
+            if (displayName != null) Title.names[id] = displayName;
             return id;
         }
 
         internal static void Store(string id, string statisticName, int value)
         {
-            if (!stats.TryGetValue(statisticName, out var s)) stats[statisticName] = s = new Dictionary<string, (int, long)>();
-            s[id] = (value, ++order);
+            if (!Title.stats.TryGetValue(statisticName, out var s)) Title.stats[statisticName] = s = new Dictionary<string, (int, long)>();
+            s[id] = (value, ++Title.order);
+            Save();
         }
 
         internal static List<PlayerLeaderboardEntry> Board(string statisticName)
         {
-            if (statisticName == null || !stats.TryGetValue(statisticName, out var s)) return new List<PlayerLeaderboardEntry>();
+            if (statisticName == null || !Title.stats.TryGetValue(statisticName, out var s)) return new List<PlayerLeaderboardEntry>();
             return s.OrderByDescending(kv => kv.Value.value).ThenBy(kv => kv.Value.order)
-                .Select((kv, i) => new PlayerLeaderboardEntry { PlayFabId = kv.Key, DisplayName = names.TryGetValue(kv.Key, out string n) ? n : null, Position = i, StatValue = kv.Value.value })
+                .Select((kv, i) => new PlayerLeaderboardEntry { PlayFabId = kv.Key, DisplayName = Title.names.TryGetValue(kv.Key, out string n) ? n : null, Position = i, StatValue = kv.Value.value })
                 .ToList();
         }
 
