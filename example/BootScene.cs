@@ -107,8 +107,9 @@ namespace GameHost
                 ch[i] = new SceneManagment.RaceCondition
                 {
                     RaceName = "Challenge " + (i + 1),
-                    Laps = 1 + i % 3,
-                    Bots = i % 2 == 0 ? 0 : 3,
+                    // Last man standing: three laps, one rival out a lap (as the menu ties them).
+                    Laps = i % 5 == 4 ? 3 : 1 + i % 3,
+                    Bots = i % 5 == 4 || i % 2 == 1 ? 3 : 0,
                     BossCars = new int[0],
                     GameMode = i % 5 == 4 ? LevelParameters.RaceModeEnum.LastManStand : LevelParameters.RaceModeEnum.TimeAttackMode,
                     My_Variant = (SceneManagment.VariantsEnum)((i * 7) % 20),

@@ -3,8 +3,8 @@
 //   race MODE LAPS BOTS [PLAYERS] [ghost] [Easy|Medium|Hard] [VARIANT] [carN]
 // (MODE: TimeAttackMode, LastManStand; VARIANT: Beach_A ...), then `press Submit` on the loading
 // screen's start button; `race gp N` and `race challenge N` start that Grand Prix race or challenge
-// (`race challenge N demo`: that challenge's race condition set to the AutoDemo mode, as the
-// editor sets a race condition's GameMode).
+// (`race challenge N demo`: that challenge run in the AutoDemo mode, as the editor sets a race
+// condition's GameMode; the row gets its own mode back once the race has taken it).
 // `pad plug PLAYER [xbox|ps4]` and `pad pull PLAYER` plug a pad into a player's hands or pull it.
 using System;
 using System.Globalization;
@@ -41,6 +41,7 @@ namespace GameHost
         {
             LevelParameters.SelectedGameplayMode = gameplay;
             var races = gameplay == LevelParameters.GameplayModeEnum.GranPrix ? SceneManagment.instance.GrandPrix_RaceContionTab : SceneManagment.instance.Challange_RaceContionTab;
+            var mode = races[index].GameMode;
             if (demo)
             {
                 races[index].GameMode = LevelParameters.RaceModeEnum.AutoDemo;
@@ -50,6 +51,8 @@ namespace GameHost
             var board = UnityEngine.Object.FindObjectOfType<MenuCameraSwitch>();
             board.currentNr = index;
             Play();
+            // PlayScene has taken the mode; the row keeps its own for the next start of that race.
+            races[index].GameMode = mode;
         }
 
         static void SelectVariant(int variant)
