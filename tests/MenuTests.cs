@@ -397,12 +397,19 @@ public class MenuTests
         }
 
         // The demo's F3 stops at its last Grand Prix race and leaves the full game's cars locked.
-        using var demo = new TestGame();
-        AchievementsManager.IsSTEAM_DEMO = true;
-        demo.RunToStartPanel();
-        demo.Do("press Submit", "wait 0.3", "key F3", "wait 0.3");
-        Assert.True(LevelParameters.VariantsData(AchievementsManager.MaxDemoGPIndex - 1).IsUnlocked);
-        Assert.False(LevelParameters.VariantsData(AchievementsManager.MaxDemoGPIndex).IsUnlocked);
-        Assert.Equal(Enumerable.Range(0, 21).Select(i => i < 5 || i == 20), LevelParameters.UnlockedCars);
+        try
+        {
+            using var demo = new TestGame();
+            AchievementsManager.IsSTEAM_DEMO = true;
+            demo.RunToStartPanel();
+            demo.Do("press Submit", "wait 0.3", "key F3", "wait 0.3");
+            Assert.True(LevelParameters.VariantsData(AchievementsManager.MaxDemoGPIndex - 1).IsUnlocked);
+            Assert.False(LevelParameters.VariantsData(AchievementsManager.MaxDemoGPIndex).IsUnlocked);
+            Assert.Equal(Enumerable.Range(0, 21).Select(i => i < 5 || i == 20), LevelParameters.UnlockedCars);
+        }
+        finally
+        {
+            AchievementsManager.IsSTEAM_DEMO = false;
+        }
     }
 }
