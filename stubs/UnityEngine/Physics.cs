@@ -81,14 +81,14 @@ namespace UnityEngine
     public class Collision
     {
         internal Collider m_Collider;
-        internal Vector3 m_RelativeVelocity;
+        internal Vector3 m_RelativeVelocity, m_Impulse;
         internal ContactPoint[] m_Contacts;
         public Collider collider => m_Collider;
         public GameObject gameObject => m_Collider?.gameObject;
         public Rigidbody rigidbody => m_Collider?.attachedRigidbody;
         public Transform transform { get { var rb = rigidbody; return rb != null ? rb.transform : m_Collider?.transform; } }
         public Vector3 relativeVelocity => m_RelativeVelocity;
-        public Vector3 impulse => Vector3.zero;
+        public Vector3 impulse => m_Impulse;
         public ContactPoint[] contacts => m_Contacts;
         public int contactCount => m_Contacts.Length;
         public ContactPoint GetContact(int index) => m_Contacts[index];
@@ -944,10 +944,15 @@ namespace UnityEngine
             n = n.sqrMagnitude > 1e-8f ? n.normalized : Vector3.up;
             var rs = self.attachedRigidbody; var ro = other.attachedRigidbody;
             Vector3 rv = (ro != null ? ro.m_Velocity : Vector3.zero) - (rs != null ? rs.m_Velocity : Vector3.zero);
+            // The impulse on this side of a plain inelastic hit: the speed at which the two close
+            // along the normal times their reduced mass (a static or kinematic side does not move).
+            float ms = rs != null && !rs.isKinematic ? rs.mass : 0f, mo = ro != null && !ro.isKinematic ? ro.mass : 0f;
+            float reduced = ms > 0f && mo > 0f ? ms * mo / (ms + mo) : ms + mo;
             return new Collision
             {
                 m_Collider = other,
                 m_RelativeVelocity = -rv,
+                m_Impulse = n * (Math.Max(0f, Vector3.Dot(rv, n)) * reduced),
                 m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = n, m_This = self, m_Other = other } }
             };
         }
