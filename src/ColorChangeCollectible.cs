@@ -35,7 +35,7 @@ public class ColorChangeCollectible : MonoBehaviour
 
     private UnityStandardAssets.Vehicles.Car.CarController carInTrigger;
 
-    void Awake()
+    protected void Awake()
     {
         // Set variable
         sprites = GetComponentsInChildren<SpriteRenderer>();

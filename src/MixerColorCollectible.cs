@@ -3,10 +3,11 @@ using UnityEngine;
 public class MixerColorCollectible : ColorChangeCollectible
 {
     /// <summary>
-    /// Replaces the base Awake; only sprites and palette length are set here.
+    /// Unity calls only this Awake: it runs the base one, then sets sprites and palette length here.
     /// </summary>
     private void Awake()
     {
+        base.Awake();
         sprites = GetComponentsInChildren<SpriteRenderer>();
         colorsLenght = ColorPaleteScript.GetLength();
     }
