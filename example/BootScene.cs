@@ -207,7 +207,9 @@ namespace GameHost
             var loading = root.AddComponent<LoadingScreenController>();
             loading.AudioController = root.AddComponent<UIAudioController>();
 
+            // Drawn by its own camera, the main camera while the next scene loads.
             var canvas = Obj("LoadingCanvas", root.transform, false);
+            Add<Camera>("LoadingCamera", canvas.transform).tag = "MainCamera";
             var backgrounds = Obj("Backgrounds", canvas.transform, false);
             foreach (var v in sm.GlobalTrackVariants)
             {

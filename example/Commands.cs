@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using Cinemachine;
 using Rewired;
 using TMPro;
 using UnityEngine;
@@ -77,6 +78,9 @@ namespace GameHost
                 case "show":
                     Show(w[1], output);
                     break;
+                case "look":
+                    Look(w[1], output);
+                    break;
                 default:
                     if (!RaceStart.Execute(w, output))
                     {
@@ -115,6 +119,46 @@ namespace GameHost
                     output.WriteLine(text);
                 }
             }
+        }
+
+        // What the screen shows of the active object of that name besides texts: where it stands,
+        // and its lights, particles, materials, virtual cameras, effects, graphics and buttons.
+        public static void Look(string name, TextWriter output)
+        {
+            var root = GameObject.Find(name);
+            if (root == null)
+            {
+                output.WriteLine("No active object " + name);
+                return;
+            }
+            output.WriteLine(name + " at " + root.transform.position + ", turned " + root.transform.eulerAngles);
+            foreach (var c in root.GetComponentsInChildren<Component>())
+            {
+                string state = c is Light light ? (light.enabled ? "on " : "off ") + light.color
+                    : c is ParticleSystem ps ? (ps.isPlaying ? "playing, " : "stopped, ") + Particles(ps)
+                    : c is Renderer r ? (r.enabled ? "" : "hidden, ") + r.sharedMaterial?.name
+                    : c is CinemachineVirtualCamera cam ? (cam.enabled ? "on" : "off") + ", priority " + cam.Priority + (cam.m_LookAt ? ", looks at " + cam.m_LookAt.name : "")
+                    : c is UnityEngine.VFX.VisualEffect vfx ? "play rate " + vfx.playRate
+                    : c is Graphic g ? g.color + ", scale " + g.transform.localScale
+                    : c is Selectable s ? (s.interactable ? "" : "greyed, ") + (EventSystem.current.currentSelectedGameObject == s.gameObject ? "selected" : "not selected")
+                    : null;
+                if (state != null)
+                {
+                    output.WriteLine("  " + c.name + " " + c.GetType().Name + ": " + state);
+                }
+            }
+        }
+
+        static string Particles(ParticleSystem ps)
+        {
+            var all = new ParticleSystem.Particle[ps.particleCount];
+            ps.GetParticles(all);
+            var sum = Vector3.zero;
+            foreach (var p in all)
+            {
+                sum += p.position;
+            }
+            return all.Length + " particles" + (all.Length > 0 ? ", their mean at " + sum / all.Length : "");
         }
 
         static int Player(string[] w, int index)

@@ -96,7 +96,27 @@ namespace GameHost
                 labels[i].SetActive(false);
             }
             Set(menu, "currentPlayerLabels", labels);
+            BuildCityMap();
             Deserialise(Game.MainMenuSceneIndex);
+        }
+
+        // The city map on the map table: a marker of three volumes with their rims, shown locked.
+        static void BuildCityMap()
+        {
+            var marker = Add<CityMapMarkerController>("CityMapMarker", Obj("CityMap").transform);
+            Set(marker, "isActiveOnStart", true);
+            foreach (var material in new[] { "volUnlocked", "volLocked", "volInactive", "volFullPassed", "rimUnlocked", "rimLocked", "rimInactive" })
+            {
+                Set(marker, material + "Mat", new Material(Shader.Find("Standard")) { name = material });
+            }
+            for (int i = 1; i <= 3; i++)
+            {
+                var volume = Prefabs.Look<MeshRenderer>("vol" + i, marker.transform);
+                Set(marker, "vol" + i + "_mesh", volume);
+                Set(marker, "vol" + i, volume.gameObject.AddComponent<Animator>());
+                Set(marker, "rim" + i + "_mesh", Prefabs.Look<MeshRenderer>("rim" + i, marker.transform));
+            }
+            Set(marker, "RimParticle", Add<ParticleSystem>("RimParticle", marker.transform));
         }
 
         // A panel under the menu canvas; field is MainMenuController's field for it (null: set by the caller).

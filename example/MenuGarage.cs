@@ -1,5 +1,5 @@
 // The host's part: the main menu's garage: the car select panel that MenuCameraScript fills (the
-// showroom's cars, their names and stats), the tuning panel (VisualTuningPanelController with its
+// showroom's cars, their names and stats, the arrows), the tuning panel (VisualTuningPanelController with its
 // slot, part and colour rows) and the "player N chooses" overlay.
 using System.Linq;
 using Assets.SimpleLocalization;
@@ -20,6 +20,10 @@ namespace GameHost
             var names = Obj("CarNames", select).transform;
             browser.carNamesTab = menu.CarNames.Select((key, i) => Label("CarName_" + i, names, LocalizationManager.Localize(key)).transform).ToArray();
             browser.CarIndex = Label("CarIndex", select, "");
+            // Either side of the car's name an arrow for the mouse: a click steps the showroom and
+            // pulses the arrow (UIText).
+            menu.carSelectLeftArrow = Arrow("CarArrowLeft", select, "<", browser.MoveLeft);
+            menu.carSelectRightArrow = Arrow("CarArrowRight", select, ">", browser.MoveRight);
             browser.CountryText = Stat(select, "Country", out browser.CountryLabelText);
             browser.PowerText = Stat(select, "Power", out browser.PowerLabelText);
             browser.WeightText = Stat(select, "Weight", out browser.WeightLabelText);
@@ -69,6 +73,18 @@ namespace GameHost
             Deserialise(overlay.gameObject);
             Host.MakePrefab(overlay.gameObject);
             Set(menu, "fx_playerChosenOverlay", overlay);
+        }
+
+        static UIText Arrow(string name, Transform panel, string text, UnityEngine.Events.UnityAction step)
+        {
+            var button = UIButton(name, panel, null, step);
+            button.navigation = new UnityEngine.UI.Navigation { mode = UnityEngine.UI.Navigation.Mode.None };
+            var arrow = Label("Arrow", button.transform, text).gameObject.AddComponent<UIText>();
+            Set(arrow, "minScale", 0.8f);
+            Set(arrow, "maxScale", 1.2f);
+            Set(arrow, "effectDuration", 0.5f);
+            button.onClick.AddListener(() => arrow.Pulse(0f));
+            return arrow;
         }
 
         static UnityEngine.UI.Text Stat(Transform panel, string caption, out GameObject label)

@@ -1,7 +1,7 @@
 // The host's part: the main menu's progression panels: the Grand Prix race details
 // (GrandPrixDetailsPanelController), the challenge cards (MenuChallangeCard under
 // UI_ChallengesButtonSwitchPanel, stepped by ArrowValueChangerChallenges) and the chosen
-// challenge's details (ChallangeDetailFiller).
+// challenge's details (ChallangeDetailFiller) with its greyed car button.
 using UnityEngine;
 using UnityEngine.UI;
 using static GameHost.Kit;
@@ -54,7 +54,15 @@ namespace GameHost
             t = challenge.transform;
             var filler = challenge.gameObject.AddComponent<ChallangeDetailFiller>();
             Set(menu, "challangeDetailFiller", filler);
-            challenge.FirstSelected = Btn("ButtonPlayChallenge", t, "Start challenge", menu.ButtonMenuChallange_PlayChallange, 0).gameObject;
+            var play = Btn("ButtonPlayChallenge", t, "Start challenge", menu.ButtonMenuChallange_PlayChallange, 0);
+            challenge.FirstSelected = play.gameObject;
+            // The challenge sets the car: its button is greyed, and SkipNonInteractable passes the
+            // pad's selection over it.
+            var car = Btn("ButtonChallengeCar", t, "Change car", null, 1);
+            car.interactable = false;
+            car.gameObject.AddComponent<SkipNonInteractable>();
+            play.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnDown = car };
+            car.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = play };
             Set(filler, "RaceName", Label("ChallengeName", t, ""));
             Set(filler, "TrackName", Label("TrackName", t, ""));
             Set(filler, "trackIcon", Add<Image>("TrackLayout", t));

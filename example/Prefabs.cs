@@ -1,4 +1,5 @@
 // The host's part: the prefabs (assets) that the game's code instantiates; no art, blank placeholders.
+using Cinemachine;
 using FMODUnity;
 using MilkShake;
 using UnityEngine;
@@ -14,8 +15,9 @@ namespace GameHost
     public static class Prefabs
     {
         // The project's layers: cars collide on Car and pass each other on CarNotCollide; the road
-        // is on Track (its physic material "asphalt"), boost zones on NitroZone, walls on Default.
-        public const int CarLayer = 8, TrackLayer = 17, NitroZoneLayer = 18;
+        // is on Track (its physic material "asphalt"), boost zones on NitroZone, walls on Default;
+        // trigger volumes that the cars' sensors must not see on Ignore Raycast.
+        public const int IgnoreRaycastLayer = 2, CarLayer = 8, TrackLayer = 17, NitroZoneLayer = 18;
 
         public static readonly string[] CarNames =
         {
@@ -264,7 +266,13 @@ namespace GameHost
             var panel = Obj("RacePanel", t);
             Set(hud, "racePanel", panel);
             var p = panel.transform;
-            Set(hud, "speedText", Label("Speed", p, "0"));
+            // The speed's shadow (TextShadowMaker) is drawn under it.
+            var speedShadow = Label("SpeedShadow", p, "");
+            var speed = Label("Speed", p, "0");
+            Set(hud, "speedText", speed);
+            var shadow = speedShadow.gameObject.AddComponent<TextShadowMaker>();
+            Set(shadow, "TextToShadow", speed);
+            Set(shadow, "ShadowColor", Color.black);
             Set(hud, "speedUnitsText", Label("SpeedUnits", p, "km/h"));
             Set(hud, "lapTimerText", Label("LapTime", p, ""));
             Set(hud, "bestLapTimerText", Label("BestLap", p, ""));
@@ -347,7 +355,9 @@ namespace GameHost
             return root;
         }
 
-        // The car camera rig: AutoCam_ER over pivot, arm and the camera with its listener and shaker.
+        // The car camera rig: AutoCam_ER over pivot, arm and the camera (the main camera) with its
+        // listener and shaker; ScreenShake rocks the arm. The follow camera's trap: a virtual camera
+        // with a trigger around the camera (ignored by raycasts) that something passing through raises.
         static GameObject CameraRig()
         {
             var root = Obj("PlayerCamera");
@@ -355,7 +365,15 @@ namespace GameHost
             cam.m_AutoTargetPlayer = false;
             var controller = root.AddComponent<CarCameraController>();
             var arm = Obj("Arm", Obj("Pivot", root.transform).transform);
+            Set(root.AddComponent<ScreenShake>(), "ElementToShake", arm.transform);
             var camera = Add<Camera>("Camera", arm.transform);
+            camera.tag = "MainCamera";
+            var trap = Add<BoxCollider>("FollowTrap", camera.transform);
+            trap.isTrigger = true;
+            trap.size = new Vector3(4, 3, 4);
+            trap.gameObject.layer = IgnoreRaycastLayer;
+            trap.gameObject.AddComponent<CinemachineVirtualCamera>();
+            trap.gameObject.AddComponent<CameraFollowTrap>();
             camera.gameObject.AddComponent<UniversalAdditionalCameraData>();
             camera.gameObject.AddComponent<StudioListener>();
             camera.gameObject.AddComponent<Shaker>();

@@ -154,7 +154,10 @@ namespace GameHost
             circuit.waypointList.circuit = circuit;
             Set(circuit, "TrackWides", widths);
 
-            Box("StartFinishLine", null, P(0, 2, -60), new Vector3(2, 4, 2 * HalfWidth + 4), true).gameObject.AddComponent<StartFinishLine>();
+            // The finish line throws confetti from both sides of the road as the player crosses it.
+            var line = Box("StartFinishLine", null, P(0, 2, -60), new Vector3(2, 4, 2 * HalfWidth + 4), true).gameObject;
+            line.AddComponent<StartFinishLine>();
+            line.AddComponent<ConfettiTrigger>().ParticleTab = new[] { Confetti("ConfettiLeft", line.transform, HalfWidth + 1), Confetti("ConfettiRight", line.transform, -HalfWidth - 1) };
             var checkpoints = Obj("Checkpoints").transform;
             Box("Checkpoint0", checkpoints, P(Straight + Radius, 2, 0), new Vector3(2 * HalfWidth + 4, 4, 2), true).gameObject.AddComponent<Checkpoint>();
             Box("Checkpoint1", checkpoints, P(0, 2, 60), new Vector3(2, 4, 2 * HalfWidth + 4), true).gameObject.AddComponent<Checkpoint>();
@@ -165,6 +168,25 @@ namespace GameHost
             BuildPauseMenu(photo);
             BuildScoreBoard();
             BuildTrackObjects(gs);
+        }
+
+        static ParticleSystem Confetti(string name, Transform parent, float z)
+        {
+            var confetti = Add<ParticleSystem>(name, parent);
+            confetti.transform.localPosition = new Vector3(0, 0, z);
+            var main = confetti.main;
+            main.playOnAwake = false;
+            return confetti;
+        }
+
+        // Particles born still at a spot that an attractor (T) draws somewhere.
+        static T Attractor<T>(string name, Transform parent, Vector3 at) where T : Component
+        {
+            var attractor = Add<T>(name, parent);
+            attractor.transform.localPosition = at;
+            var main = attractor.GetComponent<ParticleSystem>().main;
+            main.startSpeed = 0f;
+            return attractor;
         }
 
         // The start sequence: a 3 s timeline with the track's name, the mode's text and icons.
@@ -190,7 +212,9 @@ namespace GameHost
             }
             Set(manager, "RaceModeIcons", iconObjects);
             Add<SoundtrackEmitter>("Famfar", t);
-            Set(manager, "TimelineCamera", Add<Camera>("TimelineCamera", t).gameObject);
+            var camera = Add<Camera>("TimelineCamera", t);
+            camera.tag = "MainCamera";
+            Set(manager, "TimelineCamera", camera.gameObject);
         }
 
         static PanelController Panel(string name, Transform parent, bool active = true)
@@ -244,6 +268,58 @@ namespace GameHost
             Set(pause, "photoMode", photo);
             Set(photo, "pauseMenuController", pause);
             PausePieces.Build(pause, photo);
+        }
+
+        // Further down the start straight: a billboard whose lights go out where no camera sees
+        // it, a tunnel (headlights, a fan, slowed dust), a crate a car knocks away, a colour mixer
+        // that hands out no colour, a camera zone with its big screen, and past the corner a street
+        // lamp that is lit near the main camera. Their triggers are on Ignore Raycast.
+        static void BuildTrackside(Transform objects)
+        {
+            var billboard = Look<MeshRenderer>("Billboard", objects);
+            billboard.transform.position = P(95, 4, -60 - HalfWidth - 6);
+            var lights = Obj("BillboardLights", billboard.transform);
+            lights.AddComponent<Light>();
+            var lod = billboard.gameObject.AddComponent<DisableOnFarLod>();
+            Set(lod, "thingToHide", lights);
+            Set(lod, "Mesh", billboard);
+
+            var tunnel = Box("Tunnel", objects, P(125, 3, -60), new Vector3(40, 6, 2 * HalfWidth + 4), true, IgnoreRaycastLayer);
+            tunnel.gameObject.AddComponent<TunnelFx>();
+            var fan = Add<Spin>("Fan", tunnel.transform);
+            fan.transform.localPosition = new Vector3(0, 2.5f, 0);
+            fan.localAxis = Vector3.up;
+            Look<MeshRenderer>("Blades", fan.transform);
+            Add<VisualEffectTimeScale>("TunnelDust", tunnel.transform).SimulationTimeScale = 0.3f;
+
+            var crate = Box("Crate", objects, P(175, 1.35f, -60), new Vector3(1.2f, 2.5f, 2f), false);
+            var body = crate.gameObject.AddComponent<Rigidbody>();
+            body.mass = 50f;
+            body.useGravity = false; // no solver holds it on the ground: it stands where it is put
+            crate.gameObject.AddComponent<RB_collision>();
+            Look<MeshRenderer>("Look", crate.transform);
+
+            var mixer = Box("MixerCollectible", objects, P(200, 1.5f, -60), new Vector3(3, 3, 2 * HalfWidth), true, IgnoreRaycastLayer);
+            mixer.gameObject.AddComponent<Light>();
+            Look<SpriteRenderer>("Sprite", mixer.transform);
+            mixer.gameObject.AddComponent<MixerColorCollectible>().CurrentColNr = 5;
+            Attractor<particleAttractorSpherical>("Swirl", mixer.transform, new Vector3(0, 3, 0)).target = mixer.transform;
+            var trail = Add<particleAttractorSelf>("Trail", mixer.transform);
+            trail.transform.localRotation = Quaternion.Euler(-90, 0, 0);
+            var main = trail.GetComponent<ParticleSystem>().main;
+            main.startSpeed = 2f;
+
+            var zone = Box("CameraZone", objects, P(225, 3, -60), new Vector3(10, 6, 2 * HalfWidth + 4), true, IgnoreRaycastLayer).gameObject.AddComponent<CameraSwitchTrigger>();
+            zone.MyCamera = Add<Cinemachine.CinemachineVirtualCamera>("ZoneCamera", objects);
+            zone.MyCamera.transform.position = P(245, 4, -60 - HalfWidth - 4);
+            zone.GOtoOn = Obj("ZoneScreen", objects, false);
+            Look<MeshRenderer>("Screen", zone.GOtoOn.transform);
+            zone.CarTag = "Player";
+            zone.LookAtCar = zone.FollowCar = true;
+
+            var lamp = Add<Light>("StreetLamp", objects);
+            lamp.transform.position = P(Straight + Radius + HalfWidth + 4, 6, 0);
+            lamp.gameObject.AddComponent<DistanceOff>();
         }
 
         // The end of race screen: the result, the race board (one row a car), leaderboard, rewards.
@@ -320,6 +396,9 @@ namespace GameHost
             collectible.gameObject.AddComponent<Light>();
             Look<SpriteRenderer>("Sprite", collectible.transform);
             collectible.gameObject.AddComponent<ColorChangeCollectible>().CurrentColNr = 2;
+            // Its glow: particles drawn into it from above, eased (linear) and at a steady speed (move).
+            Attractor<particleAttractorLinear>("GlowLinear", collectible.transform, new Vector3(0, 3, 0)).target = collectible.transform;
+            Attractor<particleAttractorMove>("GlowMove", collectible.transform, new Vector3(0, 3, 3)).target = collectible.transform;
 
             var boost = Box("BoostZone", objects, P(66, 0.1f, -60), new Vector3(10, 0.2f, 2 * HalfWidth), true, NitroZoneLayer);
             boost.tag = "BoostZone";
@@ -345,6 +424,8 @@ namespace GameHost
             Set(clock, "segments", segments);
             Set(clock, "comas", Add<MeshRenderer>("Comas", clock.transform));
             Set(clock, "digitsTextures", digits);
+
+            BuildTrackside(objects);
 
             var tutorial = Obj("Tutorial", objects);
             Set(gs, "TutorialGO", tutorial);
