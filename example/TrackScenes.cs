@@ -313,6 +313,7 @@ namespace GameHost
             zone.MyCamera = Add<Cinemachine.CinemachineVirtualCamera>("ZoneCamera", objects);
             zone.MyCamera.transform.position = P(245, 4, -60 - HalfWidth - 4);
             zone.GOtoOn = Obj("ZoneScreen", objects, false);
+            zone.GOtoOn.transform.position = P(235, 6, -60 - HalfWidth - 8);
             Look<MeshRenderer>("Screen", zone.GOtoOn.transform);
             zone.CarTag = "Player";
             zone.LookAtCar = zone.FollowCar = true;
