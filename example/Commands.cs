@@ -136,7 +136,7 @@ namespace GameHost
             {
                 string state = c is Light light ? (light.enabled ? "on " : "off ") + light.color
                     : c is ParticleSystem ps ? (ps.isPlaying ? "playing, " : "stopped, ") + Particles(ps)
-                    : c is Renderer r ? (r.enabled ? "" : "hidden, ") + r.sharedMaterial?.name
+                    : c is Renderer r ? (r.enabled ? "" : "hidden, ") + r.sharedMaterial?.name + (r.sharedMaterial != null && r.sharedMaterial.HasProperty("_Color") ? " " + r.sharedMaterial.color : "")
                     : c is CinemachineVirtualCamera cam ? (cam.enabled ? "on" : "off") + ", priority " + cam.Priority + (cam.m_LookAt ? ", looks at " + cam.m_LookAt.name : "")
                     : c is UnityEngine.VFX.VisualEffect vfx ? "play rate " + vfx.playRate
                     : c is Graphic g ? g.color + ", scale " + g.transform.localScale
