@@ -107,6 +107,7 @@ namespace GameHost
             // TrackLogic comes first: everything below finds it in its Awake.
             var logic = Obj("TrackLogic");
             var gs = logic.AddComponent<GameState>();
+            gs.CarNames = Prefabs.CarNames; // the race scene's list is the menu's
             var seter = logic.AddComponent<CarSeter>();
             logic.AddComponent<CarsRecorder>();
             logic.AddComponent<SoundsController>();
