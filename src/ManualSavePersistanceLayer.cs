@@ -54,24 +54,29 @@ public class ManualSavePersistanceLayer : IPersistanceLayer
     public float GetFloat(string key) { return _floats.TryGetValue(key, out float value) ? value : 0f; }
     public void SetFloat(string key, float value) { _floats[key] = value; }
 
-    /// <summary>
-    /// Writes a new file next to the old one and then replaces it, so a failed write leaves the
-    /// last save intact.
-    /// </summary>
     public void Save()
     {
-        string tempPath = _path + ".tmp";
+        Write(_path, _bools, _floats, _ints, _objects, _strings);
+    }
+
+    /// <summary>
+    /// Writes a new file next to the old one and then replaces it, so a failed write leaves the
+    /// last save intact. PlayerDataProvider writes the game save through it too.
+    /// </summary>
+    public static void Write(string path, Dictionary<string, bool> bools, Dictionary<string, float> floats, Dictionary<string, int> ints, Dictionary<string, IBytesSerializable> objects, Dictionary<string, string> strings)
+    {
+        string tempPath = path + ".tmp";
         File.Delete(tempPath);
         using (DefaultFileAccessor accessor = new DefaultFileAccessor(tempPath, FileAccess.Write))
         {
             IFileAccess writer = accessor.GetWriter();
-            writer.WriteBools(_bools);
-            writer.WriteFloats(_floats);
-            writer.WriteInts(_ints);
-            writer.WriteObjects(_objects);
-            writer.WriteStrings(_strings);
+            writer.WriteBools(bools);
+            writer.WriteFloats(floats);
+            writer.WriteInts(ints);
+            writer.WriteObjects(objects);
+            writer.WriteStrings(strings);
         }
-        File.Move(tempPath, _path, true);
+        File.Move(tempPath, path, true);
     }
 
     public void Dispose()

@@ -48,24 +48,10 @@ public static class PlayerDataProvider
         }
     }
 
-    /// <summary>
-    /// Writes a new file next to the old one and then replaces it, so a failed write leaves the
-    /// last save intact.
-    /// </summary>
     public static void SavePlayerData(PlayerData data)
     {
-        string tempPath = SavePath + ".tmp";
-        File.Delete(tempPath);
-        using (DefaultFileAccessor accessor = new DefaultFileAccessor(tempPath, FileAccess.Write))
-        {
-            IFileAccess writer = accessor.GetWriter();
-            writer.WriteBools(new Dictionary<string, bool>());
-            writer.WriteFloats(new Dictionary<string, float>());
-            writer.WriteInts(new Dictionary<string, int>());
-            writer.WriteObjects(new Dictionary<string, IBytesSerializable> { { PlayerDataKey, data } });
-            writer.WriteStrings(new Dictionary<string, string>());
-        }
-        File.Move(tempPath, SavePath, true);
+        ManualSavePersistanceLayer.Write(SavePath, new Dictionary<string, bool>(), new Dictionary<string, float>(), new Dictionary<string, int>(),
+            new Dictionary<string, IBytesSerializable> { { PlayerDataKey, data } }, new Dictionary<string, string>());
         Debug.Log("Player data saved to " + SavePath);
     }
 
