@@ -51,7 +51,11 @@ public class PlayfabUserSession : MonoBehaviour
         lastWorkingNetCheckAndGetLB_Coroutine = null;
         MyDisplayName = Environment.UserName;
 
-        var request = new LoginWithCustomIDRequest { CustomId = Environment.UserName, CreateAccount = true };
+        // The account is this install's own: an id made on the first start and kept in the save folder.
+        string customIdPath = Path.Combine(Application.persistentDataPath, "PlayfabCustomID.txt");
+        if (!File.Exists(customIdPath))
+            File.WriteAllText(customIdPath, Guid.NewGuid().ToString());
+        var request = new LoginWithCustomIDRequest { CustomId = File.ReadAllText(customIdPath), CreateAccount = true };
         PlayFabClientAPI.LoginWithCustomID(request, OnLoginSuccesful, OnPlayfabError);
 
         LevelParameters.NearestRace_CarsTuningTab[0].PlayerName = MyDisplayName;

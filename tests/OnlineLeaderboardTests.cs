@@ -111,4 +111,30 @@ public class OnlineLeaderboardTests
             Assert.Equal(new[] { "1", "Player", LocalizationManager.Localize(menu.CarNames[2]), time(best), "2", "Boris", LocalizationManager.Localize(menu.CarNames[7]), menu.FloatToTime(59.25f) }, Show("LeaderboardsPanel"));
         }
     }
+
+    [Fact]
+    public void AnotherMachineWithTheSameUserNameGetsItsOwnAccountAndTheNextStartFindsItsOwn()
+    {
+        string id, folder;
+        using (var g = new TestGame())
+        {
+            g.RunToStartPanel();
+            id = PlayFabHost.LoggedInPlayFabId;
+            folder = g.SaveFolder;
+        }
+        using (var g = new TestGame(folder))
+        {
+            g.RunToStartPanel();
+            Assert.Equal(id, PlayFabHost.LoggedInPlayFabId);
+        }
+        // Another machine: its own save folder, the same server (its file) and the same OS user name.
+        string other = Directory.CreateTempSubdirectory("game-test-").FullName;
+        File.Copy(Path.Combine(folder, "PlayFabTitle.json"), Path.Combine(other, "PlayFabTitle.json"));
+        using (var g = new TestGame(other))
+        {
+            g.RunToStartPanel();
+            Assert.NotNull(PlayFabHost.LoggedInPlayFabId);
+            Assert.NotEqual(id, PlayFabHost.LoggedInPlayFabId);
+        }
+    }
 }
