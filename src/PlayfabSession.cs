@@ -169,11 +169,12 @@ public class PlayfabUserSession : MonoBehaviour
             if (LevelParameters.ChallengeBestTimes_NeedsSend[i])
             {
                 Highscore tHighscore = new Highscore(LevelParameters.ChallengePlayerBestTimes[i], SceneManagment.instance.Challange_RaceContionTab[i].RequaredCar);
+                int sentIndex = i;
 
                 PlayfabHighscoreUtility.UpdateMyHighscore(
                     LevelParameters.LeaderboardName(SceneManagment.instance.GlobalTrackVariants[(int)SceneManagment.instance.Challange_RaceContionTab[i].My_Variant].Track_ID,
                     SceneManagment.instance.GlobalTrackVariants[(int)SceneManagment.instance.Challange_RaceContionTab[i].My_Variant].Variant_ID, true), 
-                    tHighscore, () => CleanBestTime_challange_NeedsSend());
+                    tHighscore, () => CleanBestTime_challange_NeedsSend(sentIndex));
                 yield return null;
             }
         }
@@ -184,10 +185,11 @@ public class PlayfabUserSession : MonoBehaviour
             if(LevelParameters.VariantsData(i).BestTime_NeedsSend != -1)
             {
                 Highscore tHighscore = new Highscore(LevelParameters.VariantsData(i).PlayerBestLapTime, LevelParameters.VariantsData(i).BestTime_NeedsSend);
+                int sentIndex = i;
 
                 PlayfabHighscoreUtility.UpdateMyHighscore(
                     LevelParameters.LeaderboardName(SceneManagment.instance.GlobalTrackVariants[i].Track_ID, SceneManagment.instance.GlobalTrackVariants[i].Variant_ID, false), 
-                    tHighscore, () => CleanBestTime_GPQT_NeedsSend());
+                    tHighscore, () => CleanBestTime_GPQT_NeedsSend(sentIndex));
                 yield return null;
             }
         }
@@ -195,23 +197,17 @@ public class PlayfabUserSession : MonoBehaviour
         yield return null;
     }
 
-    private void CleanBestTime_challange_NeedsSend()
+    private void CleanBestTime_challange_NeedsSend(int i)
     {
-        for (int i = 0; i < LevelParameters.ChallengeBestTimes_NeedsSend.Length; i++)
-        {
-            Debug.Log("Highscore from saves updated! _Challenge i= " + i.ToString());
-            LevelParameters.ChallengeBestTimes_NeedsSend[i] = false;
-        }
+        Debug.Log("Highscore from saves updated! _Challenge i= " + i.ToString());
+        LevelParameters.ChallengeBestTimes_NeedsSend[i] = false;
 
     }
 
-    private void CleanBestTime_GPQT_NeedsSend()
+    private void CleanBestTime_GPQT_NeedsSend(int i)
     {
-        for (int i = 0; i < SceneManagment.instance.GlobalTrackVariants.Length - 1; i++)
-        {
-            Debug.Log("Highscore from saves updated! _BestTime i= " + i.ToString());
-            LevelParameters.VariantsData(i).BestTime_NeedsSend = -1;
-        }
+        Debug.Log("Highscore from saves updated! _BestTime i= " + i.ToString());
+        LevelParameters.VariantsData(i).BestTime_NeedsSend = -1;
     }
 
     IEnumerator NetCheckAndGetLB(GetLeaderboardAroundPlayerRequest request, System.Action<GetLeaderboardAroundPlayerResult> OnLeaderboardObtained,

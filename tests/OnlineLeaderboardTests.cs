@@ -101,11 +101,33 @@ public class OnlineLeaderboardTests
         {
             g.RunToStartPanel();
             PlayFabHost.SetStatistic("Boris", Board, new Highscore(59.25f, 7).ToInt());
+            // More of the save's offline results wait: two more variants' best laps and three challenges.
+            for (int i = 1; i < 3; i++)
+            {
+                LevelParameters.VariantsData(i).PlayerBestLapTime = 40f + i;
+                LevelParameters.VariantsData(i).BestTime_NeedsSend = 2;
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                LevelParameters.ChallengePlayerBestTimes[i] = 50f + i;
+                LevelParameters.ChallengeBestTimes_NeedsSend[i] = true;
+            }
             LevelParameters.LastSelected_My_GlobalVariantID = 0;
             g.Menu.ButtonLeaderboards();
             g.Do("wait 0.5");
             Assert.Equal(new Highscore(best, 2).ToInt(), PlayFabHost.GetStatistic(PlayFabHost.LoggedInPlayFabId, Board));
             Assert.Equal(-1, LevelParameters.VariantsData(0).BestTime_NeedsSend);
+            // Each one is sent, not only those asked for before the first answer came.
+            var sm = SceneManagment.instance;
+            for (int i = 1; i < 3; i++)
+            {
+                Assert.Equal(new Highscore(40f + i, 2).ToInt(), PlayFabHost.GetStatistic(PlayFabHost.LoggedInPlayFabId, LevelParameters.LeaderboardName(sm.GlobalTrackVariants[i].Track_ID, sm.GlobalTrackVariants[i].Variant_ID, false)));
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                var v = sm.GlobalTrackVariants[(int)sm.Challange_RaceContionTab[i].My_Variant];
+                Assert.Equal(new Highscore(50f + i, sm.Challange_RaceContionTab[i].RequaredCar).ToInt(), PlayFabHost.GetStatistic(PlayFabHost.LoggedInPlayFabId, LevelParameters.LeaderboardName(v.Track_ID, v.Variant_ID, true)));
+            }
             var menu = g.Menu;
             string time(float t) => menu.FloatToTime(new Highscore(new Highscore(t, 2).ToInt()).Time);
             Assert.Equal(new[] { "1", "Player", LocalizationManager.Localize(menu.CarNames[2]), time(best), "2", "Boris", LocalizationManager.Localize(menu.CarNames[7]), menu.FloatToTime(59.25f) }, Show("LeaderboardsPanel"));
