@@ -49,8 +49,8 @@ public static class PlayfabHighscoreUtility
             // menu a cached board is reused for RequestFreqTrashhold seconds.
             if (AroundPlayer_Leaderboard[tempGlobalVariant].leaderboard == null || AroundPlayer_Leaderboard[tempGlobalVariant].lastUpdateTime < Time.time - RequestFreqTrashhold || !IsMainMenu)
             {
-                // Only one pending delivery action is held; a newer request replaces the callback
-                // of one still in flight.
+                // The delivery action is handed to the request sent below, which keeps its own, so
+                // a newer request does not replace the callback of one still in flight.
                 ActionOnFreshDelivery_LB = () =>
                 {
                     succCallback?.Invoke(AroundPlayer_Leaderboard[tempGlobalVariant].leaderboard);
@@ -160,12 +160,13 @@ public static class PlayfabHighscoreUtility
     public static bool isDownloading;
     public static void GetFreshLeaderboard(int track, int variant)
     {
-        // The catchers read tempTrack and tempVariant when a response arrives, so a second fetch
-        // started before the first returns makes the earlier results land in the later slot.
+        // The catchers get this request's slot and delivery action, so a second fetch started
+        // before the first returns leaves the earlier results in their own slot.
         tempTrack = track;
         tempVariant = variant;
         isDownloading = true;
-        GetAroundPlayerLeaderboards(LevelParameters.LeaderboardName(track, variant, false), LeaderboardAroundCatcher, LeaderboardCatcher, VisibleRecords);
+        System.Action onFreshDelivery = ActionOnFreshDelivery_LB;
+        GetAroundPlayerLeaderboards(LevelParameters.LeaderboardName(track, variant, false), list => LeaderboardAroundCatcher(list, track * 2 + variant, onFreshDelivery), list => LeaderboardCatcher(list, track * 2 + variant), VisibleRecords);
     }
 
     public static void GetFreshChallengeLeaderboard(int track, int variant)
@@ -173,42 +174,43 @@ public static class PlayfabHighscoreUtility
         tempTrack = track;
         tempVariant = variant;
         isDownloading = true;
-        GetAroundPlayerLeaderboards(LevelParameters.LeaderboardName(track, variant, true), LeaderboardChallengeAroundCatcher, LeaderboardChallengeCatcher, VisibleRecords);
+        System.Action onFreshDelivery = ActionOnFreshDelivery_LB;
+        GetAroundPlayerLeaderboards(LevelParameters.LeaderboardName(track, variant, true), list => LeaderboardChallengeAroundCatcher(list, track * 2 + variant, onFreshDelivery), list => LeaderboardChallengeCatcher(list, track * 2 + variant), VisibleRecords);
     }
 
-    public static void LeaderboardCatcher(IReadOnlyList<LeaderboardEntry> list)
+    public static void LeaderboardCatcher(IReadOnlyList<LeaderboardEntry> list, int globalVariant)
     {
         isDownloading = false;
         // The top slot is written even when the list is empty or null.
-        Top1LapTime_Leaderboard[tempTrack * 2 + tempVariant].leaderboard = list;
+        Top1LapTime_Leaderboard[globalVariant].leaderboard = list;
         ActionOnFreshDelivery_Top3?.Invoke();
         // Only a lower or equal top time from the server replaces the stored world best; an empty
         // list leaves it unchanged.
-        if (list != null && list.Count > 0 && LevelParameters.VariantsData(tempTrack * 2 + tempVariant).WorldBestTime >= Top1LapTime_Leaderboard[tempTrack * 2 + tempVariant].leaderboard[0].Highscore.Time)
+        if (list != null && list.Count > 0 && LevelParameters.VariantsData(globalVariant).WorldBestTime >= Top1LapTime_Leaderboard[globalVariant].leaderboard[0].Highscore.Time)
         {
-            LevelParameters.VariantsData(tempTrack * 2 + tempVariant).WorldBestTime = Top1LapTime_Leaderboard[tempTrack * 2 + tempVariant].leaderboard[0].Highscore.Time;
+            LevelParameters.VariantsData(globalVariant).WorldBestTime = Top1LapTime_Leaderboard[globalVariant].leaderboard[0].Highscore.Time;
         }
     }
 
-    public static void LeaderboardAroundCatcher(IReadOnlyList<LeaderboardEntry> list)
+    public static void LeaderboardAroundCatcher(IReadOnlyList<LeaderboardEntry> list, int globalVariant, System.Action onFreshDelivery)
     {
         isDownloading = false;
-        AroundPlayer_Leaderboard[tempTrack * 2 + tempVariant].leaderboard = list;
-        ActionOnFreshDelivery_LB?.Invoke();
+        AroundPlayer_Leaderboard[globalVariant].leaderboard = list;
+        onFreshDelivery?.Invoke();
     }
 
-    public static void LeaderboardChallengeCatcher(IReadOnlyList<LeaderboardEntry> list)
+    public static void LeaderboardChallengeCatcher(IReadOnlyList<LeaderboardEntry> list, int globalVariant)
     {
         isDownloading = false;
         // Challenge top results do not update the world-best time.
-        Top3Challenges_Leaderboard[tempTrack * 2 + tempVariant].leaderboard = list;
+        Top3Challenges_Leaderboard[globalVariant].leaderboard = list;
         ActionOnFreshDelivery_Top3?.Invoke();
     }
 
-    public static void LeaderboardChallengeAroundCatcher(IReadOnlyList<LeaderboardEntry> list)
+    public static void LeaderboardChallengeAroundCatcher(IReadOnlyList<LeaderboardEntry> list, int globalVariant, System.Action onFreshDelivery)
     {
         isDownloading = false;
-        AroundPlayerChall_Leaderboard[tempTrack * 2 + tempVariant].leaderboard = list;
-        ActionOnFreshDelivery_LB?.Invoke();
+        AroundPlayerChall_Leaderboard[globalVariant].leaderboard = list;
+        onFreshDelivery?.Invoke();
     }
 }

@@ -213,6 +213,9 @@ public class PlayfabUserSession : MonoBehaviour
     IEnumerator NetCheckAndGetLB(GetLeaderboardAroundPlayerRequest request, System.Action<GetLeaderboardAroundPlayerResult> OnLeaderboardObtained,
         GetLeaderboardRequest request_TOP, System.Action<GetLeaderboardResult> OnLeaderboardObtained_TOP)
     {
+        // A request made while another's answer is on its way is sent once that answer is in,
+        // not dropped (each answer clears is_LBRequestWorking).
+        while (is_LBRequestWorking) yield return null;
         if (!ImLoginToPlayfab)
         {
             if(!is_LBRequestWorking)

@@ -135,6 +135,29 @@ public class OnlineLeaderboardTests
     }
 
     [Fact]
+    public void ABoardAskedForWhileAnotherIsOnItsWayShowsItsOwnRowsAndEachVariantItsOwnWorldBest()
+    {
+        using var g = new TestGame();
+        g.RunToStartPanel();
+        PlayFabHost.SetStatistic("Zoe", Board, new Highscore(30f, 5).ToInt());
+        PlayFabHost.SetStatistic("Anna", "track_1_0", new Highscore(50f, 2).ToInt());
+        LevelParameters.LastSelected_My_GlobalVariantID = 0;
+        g.Menu.ButtonLeaderboards();
+        // Beach A's request goes out; while its answer is on its way the table asks for track 1 A.
+        var session = PlayfabUserSession.instance;
+        for (int frame = 0; frame < 60 && !(session.is_LBRequestWorking && session.lastWorkingNetCheckAndGetLB_Coroutine == null); frame++)
+        {
+            Host.Step();
+        }
+        Assert.True(session.is_LBRequestWorking);
+        LevelParameters.LastSelected_My_GlobalVariantID = 2;
+        g.Do("click LeaderboardGlobal", "wait 0.5");
+        Assert.Equal(Row(1, "Anna", 2, 50f), Show("LeaderboardsPanel"));
+        Assert.Equal(30f, LevelParameters.VariantsData(0).WorldBestTime, 2);
+        Assert.Equal(50f, LevelParameters.VariantsData(2).WorldBestTime, 2);
+    }
+
+    [Fact]
     public void AnotherMachineWithTheSameUserNameGetsItsOwnAccountAndTheNextStartFindsItsOwn()
     {
         string id, folder;
