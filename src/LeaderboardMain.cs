@@ -185,6 +185,10 @@ public class LeaderboardMain : MonoBehaviour
                     {
                         CarName[i].color = Color.yellow;
                     }
+                    if (PlayerBG[i] != null)
+                    {
+                        PlayerBG[i].enabled = true;
+                    }
                 }
                 else
                 {
@@ -244,6 +248,7 @@ public class LeaderboardMain : MonoBehaviour
                     BestTime[row].color = Color.yellow;
                     DriverName[row].color = Color.yellow;
                     CarName[row].color = Color.yellow;
+                    PlayerBG[row].enabled = true;
 
                 }
                 else
