@@ -202,6 +202,8 @@ public class CarSeter : MonoBehaviour
     /// <summary>
     /// Draws from a pool that is refilled from valuesTab only when empty, removing each draw, so
     /// bots repeat only after the pool is used up. A different valuesTab is ignored until then.
+    /// Entries with no prefab are dropped from the pool; with none left it returns 0 even if that
+    /// prefab is missing (SetBot then falls back to index 1).
     /// </summary>
     public int RandomBotUntil(int[] valuesTab)
     {
@@ -225,8 +227,9 @@ public class CarSeter : MonoBehaviour
             value = BotToSpawnIndexList[Random.Range(0, BotToSpawnIndexList.Count-1)];
         }
 
-        while (!levelParametersObj.BotPrefabsTab[value])
+        while (!levelParametersObj.BotPrefabsTab[value] && BotToSpawnIndexList.Count > 0)
         {
+            BotToSpawnIndexList.Remove(value);
             value = 0;
             if (BotToSpawnIndexList.Count > 0)
             {
