@@ -293,6 +293,36 @@ public class RaceTests
     }
 
     [Fact]
+    public void AResetCarStaysImmuneWhileAnotherIsCloseAndAnEliminatedOneForGood()
+    {
+        int car = LayerMask.NameToLayer("Car"), notCollide = LayerMask.NameToLayer("CarNotCollide");
+        using (var g = Race("TimeAttackMode 2 0 2"))
+        {
+            var body = Car(0).Car.resetScript.filtredCollidersTab[0].gameObject;
+            // Put back on the road beside the second car, the first stays immune until that one
+            // drives off.
+            g.Do("press Reset", "wait 7");
+            Assert.Equal(notCollide, body.layer);
+            g.Do("drive 2 1", "wait 1");
+            Assert.Equal(car, body.layer);
+        }
+        using (var g = Race("LastManStand 2 1"))
+        {
+            var player = Car(0);
+            // Reset every few seconds until the bot's lap eliminates it: the elimination's immunity
+            // outlasts the reset's.
+            for (int i = 0; i < 30 && player.IsAlive; i++)
+            {
+                g.Do("press Reset", "wait 3.5");
+            }
+            Assert.False(player.IsAlive);
+            g.Do("wait 10");
+            Assert.Equal(notCollide, player.Car.resetScript.filtredCollidersTab[0].gameObject.layer);
+            Assert.Equal("Immune", player.Car.resetScript.filtredCollidersTab[0].GetComponent<MeshRenderer>().sharedMaterial.name);
+        }
+    }
+
+    [Fact]
     public void CameraSwitchCyclesTheCarViewsAndCameraBackLooksBack()
     {
         using var g = Race("TimeAttackMode 1 0");

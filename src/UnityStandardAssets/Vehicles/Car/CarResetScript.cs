@@ -218,9 +218,11 @@ namespace UnityStandardAssets.Vehicles.Car {
 
     /// <summary>
     /// Same as immunity but with no timer, so the car stays non-colliding and keeps the immune
-    /// look.
+    /// look: an immunity still running from a reset is ended without restoring the car.
     /// </summary>
     public void EliminateCar() {
+      IsImmune = false;
+      if (collisionCheck != null) StopCoroutine(collisionCheck);
       for (int i = 0; i < AllMaterials.Length; i++) {
         AllMaterials[i].SwitchMaterialsTo(immuteMaterial);
           }
@@ -232,6 +234,8 @@ namespace UnityStandardAssets.Vehicles.Car {
       brokenEngine_particle.Play();
     }
     public void SetCarImmuneAfterFinish() {
+      IsImmune = false;
+      if (collisionCheck != null) StopCoroutine(collisionCheck);
       for (int i = 0; i < filtedCollidersCounter; i++) {
         if (filtredCollidersTab[i]) {
           filtredCollidersTab[i].gameObject.layer = LayerMask.NameToLayer(NotCollideCarLayer);
@@ -259,12 +263,15 @@ namespace UnityStandardAssets.Vehicles.Car {
     private float layerChangeBackTrashhold;
     private float lapProgressBefore;
     private float lapProgressAfter;
+    private Coroutine collisionCheck;
 
     /// <summary>
     /// true makes the car non-colliding for layerChangeTime (5 s); false restores the look and,
     /// once no car overlaps, the layer.
     /// </summary>
     public void ChangeCarLayer(bool SetImmune) {
+      // A CollisionCheck still polling belongs to the earlier immunity: only one runs at a time.
+      if (collisionCheck != null) StopCoroutine(collisionCheck);
       if (SetImmune) {
         for (int i = 0; i < AllMaterials.Length; i++) {
           AllMaterials[i].SwitchMaterialsTo(immuteMaterial);
@@ -281,10 +288,11 @@ namespace UnityStandardAssets.Vehicles.Car {
         for (int i = 0; i < AllMaterials.Length; i++) {
           AllMaterials[i].BackToStartingMaterials();
         }
-        // Sphere of radius 4 cast 4 down from 2 above the car, against the normal car layer only.
+        // Sphere of radius 4 cast 4 down from 2 above the car, against the normal car layer only;
+        // a cast misses what overlaps its starting sphere, so that sphere is checked as well.
         // This car's colliders are on the other layer, so only other cars are found.
-        if (Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out hit2, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
-          StartCoroutine(CollisionCheck());
+        if (Physics.CheckSphere(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, 1 << LayerMask.NameToLayer(NormalCarLayer)) || Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out hit2, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
+          collisionCheck = StartCoroutine(CollisionCheck());
         }
         else {
           IsImmune = false;
@@ -298,7 +306,7 @@ namespace UnityStandardAssets.Vehicles.Car {
     /// collisions back on never leaves two cars overlapping.
     /// </summary>
     IEnumerator CollisionCheck() {
-      while (Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out hit2, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
+      while (Physics.CheckSphere(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, 1 << LayerMask.NameToLayer(NormalCarLayer)) || Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out hit2, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
         yield return new WaitForSeconds(0.25f);
       }
       IsImmune = false;
