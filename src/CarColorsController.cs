@@ -182,13 +182,13 @@ public class CarColorsController : MonoBehaviour
                     else
                     {
                         // Something else on the nitro layer is under the car, which counts as
-                        // leaving the zone.
+                        // leaving the zone; a zone that refused the colour is forgotten too.
                         if (currentBoostZone && isInZone)
                         {
                             currentBoostZone.OnBoostZoneExit();
-                            currentBoostZone = null;
                             this.car.CarSoundController.IsColorDoesntMaterNitro = false;
                         }
+                        currentBoostZone = null;
                     }
                 }
             }
@@ -197,9 +197,11 @@ public class CarColorsController : MonoBehaviour
                 if (currentBoostZone && isInZone)
                 {
                     currentBoostZone.OnBoostZoneExit();
-                    currentBoostZone = null;
                     this.car.CarSoundController.IsColorDoesntMaterNitro = false;
                 }
+                // A zone that refused the colour is forgotten as well, so coming back to it
+                // enters it again.
+                currentBoostZone = null;
             }
             // Reached whenever the car is not being boosted this tick, including over a zone that
             // refused the colour, so nitro is turned off every such tick.

@@ -293,6 +293,33 @@ public class RaceTests
     }
 
     [Fact]
+    public void ABoostZoneThatRefusedACarsColourGivesItNitroWhenItComesBackInThatColour()
+    {
+        using var g = Race("TimeAttackMode 2 0 2");
+        var first = Car(0).Car;
+        var second = Car(1).Car;
+        // The first car takes the collectible's colour; the second passes the spent collectible and
+        // crosses the boost zone in its own colour, which the zone refuses.
+        DriveUntil(g, () => first.ColorController.CurrentColNr == 2, 10);
+        bool nitro = false;
+        for (float t = 0; second.ProgressTracker.Lap < 1 || second.ProgressTracker.LapProgress < 0.1f; t += 0.1f)
+        {
+            Assert.True(t < 20, "not past the boost zone");
+            g.Do("drive 0.1 1");
+            nitro |= second.IsCarUsingNitro;
+        }
+        Assert.False(nitro);
+        Assert.Equal(0, second.ColorController.CurrentColNr);
+        // A lap on it takes the colour and the zone gives it nitro.
+        for (float t = 0; !second.IsCarUsingNitro; t += 0.1f)
+        {
+            Assert.True(t < 40, "no nitro on the second lap");
+            g.Do("drive 0.1 1");
+        }
+        Assert.Equal((2, 2), (second.CurrentLap, second.ColorController.CurrentColNr));
+    }
+
+    [Fact]
     public void AResetCarStaysImmuneWhileAnotherIsCloseAndAnEliminatedOneForGood()
     {
         int car = LayerMask.NameToLayer("Car"), notCollide = LayerMask.NameToLayer("CarNotCollide");
