@@ -120,6 +120,22 @@ public class RaceTests
     }
 
     [Fact]
+    public void RubberBandingHoldsBackTheBotsAheadOfThePlayerAndSpeedsUpTheOnesBehind()
+    {
+        using var g = Race("TimeAttackMode 3 3");
+        var bots = State.CarsList.Where(c => c.CarOwner == -1).Select(c => c.Car).ToList();
+        float Modifier(CarController bot) => Kit.Get<float>(bot.CarAi.CurrentBehaviour, "rubberbandingModifier");
+        // The player waits behind the line while the bots cross it: a lap on, only just ahead.
+        for (int i = 0; i < 100 && bots.Any(b => b.ProgressTracker.Lap < 1); i++)
+        {
+            g.Do("wait 0.1");
+        }
+        Assert.All(bots, b => Assert.True(b.CarAi.CurrentBehaviour.distanceDiff > 0 && Modifier(b) < 1));
+        DriveUntil(g, () => bots.Any(b => b.CarAi.CurrentBehaviour.distanceDiff < -10), 60);
+        Assert.True(Modifier(bots.First(b => b.CarAi.CurrentBehaviour.distanceDiff < -10)) > 1);
+    }
+
+    [Fact]
     public void LastManStandingEliminatesTheCarBehindAtEachLapUntilOneIsLeft()
     {
         using var g = Race("LastManStand 3 3");

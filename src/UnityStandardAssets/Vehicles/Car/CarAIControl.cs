@@ -343,12 +343,12 @@ namespace UnityStandardAssets.Vehicles.Car
 
 		/// <summary>
 		/// Turns the chosen base difficulty into a live skill, using race position and whether the
-		/// player is behind. Hard as the base never changes. SetBotSkill runs only when the skill
-		/// actually changes, so settings are not rebuilt every call.
+		/// player is behind. Hard or NoRubberbunding as the base never changes. SetBotSkill runs
+		/// only when the skill actually changes, so settings are not rebuilt every call.
 		/// </summary>
 		public void UpdateAISkillByRacePosition(int AIpos)
 		{
-            if (LevelParameters.SelectedBotSkillsLevel == LevelParameters.BotSkillsLevelEnum.Hard)
+            if (LevelParameters.SelectedBotSkillsLevel == LevelParameters.BotSkillsLevelEnum.Hard || LevelParameters.SelectedBotSkillsLevel == LevelParameters.BotSkillsLevelEnum.NoRubberbunding)
             { 
 				return;
             }

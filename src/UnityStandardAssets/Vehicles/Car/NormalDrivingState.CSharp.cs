@@ -522,16 +522,17 @@ namespace UnityStandardAssets.Vehicles.Car {
                 }
             }
 
-            // Slows down only when ahead on the same lap; a lead of a whole lap or more goes to
-            // the speedup branch.
-            if (distanceDiff > 0 && AIController.waypointProgressTracker.Lap == AIController.CloserPlayerWaypointProgressTracker.Lap) {
+            // Slows down only when ahead by less than a lap (distanceDiff counts laps, so a bot
+            // just over the line before the player is here); a lead of a whole lap or more goes
+            // to the speedup branch.
+            if (distanceDiff > 0 && distanceDiff < circuit) {
                 m_CarController.m_Topspeed = m_CarController.m_Topspeed_AIBackup;
                 rubberbandingModifier = Mathf.Lerp (1f, maxHandicap, distanceDiff / bandingDistanceBack);
             } else {
                 m_CarController.m_Topspeed = 220f;
-                // Lerp limits t to 0..1, so a negative distanceDiff (behind) gives 1 here. Any
-                // speedup comes only from the raised top speed.
-                rubberbandingModifier = Mathf.Lerp (1f, maxSpeedup, distanceDiff / bandingDistanceForward);
+                // The speedup grows with the size of the gap, up to maxSpeedup at
+                // bandingDistanceForward; the size, as Easy's distance is given as -2.
+                rubberbandingModifier = Mathf.Lerp (1f, maxSpeedup, Mathf.Abs (distanceDiff / bandingDistanceForward));
             }
         }
     }
