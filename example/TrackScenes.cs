@@ -277,8 +277,9 @@ namespace GameHost
 
         // Further down the start straight: a billboard whose lights go out where no camera sees
         // it, a tunnel (headlights, a fan, slowed dust), a crate a car knocks away, a colour mixer
-        // that hands out no colour, a camera zone with its big screen, and past the corner a street
-        // lamp that is lit near the main camera. Their triggers are on Ignore Raycast.
+        // that hands out no colour, a camera zone with its big screen, past the corner a street
+        // lamp that is lit near the main camera, and a drone flying its path over the straight.
+        // Their triggers are on Ignore Raycast.
         static void BuildTrackside(Transform objects)
         {
             var billboard = Look<MeshRenderer>("Billboard", objects);
@@ -327,6 +328,15 @@ namespace GameHost
             var lamp = Add<Light>("StreetLamp", objects);
             lamp.transform.position = P(Straight + Radius + HalfWidth + 4, 6, 0);
             lamp.gameObject.AddComponent<DistanceOff>();
+
+            // A path mover as the tracks have them: a kinematic body that its follower carries
+            // to and fro above the road (TickingMachine gives it a PhisPause at the scene's load).
+            var path = Add<PathCreation.PathCreator>("DronePath", objects);
+            path.path = new PathCreation.VertexPath(new[] { P(-40, 8, -60), P(40, 8, -60) }, true);
+            var drone = Look<MeshRenderer>("Drone", objects).gameObject;
+            drone.transform.position = P(-40, 8, -60);
+            drone.AddComponent<Rigidbody>().isKinematic = true;
+            drone.AddComponent<PathCreation.Examples.PathFollower>().pathCreator = path;
         }
 
         // The end of race screen: the result, the race board (one row a car), leaderboard, rewards.

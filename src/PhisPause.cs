@@ -16,6 +16,7 @@ public class PhisPause : MonoBehaviour
 	private Animator[] animators;
     private Vector3 LastAngularVelocity;
     private Vector3 LastVelocity;
+    private bool WasKinematic;
     private GameState gameState;
    private void Awake()
     {
@@ -48,6 +49,7 @@ public class PhisPause : MonoBehaviour
             // exact motion.
             LastVelocity = rb.velocity;
             LastAngularVelocity = rb.angularVelocity;
+            WasKinematic = rb.isKinematic;
             rb.Sleep();
             rb.isKinematic = true;
         }
@@ -77,9 +79,9 @@ public class PhisPause : MonoBehaviour
             if (gameState != null && gameState.IsPhotomode && GetComponent<CarUserControl>() != null)
                 return;
 
-            // The body is made non-kinematic before the velocities are restored, so it moves again
-            // under physics with its saved motion.
-            rb.isKinematic = false;
+            // The body gets its own kinematic flag back before the velocities are restored, so a
+            // dynamic one moves again under physics with its saved motion.
+            rb.isKinematic = WasKinematic;
             rb.velocity = LastVelocity;
             rb.angularVelocity = LastAngularVelocity;
             rb.WakeUp();
@@ -93,6 +95,6 @@ public class PhisPause : MonoBehaviour
                 animators[i].enabled = true;
 
 		if (pathFollower != null)
-			pathFollower.Pause();
+			pathFollower.Resume();
 	}
 }

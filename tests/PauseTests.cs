@@ -34,13 +34,17 @@ public class PauseTests
     {
         using var g = Race();
         var car = State.CarsList.First(c => c.CarOwner == 0).Car;
+        var smoke = car.m_WheelEffects.Select(w => w.GetComponentInChildren<ParticleSystem>()).ToArray();
+        var smoking = smoke.Select(s => s.isEmitting).ToArray();
+        var drone = GameObject.Find("Drone").GetComponent<Rigidbody>();
         g.Do("press Pause");
         Assert.True(TickingMachine.isPause);
         Assert.Equal(new[] { "PAUSE", "Resume", "Restart", "Back to menu", "Photo mode", "Settings" }, Show("PauseMenu"));
         float time = State.GlobalTime;
         var at = car.transform.position;
+        var droneAt = drone.position;
         g.Do("wait 2");
-        Assert.Equal((time, at), (State.GlobalTime, car.transform.position));
+        Assert.Equal((time, at, droneAt), (State.GlobalTime, car.transform.position, drone.position));
         Assert.True(car.M_Rigidbody.isKinematic);
         Assert.Equal(PLAYBACK_STATE.STOPPED, Playback(Radio, "atmosphereEvent"));
         var famfar = Object.FindObjectOfType<SoundtrackEmitter>(true);
@@ -57,8 +61,11 @@ public class PauseTests
         Assert.False(car.M_Rigidbody.isKinematic);
         Assert.True(car.M_Rigidbody.velocity.magnitude > 5f);
         Assert.Equal(PLAYBACK_STATE.PLAYING, Playback(Radio, "atmosphereEvent"));
+        // The wheels smoke as they did before; the drone flies on along its path, kinematic.
+        Assert.Equal(smoking, smoke.Select(s => s.isEmitting));
         g.Do("drive 1");
         Assert.True(State.GlobalTime > time + 0.9f);
+        Assert.True(drone.isKinematic && drone.position != droneAt && drone.position.y == droneAt.y);
 
         var race = State;
         g.Do("press Pause", "click RestartButton");

@@ -8,6 +8,7 @@ namespace UnityStandardAssets.Vehicles.Car {
     public bool IsPlayingAudio { get; private set; }
     private ParticleSystem skidParticles;
     private bool isSkidding;
+    private bool wasSmoking;
     private WheelCollider wheelCollider;
     private CarSoundsController carSoundController;
     [SerializeField]
@@ -248,11 +249,17 @@ namespace UnityStandardAssets.Vehicles.Car {
     }
 
     private void OnPauseGame(float delta) {
+      wasSmoking = skidParticles.isEmitting;
       skidParticles.Pause();
     }
 
     private void OnResumeGame(float delta) {
       skidParticles.Play();
+      // Play also starts the emission again: a wheel that was not smoking before the pause only
+      // lets its last smoke fade out.
+      if (!wasSmoking) {
+        skidParticles.Stop();
+      }
     }
     public void PlayAudio(float value) {
       carSoundController.PlaySkiddingSound(skidParticles.transform,value);
