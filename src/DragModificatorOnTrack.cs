@@ -128,6 +128,12 @@ public class DragModificatorOnTrack : MonoBehaviour
         if (other.CompareTag("carWheel"))
         {
             icoll = other.GetComponent<ICollider>();
+
+            if (icoll == null || icoll.Car == null)
+            {
+                return;
+            }
+
             // Exit has no owner filter, so a leaving wheel resets stiffness and drag even on a car
             // skipped on enter.
             if (ForwardStiffnesProcent != 1f && SidewayStiffnesProcent != 1f)

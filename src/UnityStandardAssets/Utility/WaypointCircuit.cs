@@ -42,12 +42,14 @@ namespace UnityStandardAssets.Utility
 
         private void OnValidate()
         {
-            if (TrackWides == null)
+            if (TrackWides == null || TrackWides.Length < Waypoints.Length + 1)
             {
                 // One width per cached point, which is the waypoint count plus one, each
-                // defaulting to 4. This only runs while the array is null.
-                TrackWides = new float[Waypoints.Length + 1];
-                for (int i = 0; i < TrackWides.Length; i++)
+                // defaulting to 4. This runs while the array is null or short of the waypoints
+                // added since; the widths already set are kept.
+                int setWides = TrackWides == null ? 0 : TrackWides.Length;
+                Array.Resize(ref TrackWides, Waypoints.Length + 1);
+                for (int i = setWides; i < TrackWides.Length; i++)
                 {
                     TrackWides[i] = 4;
                 }
@@ -317,7 +319,7 @@ namespace UnityStandardAssets.Utility
 
                         p5 = (next + cross * (GetRouteWide(dist + 1f) + 2f));
                         Gizmos.color = Color.blue;
-                        Gizmos.DrawLine(prev1, p5);
+                        Gizmos.DrawLine(prev2, p5);
 
                         prev = next;
                     }

@@ -1192,9 +1192,10 @@ namespace UnityStandardAssets.Vehicles.Car
 
 					if (Mathf.Abs(WheelHits[i].forwardSlip) > ABSminSlip)
 					{
-						// The factor has no lower bound here, so held slip can drive it to zero or
-						// below, which flips the sign of the brake torque applied.
+						// Held slip lowers the factor down to zero (the brake let off), never below.
 						ABS_BrakeTab[i] -= ABSbrakingFactor;
+						if (ABS_BrakeTab[i] <= 0)
+							ABS_BrakeTab[i] = 0;
 					}
 					else
 					{

@@ -54,6 +54,9 @@ namespace UnityStandardAssets.Vehicles.Car {
       if(car.CarOwnerID != -1 && car.CarOwnerID != -3 && car.CarOwnerID != -2) {
         car.CarCamera.CarFlightCameraEffect();
         VibrationController.VibreOnLanding(car.CarOwnerID);
+      }
+      // The fly sound stops for every car that started it, -3 included.
+      if (car.CarOwnerID != -1 && car.CarOwnerID != -2) {
         soundController.StopFlySound();
       }
       // The hit-ground sound plays for every car, whatever its owner ID.
