@@ -352,11 +352,11 @@ public class RaceTests
         using (var g = Race("LastManStand 2 1"))
         {
             var player = Car(0);
-            // Reset every few seconds until the bot's lap eliminates it: the elimination's immunity
-            // outlasts the reset's.
-            for (int i = 0; i < 30 && player.IsAlive; i++)
+            // Reset as often as the key allows until the bot's lap eliminates it (so within a
+            // reset's immunity): the elimination's immunity outlasts the reset's.
+            for (int i = 0; i < 200 && player.IsAlive; i++)
             {
-                g.Do("press Reset", "wait 3.5");
+                g.Do("press Reset", "wait 0.5");
             }
             Assert.False(player.IsAlive);
             g.Do("wait 10");
