@@ -120,6 +120,22 @@ public class RaceTests
     }
 
     [Fact]
+    public void RubberBandingHoldsBackTheBotsAheadOfThePlayerAndSpeedsUpTheOnesBehind()
+    {
+        using var g = Race("TimeAttackMode 3 3");
+        var bots = State.CarsList.Where(c => c.CarOwner == -1).Select(c => c.Car).ToList();
+        float Modifier(CarController bot) => Kit.Get<float>(bot.CarAi.CurrentBehaviour, "rubberbandingModifier");
+        // The player waits behind the line while the bots cross it: a lap on, only just ahead.
+        for (int i = 0; i < 100 && bots.Any(b => b.ProgressTracker.Lap < 1); i++)
+        {
+            g.Do("wait 0.1");
+        }
+        Assert.All(bots, b => Assert.True(b.CarAi.CurrentBehaviour.distanceDiff > 0 && Modifier(b) < 1));
+        DriveUntil(g, () => bots.Any(b => b.CarAi.CurrentBehaviour.distanceDiff < -10), 60);
+        Assert.True(Modifier(bots.First(b => b.CarAi.CurrentBehaviour.distanceDiff < -10)) > 1);
+    }
+
+    [Fact]
     public void LastManStandingEliminatesTheCarBehindAtEachLapUntilOneIsLeft()
     {
         using var g = Race("LastManStand 3 3");
@@ -290,6 +306,63 @@ public class RaceTests
         Assert.True(car.CurrentSpeed > 70f && trails.Length == 2 && !trails.Any(t => t.enabled));
         g.Do("hold Brake", "wait 0.2");
         Assert.True(trails.All(t => t.enabled));
+    }
+
+    [Fact]
+    public void ABoostZoneThatRefusedACarsColourGivesItNitroWhenItComesBackInThatColour()
+    {
+        using var g = Race("TimeAttackMode 2 0 2");
+        var first = Car(0).Car;
+        var second = Car(1).Car;
+        // The first car takes the collectible's colour; the second passes the spent collectible and
+        // crosses the boost zone in its own colour, which the zone refuses.
+        DriveUntil(g, () => first.ColorController.CurrentColNr == 2, 10);
+        bool nitro = false;
+        for (float t = 0; second.ProgressTracker.Lap < 1 || second.ProgressTracker.LapProgress < 0.1f; t += 0.1f)
+        {
+            Assert.True(t < 20, "not past the boost zone");
+            g.Do("drive 0.1 1");
+            nitro |= second.IsCarUsingNitro;
+        }
+        Assert.False(nitro);
+        Assert.Equal(0, second.ColorController.CurrentColNr);
+        // A lap on it takes the colour and the zone gives it nitro.
+        for (float t = 0; !second.IsCarUsingNitro; t += 0.1f)
+        {
+            Assert.True(t < 40, "no nitro on the second lap");
+            g.Do("drive 0.1 1");
+        }
+        Assert.Equal((2, 2), (second.CurrentLap, second.ColorController.CurrentColNr));
+    }
+
+    [Fact]
+    public void AResetCarStaysImmuneWhileAnotherIsCloseAndAnEliminatedOneForGood()
+    {
+        int car = LayerMask.NameToLayer("Car"), notCollide = LayerMask.NameToLayer("CarNotCollide");
+        using (var g = Race("TimeAttackMode 2 0 2"))
+        {
+            var body = Car(0).Car.resetScript.filtredCollidersTab[0].gameObject;
+            // Put back on the road beside the second car, the first stays immune until that one
+            // drives off.
+            g.Do("press Reset", "wait 7");
+            Assert.Equal(notCollide, body.layer);
+            g.Do("drive 2 1", "wait 1");
+            Assert.Equal(car, body.layer);
+        }
+        using (var g = Race("LastManStand 2 1"))
+        {
+            var player = Car(0);
+            // Reset as often as the key allows until the bot's lap eliminates it (so within a
+            // reset's immunity): the elimination's immunity outlasts the reset's.
+            for (int i = 0; i < 200 && player.IsAlive; i++)
+            {
+                g.Do("press Reset", "wait 0.5");
+            }
+            Assert.False(player.IsAlive);
+            g.Do("wait 10");
+            Assert.Equal(notCollide, player.Car.resetScript.filtredCollidersTab[0].gameObject.layer);
+            Assert.Equal("Immune", player.Car.resetScript.filtredCollidersTab[0].GetComponent<MeshRenderer>().sharedMaterial.name);
+        }
     }
 
     [Fact]
