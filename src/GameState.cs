@@ -590,7 +590,11 @@ public class GameState : MonoBehaviour
                     globalHud.SetHudSettup(newHudSetup, CurrentMode.PlayersNr);
 
 
-                    cutsceneManager.GameplayCameras.Add(pCamera);
+                    // A scene without a cutscene manager starts the race at once (PerformStart).
+                    if (cutsceneManager)
+                    {
+                        cutsceneManager.GameplayCameras.Add(pCamera);
+                    }
                     if(photoModeManager != null)
                     {
                         photoModeManager.GameplayCamera = pCamera;
@@ -645,7 +649,10 @@ public class GameState : MonoBehaviour
 
                     AudioListeners[owner] = pCamera.GetComponentInChildren<FMODUnity.StudioListener>(true);
 
-                    cutsceneManager.GameplayCameras.Add(pCamera);
+                    if (cutsceneManager)
+                    {
+                        cutsceneManager.GameplayCameras.Add(pCamera);
+                    }
                     hud_Controll[owner].Minimap.RegisterEnviroMap(mapEnviroObj.TrackLayout, mapEnviroObj.Size, mapEnviroObj.MapPositionPivot, mapEnviroObj.MapScalePivot);
                     for (int carInfoIndex = 0; carInfoIndex < CarsList.Count; carInfoIndex++)
                     {
@@ -1029,7 +1036,7 @@ public class GameState : MonoBehaviour
             int finishedOrDead = 0;
             for (int i = 0; i < CarsList.Count; i++)
             {
-                if (CarsList[i].isFinished || !CarsList[i].IsAlive)
+                if (CarsList[i].CarOwner >= 0 && (CarsList[i].isFinished || !CarsList[i].IsAlive))
                 {
                     finishedOrDead += 1;
                     if (CarsList[i].Car.Hud != null)
@@ -1038,8 +1045,7 @@ public class GameState : MonoBehaviour
                     }
                 }
             }
-            // Bots count too, because the loop runs over all cars. A finished or dead bot adds to
-            // finishedOrDead the same way a player does.
+            // Only players count: bots (owners below 0) finish or die without ending the race.
             if (finishedOrDead == CurrentMode.PlayersNr)
             {
                 IsRaceEnding = true;

@@ -212,9 +212,24 @@ public class RaceTests
     }
 
     [Fact]
+    public void ATrackWithoutACutsceneStartsTheRaceAtOnce()
+    {
+        using var g = new TestGame();
+        g.RunToStartPanel();
+        RaceStart.Execute("race TimeAttackMode 1 0".Split(' '), TextWriter.Null);
+        Object.DestroyImmediate(GameObject.Find("CutsceneManager"));
+        State.cutsceneManager = null;
+        g.Do("press Submit", "wait 2.5");
+        // The player's HUD is made whole (its map marks the cars) and the countdown runs.
+        Assert.NotNull(Car(0).Car.MiniMapWorldObject.IconImage);
+        Assert.True(State.IsCountDownStart);
+        Assert.Empty(g.Errors);
+    }
+
+    [Fact]
     public void SplitScreenGivesEachPlayerHudCameraViewAndListenerAndTheirPadsRules()
     {
-        using var g = Race("TimeAttackMode 1 0 3", pads: 1);
+        using var g = Race("TimeAttackMode 1 1 3", pads: 1);
         var rects = new[] { new Rect(0, 0.5f, 0.5f, 0.5f), new Rect(0.5f, 0.5f, 0.5f, 0.5f), new Rect(0, 0, 1, 0.5f) };
         var rules = new[] { "inSingle_pad", "inSplitscreen_p1", "inSplitscreen_p2" };
         for (int p = 0; p < 3; p++)
@@ -227,7 +242,13 @@ public class RaceTests
             Assert.Equal(p, State.AudioListeners[p].ListenerNumber);
             Assert.Equal(rules[p], Rewired.RewiredHost.AppliedRuleSets(p).Single().name);
         }
-        g.Do("drive 40 0", "drive 40 1", "drive 40 2");
+        // The bot finishing first ends the race for none of the players still on the road.
+        g.Do("wait 60");
+        Assert.True(Car(-1).isFinished);
+        g.Do("drive 40 0", "drive 40 1");
+        Assert.False(State.IsRaceEnding);
+        g.Do("drive 40 2");
+        Assert.True(State.IsRaceEnding);
         Assert.All(Enumerable.Range(0, 3), p => Assert.True(Car(p).isFinished));
         g.Do("press Submit", "wait 1");
         var board = Show("RaceBoardPanel");
