@@ -335,7 +335,11 @@ public class CarsRecorder : MonoBehaviour
             while (_playerFrameTimer > nextFrame.timeStamp)
             {
                 if (!IncreaseFrame())
+                {
+                    // The timer starts the next lap with the timestamps, less the lap just played.
+                    _playerFrameTimer -= GhostPlayList[GhostPlayList.Count - 1].timeStamp;
                     break;
+                }
             }
             // Interpolation fraction: with frames at 1.0 and 1.0625 and the timer at 1.03, this
             // gives 0.03 / 0.0625 = 0.48.

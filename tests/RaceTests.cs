@@ -203,6 +203,12 @@ public class RaceTests
             g.Do("drive 5");
             Assert.True(Vector3.Distance(at, ghost.transform.position) > 100f);
             Assert.Contains(saved.RecordedTab, f => Vector3.Distance(f.position, ghost.transform.position) < 5f);
+            // While the player stands, the ghost ends its lap and drives the next one.
+            g.Do("wait 40");
+            at = ghost.transform.position;
+            g.Do("wait 5");
+            Assert.True(Vector3.Distance(at, ghost.transform.position) > 100f);
+            Assert.Contains(saved.RecordedTab, f => Vector3.Distance(f.position, ghost.transform.position) < 5f);
 
             g.Do("drive 55", "press Submit", "wait 1");
             var board = Show("RaceBoardPanel");
