@@ -53,6 +53,11 @@ public class BootTests
         game.RunToStartPanel();
         var oldMenu = game.Menu;
         Assert.Null(MELMERENSceneManager.LoadScene(Game.MainMenuSceneIndex));
+        // Asked for again as the current scene, it stays loaded and current.
+        Assert.Null(MELMERENSceneManager.LoadScene(Game.MainMenuSceneIndex, true));
+        Host.Run(0.1f);
+        Assert.True(oldMenu != null);
+        Assert.Equal(Game.MainMenuSceneIndex, MELMERENSceneManager.CurrentScene);
         int ticks = 0, confirmed = 0;
         TickingMachine.Tick += _ => ticks++;
         MELMERENSceneManager.LoadingConfirmed += _ => confirmed++;

@@ -79,8 +79,8 @@ namespace WeldaVan.Application
         public static AsyncOperation LoadScene(int buildIndex, bool makeCurrentScene = false, bool awaitConfirmation = false)
         {
             // The previous current scene is unloaded with an empty continuation before the new one
-            // takes its place.
-            if (makeCurrentScene && CurrentScene >= 0)
+            // takes its place; asked for again, the current scene stays.
+            if (makeCurrentScene && CurrentScene >= 0 && CurrentScene != buildIndex)
             {
                 UnloadScene(CurrentScene, () => {});
             }
@@ -88,7 +88,8 @@ namespace WeldaVan.Application
             {
                 CurrentScene = buildIndex;
             }
-            if (awaitConfirmation)
+            // A scene already loaded starts no batch, so it leaves no confirmation for a later one.
+            if (awaitConfirmation && !SceneManager.GetSceneByBuildIndex(buildIndex).isLoaded)
             {
                 _instance._awaitConfirmation = true;
             }
