@@ -55,10 +55,10 @@ public class SkipNonInteractable : MonoBehaviour
                     // interactable, otherwise the selection stays put.
                     StartCoroutine(DelaySelect(m_Selectable.navigation.selectOnRight));
                 }
-                else
+                else if (m_Selectable.navigation.selectOnLeft != null)
                 {
                     // With no neighbour in the pressed direction, the selection jumps to the
-                    // opposite neighbour, which must then exist.
+                    // opposite neighbour, if there is one.
                     mainMenu.SetButtonSelected(m_Selectable.navigation.selectOnLeft.gameObject);
                 }
             }
@@ -68,7 +68,7 @@ public class SkipNonInteractable : MonoBehaviour
 				{
                     StartCoroutine(DelaySelect(m_Selectable.navigation.selectOnLeft));
                 }
-                else
+                else if (m_Selectable.navigation.selectOnRight != null)
                 {
                     mainMenu.SetButtonSelected(m_Selectable.navigation.selectOnRight.gameObject);
                 }
@@ -79,7 +79,7 @@ public class SkipNonInteractable : MonoBehaviour
                 {
                     StartCoroutine(DelaySelect(m_Selectable.navigation.selectOnUp));
                 }
-                else
+                else if (m_Selectable.navigation.selectOnDown != null)
                 {
                     mainMenu.SetButtonSelected(m_Selectable.navigation.selectOnDown.gameObject);
                 }
@@ -90,7 +90,7 @@ public class SkipNonInteractable : MonoBehaviour
                 {
                     StartCoroutine(DelaySelect(m_Selectable.navigation.selectOnDown));
                 }
-                else
+                else if (m_Selectable.navigation.selectOnUp != null)
                 {
                     mainMenu.SetButtonSelected(m_Selectable.navigation.selectOnUp.gameObject);
                 }

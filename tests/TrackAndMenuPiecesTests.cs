@@ -122,6 +122,10 @@ public class TrackAndMenuPiecesTests
         Assert.Equal("ButtonChallengeCar", EventSystem.current.currentSelectedGameObject.name);
         g.Do("release Vertical", "wait 0.3");
         Assert.Equal("ButtonPlayChallenge", EventSystem.current.currentSelectedGameObject.name);
+        // Left or right on it, with no neighbour either side, leaves it where it is.
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("ButtonChallengeCar"));
+        g.Do("press Horizontal", "wait 0.3");
+        Assert.Equal("ButtonChallengeCar", EventSystem.current.currentSelectedGameObject.name);
         Assert.Empty(g.Errors);
     }
 }
