@@ -198,7 +198,8 @@ public class MenuCameraScript : MonoBehaviour
 
             }
             // The browsing position is mapped through CarGarageIndexes, so the position and the
-            // shown car index can differ; stats, unlock state and tuning use the position.
+            // shown car index can differ; stats use the shown car, unlock state and tuning the
+            // position.
             MoveToNumber(CarGarageIndexes[CurrentCameraPosNr]);
         }
     }
@@ -255,19 +256,19 @@ public class MenuCameraScript : MonoBehaviour
         {
             CountryText.text = LevelParameters.instance.CarStatsTab[Nr].Country;
             // Horsepower is shown as torque divided by 35 and rounded up, e.g. 3500 gives "100KM".
-            PowerText.text = Mathf.CeilToInt(BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[CurrentCameraPosNr], "torque") / 35).ToString() + "KM";
-            WeightText.text = BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[CurrentCameraPosNr], "mass").ToString();
-            DriveText.text = BalanceManager.GetCarsBalanceStringValue(menuController.CarNames[CurrentCameraPosNr], "driveType");
+            PowerText.text = Mathf.CeilToInt(BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[Nr], "torque") / 35).ToString() + "KM";
+            WeightText.text = BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[Nr], "mass").ToString();
+            DriveText.text = BalanceManager.GetCarsBalanceStringValue(menuController.CarNames[Nr], "driveType");
             if (LevelParameters.SelectedSpeedType == 0)
             {
                 DistanceText.text = string.Format("{0}km", LevelParameters.PlayerOwned_CarsTuningTab(Nr).Distance);
-                VmaxText.text = BalanceManager.GetCarsBalanceStringValue(menuController.CarNames[CurrentCameraPosNr], "topSpeed") + "km/h";
+                VmaxText.text = BalanceManager.GetCarsBalanceStringValue(menuController.CarNames[Nr], "topSpeed") + "km/h";
             }
             else
             {
                 // Converts by dividing by 1.6, e.g. 160 km shows as "100mi" and 160 km/h as "100mph".
                 DistanceText.text = string.Format("{0}mi", (LevelParameters.PlayerOwned_CarsTuningTab(Nr).Distance) / 1.6f);
-                VmaxText.text = Mathf.RoundToInt(BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[CurrentCameraPosNr], "topSpeed") / 1.6f) + "mph";
+                VmaxText.text = Mathf.RoundToInt(BalanceManager.GetCarsBalanceFloatValue(menuController.CarNames[Nr], "topSpeed") / 1.6f) + "mph";
             }
             RacesText.text = LevelParameters.PlayerOwned_CarsTuningTab(Nr).Races.ToString();
             PodiumsText.text = LevelParameters.PlayerOwned_CarsTuningTab(Nr).Podiums.ToString();
