@@ -471,6 +471,7 @@ public class VisualTuningPanelController : MonoBehaviour
         {
             return;
         }
+        lastMove = Time.time + inputCooldownTime;
 
         if (UpDownSwitcher(value, ref CurrentPart, currentCar.TuningSlots[CurrentSlot].Parts.Length - 1, 0))
         {
