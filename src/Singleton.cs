@@ -5,16 +5,18 @@ public class Singleton : MonoBehaviour
     public bool Created;
 
     /// <summary>
-    /// Finds the first object sharing this name. If it is already created and is another object, it
-    /// is destroyed, and this object persists only once.
+    /// Looks at every singleton sharing this name (a name lookup may return this object itself).
+    /// One already created that is another object is destroyed, and this object persists only once.
     /// </summary>
     protected virtual void Awake()
     {
-        GameObject look = GameObject.Find(gameObject.name);
-        if(look.GetComponent<Singleton>().Created == true)
+        foreach (Singleton look in FindObjectsOfType<Singleton>())
         {
-            if(gameObject != look)
-            Destroy(look);
+            if(look.gameObject.name == gameObject.name && look.Created == true)
+            {
+                if(gameObject != look.gameObject)
+                Destroy(look.gameObject);
+            }
         }
 
 
