@@ -54,7 +54,7 @@ public class MenuCameraSwitch : MonoBehaviour
         // No wrapping here, unlike the garage: stepping stops at the first and last event.
         if (this.isActiveAndEnabled && currentNr != SceneManagment.instance.GrandPrix_RaceContionTab.Length - 1)
         {
-            MoveToNumber(currentNr + 1);
+            SetNumber(currentNr + 1);
         }
     }
 
@@ -62,7 +62,7 @@ public class MenuCameraSwitch : MonoBehaviour
     {
         if (this.isActiveAndEnabled && currentNr != 0)
         {
-            MoveToNumber(currentNr - 1);
+            SetNumber(currentNr - 1);
         }
     }
 

@@ -353,7 +353,7 @@ public class TrackDetailsPanelController : MonoBehaviour
 
             // This check mirrors the tie in ChangeLaps: laps = bots + (players - 1), clamped to at
             // least 1. Raising bots stops once the laps would pass maxLaps.
-            if (UpDown && LevelParameters.SelectedBotsNr + (LevelParameters.SelectedPlayers - 1) > mainMenuController.maxLaps)
+            if (UpDown && LevelParameters.SelectedBotsNr + 1 + (LevelParameters.SelectedPlayers - 1) > mainMenuController.maxLaps)
             {
                 return;
             }

@@ -131,7 +131,7 @@ public class UIText : MonoBehaviour
 			val.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
-			}, 1f, effectDuration / 4f));
+			}, 0f, effectDuration / 4f));
 			// Pulse scales the text transform even when a CanvasGroup drives alpha, so textTrans
 			// must exist, which needs a Text on this object at Awake.
 			val.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
@@ -140,8 +140,8 @@ public class UIText : MonoBehaviour
 				OurGroup.alpha = x;
 			}, 1f, effectDuration / 4f));
 			val.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
-			// In the group branch this is the only step that fades out; the other alpha steps hold
-			// at 1, so the group blinks once while the text colour branch blinks twice.
+			// The group fades out on the first and third steps and back in on the others, so it
+			// blinks twice, as the text colour branch does.
 			val.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
