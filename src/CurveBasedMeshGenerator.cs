@@ -72,14 +72,18 @@ public class CurveBasedMeshGenerator : MonoBehaviour
     private GameObject updateModeElement = null;
 
     /// <summary>
-    /// Destroys every child of this object, not only the newest. It walks from the last index down
-    /// so the indices still to visit stay valid while children are removed.
+    /// Destroys every child of this object, not only the newest, and the mesh last built. It walks
+    /// from the last index down so the indices still to visit stay valid while children are removed.
     /// </summary>
     private void DeleteLastElement()
     {
         for (int i = this.transform.childCount - 1; i >= 0; i--)
         {
             DestroyImmediate(this.transform.GetChild(i).gameObject);
+        }
+        if (mesh != null)
+        {
+            DestroyImmediate(mesh);
         }
         deleteLastElement = false;
     }
@@ -194,8 +198,8 @@ public class CurveBasedMeshGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Validates inputs and, as a side effect, fills sourceFilter and sourceRend and clamps
-    /// toPoint. Returns false after logging the first problem found.
+    /// Validates inputs and, as a side effect, fills sourceFilter, sourceRend and sourceMaterial and
+    /// clamps toPoint. Returns false after logging the first problem found.
     /// </summary>
     private bool InitialCheck()
     {
@@ -216,6 +220,7 @@ public class CurveBasedMeshGenerator : MonoBehaviour
             {
                 Debug.LogError("No Meshfilter or MeshRenderer in source file"); return false;
             }
+            sourceMaterial = sourceRend.sharedMaterial;
         }
         // At least two points are needed to form a segment.
         if (curve.Points.Count < 2) { Debug.LogError("less than 2 points in curve"); return false; }
@@ -332,7 +337,7 @@ public class CurveBasedMeshGenerator : MonoBehaviour
 
         sourceMesh = sourceFilter.sharedMesh;
         sourceVertices = sourceMesh.vertices;
-        sourceRendBox = sourceRend.bounds;
+        sourceRendBox = sourceMesh.bounds;
 
         // Finds the template's z range in mesh space. The first vertex seeds both ends, so the
         // else-if never misses a value.
@@ -354,25 +359,24 @@ public class CurveBasedMeshGenerator : MonoBehaviour
         {
             // Net effect per axis is (v - boundsCenter) * RoadWidth / 2. A vertex 3 units right of
             // centre lands 1.5 units right with RoadWidth 1, and 3 units right with RoadWidth 2.
-            // An axis with zero extent divides by zero here.
-            Vector3 normalizedVertices = new Vector3((sourceVertices[i].x - sourceRendBox.center.x) / sourceRendBox.extents.x,
-                                        (sourceVertices[i].y - sourceRendBox.center.y) / sourceRendBox.extents.y,
-                                        (sourceVertices[i].z - sourceRendBox.center.z) / sourceRendBox.extents.z);
+            // An axis with zero extent (a flat template) gives 0 there.
+            Vector3 normalizedVertices = new Vector3((sourceVertices[i].x - sourceRendBox.center.x) / Mathf.Max(sourceRendBox.extents.x, Mathf.Epsilon),
+                                        (sourceVertices[i].y - sourceRendBox.center.y) / Mathf.Max(sourceRendBox.extents.y, Mathf.Epsilon),
+                                        (sourceVertices[i].z - sourceRendBox.center.z) / Mathf.Max(sourceRendBox.extents.z, Mathf.Epsilon));
             Vector3 scaledVertex = new Vector3(CurveCoordinates[0].x + sourceRendBox.extents.x * RoadWidth / 2f * normalizedVertices.x,
                                                 CurveCoordinates[0].y + sourceRendBox.extents.y * RoadWidth / 2f * normalizedVertices.y,
                                                 CurveCoordinates[0].z + sourceRendBox.extents.z * RoadWidth / 2f * normalizedVertices.z);
             scaledVertices.Add(scaledVertex);
             // Begin wins when a vertex is near both ends, so a template shallower than
             // PointMatchEpsilon puts every vertex in the begin cap. The builders index
-            // beginEndIndexes by vertex, so every template vertex must fall within
-            // PointMatchEpsilon of one end.
-            if (Mathf.Abs(sourceVertices[i].z - minZ) < PointMatchEpsilon)
+            // beginEndIndexes by vertex, so a vertex near neither end joins the nearer one.
+            if (Mathf.Abs(sourceVertices[i].z - minZ) < PointMatchEpsilon || sourceVertices[i].z - minZ < maxZ - sourceVertices[i].z)
             {
                 DivideBeginDebugList.Add(sourceVertices[i]);
                 beginInd.Add(i);
                 beginEndIndexes.Add(true);
             }
-            else if (Mathf.Abs(sourceVertices[i].z - maxZ) < PointMatchEpsilon)
+            else
             {
                 DivideEndDebugList.Add(sourceVertices[i]);
                 endInd.Add(i);

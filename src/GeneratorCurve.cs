@@ -41,27 +41,27 @@ public class GeneratorCurve : MonoBehaviour
         Points = transform.GetAllChildren();
 
         // One-shot toggle that reads CurveCoordinates from the last Update, so curve update mode
-        // must have run first. Both lines face back toward the neighbouring sample, and a closed
-        // loop places no finish line.
+        // must have run first. Both lines face back along the curve, against the direction of
+        // travel, and a closed loop places no finish line. The curve is in this object's space.
         if (setStartLine)
         {
             setStartLine = false;
             Vector3 direction;
             if (startLinePrefab != null)
             {
-                startLinePrefab.position = CurveCoordinates[0];
+                startLinePrefab.position = transform.TransformPoint(CurveCoordinates[0]);
                 direction = (CurveCoordinates[0] - CurveCoordinates[1]).normalized;
                 Quaternion rotB = default(Quaternion);
                 rotB.SetLookRotation(direction);
-                startLinePrefab.rotation = rotB * CurveCoordinatesRot[0];
+                startLinePrefab.rotation = transform.rotation * rotB * CurveCoordinatesRot[0];
             }
             if (ClosedLoop == false && finishLinePrefab != null)
             {
-                finishLinePrefab.position = CurveCoordinates[CurveCoordinates.Length - 1];
+                finishLinePrefab.position = transform.TransformPoint(CurveCoordinates[CurveCoordinates.Length - 1]);
                 direction = (CurveCoordinates[CurveCoordinates.Length - 2] - CurveCoordinates[CurveCoordinates.Length - 1]).normalized;
                 Quaternion rotB = default(Quaternion);
                 rotB.SetLookRotation(direction);
-                finishLinePrefab.rotation = rotB * CurveCoordinatesRot[CurveCoordinates.Length - 1];
+                finishLinePrefab.rotation = transform.rotation * rotB * CurveCoordinatesRot[CurveCoordinates.Length - 1];
             }
         }
     }
@@ -94,16 +94,16 @@ public class GeneratorCurve : MonoBehaviour
             for (int current = 0; current < Points.Count - limit; current++)
             {
                 p0 = Points[current].localPosition;
-                q0 = Points[current].rotation;
+                q0 = Points[current].localRotation;
                 if (ClosedLoop && current == Points.Count - limit - 1)
                 {
                     p1 = Points[0].localPosition;
-                    q1 = Points[0].rotation;
+                    q1 = Points[0].localRotation;
                 }
                 else
                 {
                     p1 = Points[current + 1].localPosition;
-                    q1 = Points[current + 1].rotation;
+                    q1 = Points[current + 1].localRotation;
                 }
                 if (current == 0)
                 {
@@ -168,13 +168,13 @@ public class GeneratorCurve : MonoBehaviour
                     // plane, tilted by the interpolated rotation.
                     Vector3 end = p + (Vector3.Cross(np, Vector3.up).normalized);
                     Vector3 start = p - (Vector3.Cross(np, Vector3.up).normalized);
-                    Debug.DrawLine((currQ * (end - p) + p), (currQ * (start - p) + p), Color.red);
+                    Debug.DrawLine(transform.TransformPoint(currQ * (end - p) + p), transform.TransformPoint(currQ * (start - p) + p), Color.red);
                     CurveCoordinatesRot[(current * CurveResolution) + i] = currQ;
                 }
             } 
             for (int i = 0; i < CurveCoordinates.Length - 1; i++)
             {
-                Debug.DrawLine(CurveCoordinates[i], CurveCoordinates[i + 1], lineColor);
+                Debug.DrawLine(transform.TransformPoint(CurveCoordinates[i]), transform.TransformPoint(CurveCoordinates[i + 1]), lineColor);
             }
         }
     }//Update

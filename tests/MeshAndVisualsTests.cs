@@ -74,13 +74,18 @@ public class MeshAndVisualsTests
         Kit.Set(curve, "CurveResolution", 4);
         curve.Points = curve.transform.GetAllChildren(); // the editor's OnValidate fills and saves this list
 
+        // The template stands where the modeller left it, turned and scaled; its material fills the
+        // generator's.
         var source = Kit.Obj("RoadTemplate");
+        source.transform.position = new Vector3(40, 3, -20);
+        source.transform.rotation = Quaternion.Euler(0, 30, 0);
+        source.transform.localScale = Vector3.one * 2;
         source.AddComponent<MeshFilter>().sharedMesh = Slab();
-        source.AddComponent<MeshRenderer>();
+        source.AddComponent<MeshRenderer>().sharedMaterial = roadMaterial;
 
         var road = Kit.Add<CurveBasedMeshGenerator>("Asphalt Road", site);
         var zone = Kit.Add<CurveBasedMeshGenerator>("BoostZone", site);
-        var fields = new Dictionary<string, object> { ["createElement"] = true, ["curve"] = curve, ["RoadWidth"] = 3f, ["sourceGO"] = source, ["sourceMaterial"] = roadMaterial, ["asphaltMaterial"] = asphalt };
+        var fields = new Dictionary<string, object> { ["createElement"] = true, ["curve"] = curve, ["RoadWidth"] = 3f, ["sourceGO"] = source, ["asphaltMaterial"] = asphalt };
         foreach (var f in fields) { Kit.Set(road, f.Key, f.Value); Kit.Set(zone, f.Key, f.Value); }
         Kit.Set(road, "imTrackElement", true);
         Kit.Set(road, "EmptyGeneratorElement", Element("RoadElement", false));
@@ -158,5 +163,61 @@ public class MeshAndVisualsTests
         }
         Assert.True(car.IsCarUsingNitro);
         Assert.Equal(0, car.ColorController.CurrentColNr);
+    }
+
+    [Fact]
+    public void CurveBasedMeshGenerator_InUpdateModeTakesAFlatTemplateWithMidVerticesOnATurnedSiteAndFreesItsOldMesh()
+    {
+        // A flat 10 x 10 plate with a row of vertices 2 from its front edge, on a curve and generator
+        // under a moved and turned site, rebuilt every frame.
+        using var g = new TestGame();
+        var site = Kit.Obj("Generated").transform;
+        site.position = new Vector3(100, 5, 50);
+        site.rotation = Quaternion.Euler(0, 90, 0);
+        var curve = Kit.Add<GeneratorCurve>("Curve", site);
+        foreach (var p in new[] { new Vector3(0, 0, 0), new Vector3(30, 0, 0), new Vector3(60, 0, -30) })
+        {
+            Kit.Obj("Point", curve.transform).transform.localPosition = p;
+        }
+        Kit.Set(curve, "updateMode", true);
+        Kit.Set(curve, "CurveResolution", 4);
+        curve.Points = curve.transform.GetAllChildren();
+        var v = new List<Vector3>();
+        foreach (float z in new[] { -5f, -3f, 5f })
+            foreach (float x in new[] { -5f, 5f })
+                v.Add(new Vector3(x, 0, z));
+        var plate = new Mesh { vertices = v.ToArray(), uv = v.Select(p => new Vector2(p.x, p.z)).ToArray(), triangles = new[] { 0, 2, 3, 0, 3, 1, 2, 4, 5, 2, 5, 3 } };
+        plate.RecalculateNormals();
+        var source = Kit.Obj("PlateTemplate");
+        source.AddComponent<MeshFilter>().sharedMesh = plate;
+        source.AddComponent<MeshRenderer>();
+        var road = Kit.Add<CurveBasedMeshGenerator>("Road", site);
+        var fields = new Dictionary<string, object> { ["updateMode"] = true, ["imTrackElement"] = true, ["curve"] = curve, ["RoadWidth"] = 3f, ["sourceGO"] = source, ["EmptyGeneratorElement"] = Element("RoadElement", false) };
+        foreach (var f in fields) Kit.Set(road, f.Key, f.Value);
+        g.Do("wait 0.02");
+        var first = road.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+        g.Do("wait 0.02");
+        Assert.Empty(g.Errors);
+
+        // The mid row joins the nearer (front) edge: each copy has its front four vertices across
+        // curve point s and its back two across point s + 1, level, 15 wide, square to the curve.
+        var c = curve.CurveCoordinates;
+        var mesh = road.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+        var mv = mesh.vertices;
+        Assert.Equal(7 * 6, mv.Length);
+        for (int s = 0; s < 7; s++)
+        {
+            for (int pair = 0; pair < 3; pair++)
+            {
+                Vector3 left = mv[s * 6 + 2 * pair], right = mv[s * 6 + 2 * pair + 1];
+                Vector3 point = c[s + (pair == 2 ? 1 : 0)], ahead = c[s + 1] - c[s];
+                Assert.True(((left + right) * 0.5f - point).magnitude < 1e-3f, $"segment {s} row {pair}");
+                Assert.Equal(15f, (right - left).magnitude, 3);
+                Assert.Equal(0f, (right - left).y, 3);
+                Assert.Equal(0f, Vector3.Dot((right - left).normalized, ahead.normalized) * (pair == 2 ? 0 : 1), 3);
+            }
+        }
+        // The mesh of the frame before is destroyed with its element.
+        Assert.True(first == null && mesh != null);
     }
 }
