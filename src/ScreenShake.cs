@@ -42,6 +42,7 @@ public class ScreenShake : MonoBehaviour {
 		if (shakeDuration < 0.1f || !isShaking)
 		{
 			startDuration = duration;
+			shakeDuration = duration;
 		}
 
         changeX = newChangeX;
@@ -53,6 +54,12 @@ public class ScreenShake : MonoBehaviour {
 		{
 			StartCoroutine(ShakeRot());
 		}
+	}
+
+	// Deactivating the object stops the coroutine; this clears its state and rests the element.
+	void OnDisable()
+	{
+		StopShake();
 	}
 
 	public void StopShake()
@@ -72,8 +79,7 @@ public class ScreenShake : MonoBehaviour {
 		shakePercentage = 1.0f;
 		rotationAmount = Vector3.zero;
 
-		// Runs only while shakeDuration is above zero; it is not set here, so it must be given
-		// before the call or nothing moves.
+		// Runs only while shakeDuration, set by PlayShake, is above zero.
 		while (shakeDuration > 0.005f) {
 			// Strength fades linearly: with startDuration 1 and 0.25 left, the amount is a quarter
 			// of startAmount.

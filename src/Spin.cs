@@ -7,7 +7,7 @@ public class Spin : MonoBehaviour
     public Vector3 localAxis;//Object local axis.
 
     /// <summary>
-    /// Fixed once from the first frame's delta time; later frames reuse it.
+    /// Set from each frame's delta time, so the speed holds at any frame rate.
     /// </summary>
     protected float turnDegPerFrame;//degree turned per frame. 
 
@@ -22,6 +22,7 @@ public class Spin : MonoBehaviour
     /// </summary>
     public void Update()
     {
+        this.turnDegPerFrame = this.turnDegPerSec * Time.deltaTime;
         //rotate the object by use the speed of degree per frame.
         transform.Rotate(this.localAxis, this.turnDegPerFrame);
     }

@@ -51,6 +51,12 @@ public class TrackAndMenuPiecesTests
         float angle = fan.localEulerAngles.y;
         g.Do("wait 0.25");
         Assert.Equal(90f, Mathf.DeltaAngle(angle, fan.localEulerAngles.y), 1);
+        angle = fan.localEulerAngles.y;
+        for (int i = 0; i < 5; i++)
+        {
+            Host.Step(0.05f); // 20 frames a second
+        }
+        Assert.Equal(90f, Mathf.DeltaAngle(angle, fan.localEulerAngles.y), 1);
         Assert.True(!lamp.enabled && billboardLights.activeSelf && Find<VisualEffect>("TunnelDust").playRate == 0.3f);
         var collectible = GameObject.Find("ColorCollectible").transform.position;
         Assert.True(Spread("GlowLinear", collectible) < 0.5f && Spread("GlowMove", collectible) < 1f && Spread("Swirl", mixer.transform.position) < 0.5f);
@@ -84,15 +90,23 @@ public class TrackAndMenuPiecesTests
         Assert.Equal(home, crate.position);
         Assert.Equal(9, trap.Priority);
 
-        // ScreenShake (no script calls it) rocks the arm while its time runs, then rests it.
+        // ScreenShake (no script calls it) rocks the arm while its time runs, then rests it; the
+        // rig turned off mid-shake rests it too and shakes again when on.
         var shake = GameObject.Find("PlayerCamera(Clone)").GetComponent<ScreenShake>();
         var arm = Kit.Get<Transform>(shake, "ElementToShake");
-        shake.shakeDuration = 0.5f;
         shake.PlayShake(1f, 0.5f, true, true);
         g.Do("wait 0.2");
         Assert.NotEqual(Quaternion.identity, arm.localRotation);
         g.Do("wait 0.5");
         Assert.Equal(Quaternion.identity, arm.localRotation);
+        shake.PlayShake(1f, 0.5f, true, true);
+        g.Do("wait 0.2");
+        shake.gameObject.SetActive(false);
+        shake.gameObject.SetActive(true);
+        Assert.Equal(Quaternion.identity, arm.localRotation);
+        shake.PlayShake(1f, 0.5f, true, true);
+        g.Do("wait 0.2");
+        Assert.NotEqual(Quaternion.identity, arm.localRotation);
         Assert.Empty(g.Errors);
     }
 
