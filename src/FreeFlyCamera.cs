@@ -186,10 +186,11 @@ public class FreeFlyCamera : MonoBehaviour
         if (Vector3.Distance(m_Transform.position + (p * 5), car_Transform.position) < maxDistanceFromCar && p != Vector3.zero && Vector3.Distance(testPos1, testPos2) < MaxCarYDif)
         {
          
-            // Velocity is replaced each frame, not added to. With Steering 1, deltaTime 0.016 and
-            // RightLeftSpeed 2, p is 0.032, and fastFactor 25 gives 0.8 units per second.
+            // Velocity is replaced each frame, not added to. p is this frame's step, so it is taken
+            // back to a 1/60 s frame (the default frame limit): with Steering 1 and RightLeftSpeed 2,
+            // fastFactor 25 gives 0.83 units per second at any frame rate.
             RB.velocity = Vector3.zero;
-            RB.velocity = RB.velocity + (p * fastFactor);
+            RB.velocity = RB.velocity + (p * fastFactor / (Time.deltaTime * 60f));
         }
         else
         {

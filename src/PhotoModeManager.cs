@@ -105,6 +105,12 @@ public class PhotoModeManager : MonoBehaviour
         SwitchOFF();
     }
 
+    // SwitchOFF leaves the tick handler while the UI is hidden; it goes with the object.
+    private void OnDestroy()
+    {
+        SGP.TickingMachine.TickNonPause -= TickWithPause;
+    }
+
     #region Freeze section
 
     /// <summary>
@@ -344,7 +350,7 @@ public class PhotoModeManager : MonoBehaviour
             pauseMenuController.gameObject.SetActive(true);
 
             // Unsubscribing inside the guard means a hidden-UI exit leaves TickWithPause
-            // subscribed.
+            // subscribed until OnDestroy.
             SGP.TickingMachine.TickNonPause -= TickWithPause;
 
             isFreeze = false;

@@ -86,6 +86,15 @@ public class PauseTests
         var from = fly.position;
         g.Do("hold Photomode_Vertical 1", "wait 1", "release Photomode_Vertical", "wait 0.1");
         Assert.InRange(Vector3.Dot(fly.position - from, fly.forward), 0.5f, 1.5f);
+        // The same second at 30 frames a second flies as far.
+        from = fly.position;
+        g.Do("hold Photomode_Vertical 1");
+        for (int i = 0; i < 30; i++)
+        {
+            Host.Step(1f / 30f);
+        }
+        g.Do("release Photomode_Vertical", "wait 0.1");
+        Assert.InRange(Vector3.Dot(fly.position - from, fly.forward), 0.5f, 1.5f);
 
         g.Do("press CameraBack");
         Assert.Empty(Show("PhotoMode"));
@@ -102,6 +111,11 @@ public class PauseTests
         Assert.False(State.IsPhotomode);
         Assert.True(TickingMachine.isPause);
         Assert.Equal("PAUSE", Show("PauseMenu")[0]);
+
+        // Quitting the game with the photo UI hidden takes photo mode's tick handler with it.
+        g.Do("click PhotoModeButton", "wait 0.1", "press CameraBack");
+        g.Quit();
+        Assert.DoesNotContain(TickingMachine.TickNonPause?.GetInvocationList() ?? new System.Delegate[0], d => d.Target is PhotoModeManager);
         Assert.Empty(g.Errors);
     }
 
