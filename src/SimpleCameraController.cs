@@ -173,8 +173,8 @@ using UnityEngine;
             if (!CanMoveFlag) return vector;
             if (this.CanUseMouse && Input.GetMouseButton(2))
             {
-                float x = 0f;
-                float y = 0f;
+                float x = axis.x * this._MoveMouseSensitivity;
+                float y = axis.y * this._MoveMouseSensitivity;
 				if (this.invertMouseMoveX)
 				{
 					x *= -1f;
@@ -247,8 +247,8 @@ using UnityEngine;
 			m_InterpolatingCameraState.UpdateTransform(base.transform);
 			if (this.CanUseMouse)
 			{
-                // Pivot rotation only updates _currentRotation. The transform itself is only set
-                // in the left-button branch.
+                // Both branches turn the transform to _currentRotation, eased toward the mouse's
+                // pitch and yaw.
                 if (this.CanRotateAroundClickPoint)
                 {
                     if (Input.GetMouseButton(1) )
@@ -267,12 +267,13 @@ using UnityEngine;
                         _rotationX += num2;
                         Vector3 vector2 = new Vector3(_rotationX, _rotationY);
                         _currentRotation = Vector3.SmoothDamp(_currentRotation, vector2, ref _smoothVelocity, _pivotSmoothTime);
+                        this.transform.localEulerAngles = _currentRotation;
                     }
                 }
                 else if (Input.GetMouseButton(0))
 				{
-                    float y = 0f;
-                    float x = 0f;
+                    float y = axis.x * this._mouseSensitivity;
+                    float x = axis.y * this._mouseSensitivity;
 					if (invertLookAroundX)
 					{
 						x *= -1f;
