@@ -18,8 +18,9 @@ public class CameraFollowTrap : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         // Priority 15 and then 9 are meant to sit above and below the default camera's priority.
-        // Each entry schedules another Stop.
+        // Each entry moves the Stop to 10 s after it.
         vCam.Priority = 15;
+        CancelInvoke("Stop");
         Invoke("Stop",10f);
     }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 //It doesn't have Mesh Collider's 'cookingOptions'. Some concave mesh's collider goes wrong.
 
 
-//Make sure mesh has MeshCollider
+//A MeshCollider, if there is one, gets the flipped mesh
 [RequireComponent(typeof(MeshFilter))]
 public class ReverseNormals : MonoBehaviour
 {
@@ -41,7 +41,8 @@ public class ReverseNormals : MonoBehaviour
             }
         }
         // The collider gets the flipped mesh, so its faces match what is drawn.
-        GetComponent<MeshCollider>().sharedMesh = filter.mesh;
+        if (GetComponent<MeshCollider>() != null)
+            GetComponent<MeshCollider>().sharedMesh = filter.mesh;
     }
 
 }

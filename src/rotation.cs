@@ -34,6 +34,7 @@ public class rotation : MonoBehaviour
      */
     public void clickOn()
     {
+        CancelInvoke("rotate");
         InvokeRepeating("rotate", 0f, 0.0167f);
 
     }
