@@ -229,6 +229,7 @@ public class CarSoundsController : MonoBehaviour
         {
             // Create new instance of the same sounds so if one sounds will be played
             // twice in some time (but still be  playing), there will be some overlap visible
+            CarHit_WallSound.release();
             CarHit_WallSound = RuntimeManager.CreateInstance(carHitWallPatch);
 
             RuntimeManager.AttachInstanceToGameObject(CarHit_WallSound, thisTransform, thisRigidbody);
@@ -261,6 +262,7 @@ public class CarSoundsController : MonoBehaviour
         {
             // Create new instance of the same sounds so if one sounds will be played
             // twice in some time (but still be  playing), there will be some overlap visible
+            CarHit_CarSound.release();
             CarHit_CarSound = RuntimeManager.CreateInstance(carHitCarPatch);
 
             RuntimeManager.AttachInstanceToGameObject(CarHit_CarSound, thisTransform, thisRigidbody);
@@ -291,6 +293,7 @@ public class CarSoundsController : MonoBehaviour
         {
             // Create new instance of the same sounds so if one sounds will be played
             // twice in some time (but still be  playing), there will be some overlap visible
+            CarHit_GroundSound.release();
             CarHit_GroundSound = RuntimeManager.CreateInstance(carHitGroundPath);
 
             RuntimeManager.AttachInstanceToGameObject(CarHit_GroundSound, thisTransform, thisRigidbody);
@@ -323,6 +326,7 @@ public class CarSoundsController : MonoBehaviour
             WheelsOnSidewallCounter++;
             if (isStopped && WheelsOnSidewallCounter == 1)
             {
+                sidewallSound.release();
                 sidewallSound = RuntimeManager.CreateInstance(sideWallPatch);
                 RuntimeManager.AttachInstanceToGameObject(sidewallSound, wheelTransform, thisRigidbody);
                 sidewallSound.set3DAttributes(RuntimeUtils.To3DAttributes(wheelTransform));
@@ -392,6 +396,7 @@ public class CarSoundsController : MonoBehaviour
         // moves the sound and changes its force instead.
         if (status == PLAYBACK_STATE.STOPPED)
         {
+            wallScrapingSound.release();
             wallScrapingSound = RuntimeManager.CreateInstance(wallScrapingPatch);
 
             RuntimeManager.AttachInstanceToGameObject(wallScrapingSound, sparcleLightTransform, thisRigidbody);
@@ -531,6 +536,7 @@ public class CarSoundsController : MonoBehaviour
         // never stack.
         if (stage == PLAYBACK_STATE.STOPPED)
         {
+            antiLagSound.release();
             antiLagSound = RuntimeManager.CreateInstance(antiLagPatch);
 
             RuntimeManager.AttachInstanceToGameObject(antiLagSound, thisTransform, thisRigidbody);
@@ -552,6 +558,7 @@ public class CarSoundsController : MonoBehaviour
 
         if (stage == PLAYBACK_STATE.STOPPED)
         {
+            GearUpSound.release();
             GearUpSound = RuntimeManager.CreateInstance(GearUpPatch);
 
             RuntimeManager.AttachInstanceToGameObject(GearUpSound, thisTransform, thisRigidbody);
@@ -576,6 +583,7 @@ public class CarSoundsController : MonoBehaviour
         // on every invocation, including on an instance that is already playing.
         if (stage == PLAYBACK_STATE.STOPPED)
         {
+            skiddingSound.release();
             skiddingSound =
                 RuntimeManager.CreateInstance(car.CarOwnerID != -1
                     ? skiddingPatch
@@ -615,6 +623,7 @@ public class CarSoundsController : MonoBehaviour
         // already playing just gets its position and parameters updated.
         if (stage == PLAYBACK_STATE.STOPPED)
         {
+            skiddingSound.release();
             skiddingSound =
                 RuntimeManager.CreateInstance(car.CarOwnerID != -1
                     ? skiddingPatch
@@ -653,6 +662,7 @@ public class CarSoundsController : MonoBehaviour
             WheelsOffTrackCounter++;
             if (isStopped && WheelsOffTrackCounter == 1)
             {
+                offTrackRideSound.release();
                 offTrackRideSound = RuntimeManager.CreateInstance(offTrackRidePatch);
                 RuntimeManager.AttachInstanceToGameObject(offTrackRideSound, wheelTransform, thisRigidbody);
                 offTrackRideSound.set3DAttributes(RuntimeUtils.To3DAttributes(wheelTransform));
@@ -725,9 +735,11 @@ public class CarSoundsController : MonoBehaviour
     void OnDestroy()
     {
         nitroStart_LargeSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        nitroStart_SmallSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         nitroLoopSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         
         nitroStart_LargeSound.release();
+        nitroStart_SmallSound.release();
         nitroLoopSound.release();
         
         antiLagSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
@@ -742,8 +754,15 @@ public class CarSoundsController : MonoBehaviour
         CarHit_WallSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         CarHit_WallSound.release();
         
+        CarHit_CarSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        CarHit_CarSound.release();
+        
         catchSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         catchSound.release();
+        catchAgainSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        catchAgainSound.release();
+        catchEmptySound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        catchEmptySound.release();
         
         wallScrapingSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         wallScrapingSound.release();

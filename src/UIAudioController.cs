@@ -75,6 +75,24 @@ public class UIAudioController : MonoBehaviour
         mapUnlockSound = RuntimeManager.CreateInstance(mapUnlock);
         }
 
+    void OnDestroy()
+    {
+        acceptSound.release();
+        backSound.release();
+        focusSound.release();
+        raceBeginSound.release();
+        mountSound.release();
+
+        oneStarSound.release();
+        twoStarSound.release();
+        threeStarSound.release();
+
+        rewardCarSound.release();
+        rewardCoinsSound.release();
+        rewardTrackSound.release();
+        mapUnlockSound.release();
+    }
+
     public void PlayOnceOneStar()
     {
         if (oneStarSound.isValid())

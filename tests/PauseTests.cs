@@ -3,6 +3,7 @@
 using System.IO;
 using System.Linq;
 using FMOD.Studio;
+using FMODUnity;
 using GameHost;
 using SGP;
 using UnityEngine;
@@ -28,6 +29,14 @@ public class PauseTests
         Kit.Get<EventInstance>(owner, field).getPlaybackState(out PLAYBACK_STATE state);
         return state;
     }
+
+    // The paths of the FMOD event instances still live.
+    static string[] Sounds() => RuntimeManager.LiveInstances.Select(i =>
+    {
+        i.getDescription(out EventDescription description);
+        description.getPath(out string path);
+        return path;
+    }).ToArray();
 
     [Fact]
     public void PauseStopsTheRaceThenResumesRestartsOrQuitsToTheMenu()
@@ -71,6 +80,10 @@ public class PauseTests
         Assert.NotNull(g.Menu);
         Assert.Null(GameObject.Find("TrackLogic"));
         Assert.False(SceneManager.GetSceneByBuildIndex(Game.TrackSceneIndex(SceneManagment.VariantsEnum.Beach_A)).isLoaded);
+        // The two races' sounds went with them: no car's is left, and one set of UI sounds per menu
+        // sound controller.
+        Assert.DoesNotContain(Sounds(), p => p.StartsWith("event:/Vehicles/"));
+        Assert.Equal(Object.FindObjectsOfType<UIAudioController>().Length, Sounds().Count(p => p == "event:/UI/Jingle_MapUnlock"));
         Assert.Empty(g.Errors);
     }
 
