@@ -77,6 +77,7 @@ public class RadioController : MonoBehaviour
             currentSongEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             currentSongEvent.release();           
 
+            stationChangeEvent.release();
             stationChangeEvent = RuntimeManager.CreateInstance(stationChangePath);
             // The menu releases the ambience after a race, so a later race makes it again.
             if (!atmosphereEvent.isValid()) atmosphereEvent = RuntimeManager.CreateInstance(atmospherePath);
@@ -152,8 +153,7 @@ public class RadioController : MonoBehaviour
     {
         List<Song> songs = new List<Song>();
         // Iterating backward reverses the order of the kept songs relative to the shuffled array.
-        // The result can be empty, and then nothing plays and the next station pass starts right
-        // away.
+        // The result can be empty, and then nothing plays on this station.
         for (int i = a.Length - 1; i >= 0; i--)
         {
             if (a[i].IsStreamSave) 
@@ -172,6 +172,8 @@ public class RadioController : MonoBehaviour
         {
             a = FilterOnlyStreamSave(a);
         }
+        // With no song to play the playlist ends here; restarting it would recurse without a yield.
+        if (a.Length == 0) { yield break; }
 
         for (int i = 0; i < a.Length; i++)
         {
@@ -216,6 +218,7 @@ public class RadioController : MonoBehaviour
                     yield return null;                                     
                 }
                 
+                currentSongEvent.release();
                 currentSongEvent.clearHandle(); 
                 // After clearHandle, isValid becomes false, so this wait ends within a frame.
                 while (currentSongEvent.isValid())
@@ -296,12 +299,14 @@ public class RadioController : MonoBehaviour
 
     public void Pause()
     {        
-        // The event's paused flag is toggled only when the song is not in the PLAYING state.
+        // The event's paused flag is toggled only while the song is playing (a paused event still
+        // reports PLAYING); isPaused keeps the new state.
         currentSongEvent.getPlaybackState(out PLAYBACK_STATE PlaybackState);
-        if (currentSongEvent.isValid() && PlaybackState != PLAYBACK_STATE.PLAYING)
+        if (currentSongEvent.isValid() && PlaybackState == PLAYBACK_STATE.PLAYING)
         {            
             currentSongEvent.getPaused(out isPaused);
-            currentSongEvent.setPaused(!isPaused);
+            isPaused = !isPaused;
+            currentSongEvent.setPaused(isPaused);
         }
     }
     public void Mute(bool value)

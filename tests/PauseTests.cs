@@ -80,9 +80,10 @@ public class PauseTests
         Assert.NotNull(g.Menu);
         Assert.Null(GameObject.Find("TrackLogic"));
         Assert.False(SceneManager.GetSceneByBuildIndex(Game.TrackSceneIndex(SceneManagment.VariantsEnum.Beach_A)).isLoaded);
-        // The two races' sounds went with them: no car's is left, and one set of UI sounds per menu
-        // sound controller.
+        // The two races' sounds went with them: no car's is left, one station change sound, and one
+        // set of UI sounds per menu sound controller.
         Assert.DoesNotContain(Sounds(), p => p.StartsWith("event:/Vehicles/"));
+        Assert.Single(Sounds(), "event:/UI/RadioStationChange");
         Assert.Equal(Object.FindObjectsOfType<UIAudioController>().Length, Sounds().Count(p => p == "event:/UI/Jingle_MapUnlock"));
         Assert.Empty(g.Errors);
     }
@@ -144,6 +145,41 @@ public class PauseTests
             g.Do("press Submit", "wait 9.5");
             Assert.StartsWith("Retro Wave Track", Radio.CurrentTitle);
             Assert.Equal(PLAYBACK_STATE.PLAYING, Playback(Radio, "atmosphereEvent"));
+        }
+    }
+
+    [Fact]
+    public void StreamSafeOnlyLeavesAStationWithoutSuchSongsSilentAndPauseHoldsTheSong()
+    {
+        using var g = new TestGame();
+        g.RunToStartPanel();
+        // A profile with the stream-safe option, and a first station with no stream-safe song.
+        MELMERENPlayerProfile.Profile.UseOnlySteamsave = true;
+        foreach (var song in Radio.RadiostationsTab[0].songsTab)
+        {
+            song.IsStreamSave = false;
+        }
+        Assert.True(RaceStart.Execute("race TimeAttackMode 2 2".Split(' '), TextWriter.Null));
+        g.Do("press Submit", "wait 9.5", "drive 3");
+        Assert.StartsWith("Menu Track", Radio.CurrentTitle);
+        g.Do("press NextRadiostation", "wait 0.1");
+        Assert.Contains(Radio.CurrentTitle, new[] { "Retro Wave Track 1", "Retro Wave Track 3" });
+
+        // Pause holds the song and the station; a second Pause plays on and the station changes again.
+        Radio.Pause();
+        Assert.True(SongPaused());
+        g.Do("press NextRadiostation", "wait 0.1");
+        Assert.Equal(1, Radio.CurrentRadiostation);
+        Radio.Pause();
+        Assert.False(SongPaused());
+        g.Do("press NextRadiostation", "wait 0.1");
+        Assert.Equal(2, Radio.CurrentRadiostation);
+        Assert.Empty(g.Errors);
+
+        static bool SongPaused()
+        {
+            Kit.Get<EventInstance>(Radio, "currentSongEvent").getPaused(out bool paused);
+            return paused;
         }
     }
 }

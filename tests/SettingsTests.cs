@@ -202,6 +202,13 @@ public class SettingsTests
         radio = GameObject.Find("Radiocontroller").GetComponent<RadioController>();
         next.Do("wait 200");
         Assert.StartsWith("Menu Track", radio.CurrentTitle);
+        // The first song has ended and was released; only the next one is live.
+        Assert.Single(RuntimeManager.LiveInstances, i =>
+        {
+            i.getDescription(out var description);
+            description.getPath(out string path);
+            return path.StartsWith("event:/Music/");
+        });
         Assert.False(SongPaused());
 
         bool SongPaused()
