@@ -99,11 +99,11 @@ public class LeaderboardMain : MonoBehaviour
         }
     }
 
-    private void LogEntries(string header, IReadOnlyList<LeaderboardEntry> obj)
+    private void LogEntries(string header, IReadOnlyList<LeaderboardEntry> entries)
     {
         StringBuilder builder = new StringBuilder();
         builder.AppendLine(header);
-        foreach (var entry in obj)
+        foreach (var entry in entries)
         {
             builder.AppendLine($"Entry {entry.Position} ({entry.DisplayName}): {entry.Highscore.Time} with car {entry.Highscore.CarPrefab}");
         }
@@ -111,7 +111,7 @@ public class LeaderboardMain : MonoBehaviour
         Debug.Log(builder);
     }
 
-    private void DrawEntries(IReadOnlyList<LeaderboardEntry> obj)
+    private void DrawEntries(IReadOnlyList<LeaderboardEntry> entries)
     {
         // In-race GameState is looked up lazily in case the callback arrives before Awake's lookup
         // found it.
@@ -126,12 +126,12 @@ public class LeaderboardMain : MonoBehaviour
             UpdateScoreBoardLine(i, i + 1, "", "", 800000);
         }
 
-        if (obj == null)
+        if (entries == null)
         {
             return;
         }
         // An empty result shows the Loading or Offline line instead of blank rows.
-        if (obj.Count == 0)
+        if (entries.Count == 0)
         {
             CleanTableToLoadingState();
             return;
@@ -139,19 +139,19 @@ public class LeaderboardMain : MonoBehaviour
 
         for (int i = 0; i < Numbers.Length; i++)
         {
-            if (i < obj.Count)
+            if (i < entries.Count)
             {
                 if (!IsMainMenu)
                 {
                     // CarPrefab indexes the CarNames array directly, so it must be within that
                     // array's bounds.
-                    UpdateScoreBoardLine(i, obj[i].Position, obj[i].DisplayName, GameState.CarNames[obj[i].Highscore.CarPrefab], obj[i].Highscore.Time);
+                    UpdateScoreBoardLine(i, entries[i].Position, entries[i].DisplayName, GameState.CarNames[entries[i].Highscore.CarPrefab], entries[i].Highscore.Time);
                 }
                 else
                 {
-                    UpdateScoreBoardLine(i, obj[i].Position, obj[i].DisplayName, MenuController.CarNames[obj[i].Highscore.CarPrefab], obj[i].Highscore.Time);
+                    UpdateScoreBoardLine(i, entries[i].Position, entries[i].DisplayName, MenuController.CarNames[entries[i].Highscore.CarPrefab], entries[i].Highscore.Time);
                 }
-                if (obj[i].ItsMe)
+                if (entries[i].ItsMe)
                 {
                     if (Numbers[i] != null)
                     {
@@ -202,7 +202,7 @@ public class LeaderboardMain : MonoBehaviour
         }
     }
 
-    private void DrawEntriesFiltredByCar(IReadOnlyList<LeaderboardEntry> obj, int carPrefabID)
+    private void DrawEntriesFiltredByCar(IReadOnlyList<LeaderboardEntry> entries, int carPrefabID)
     {
         if (!IsMainMenu && GameState == null)
         {
@@ -212,16 +212,16 @@ public class LeaderboardMain : MonoBehaviour
         {
             UpdateScoreBoardLine(i, i + 1, "", "", 800000);
         }
-        if (obj == null)
+        if (entries == null)
         {
             return;
         }
         // counterPos counts only entries matching the car, so matches are packed into consecutive
         // rows. The loop stops once the rows are full.
         int counterPos = 1;
-        for (int i = 0; i < obj.Count; i++)
+        for (int i = 0; i < entries.Count; i++)
         {
-            if (obj[i].Highscore.CarPrefab == carPrefabID)
+            if (entries[i].Highscore.CarPrefab == carPrefabID)
             {
                 int row = counterPos - 1;
                 if (row >= Numbers.Length)
@@ -231,13 +231,13 @@ public class LeaderboardMain : MonoBehaviour
 
                 if (!IsMainMenu)
                 {
-                    UpdateScoreBoardLine(row, row, obj[i].DisplayName, GameState.CarNames[obj[i].Highscore.CarPrefab], obj[i].Highscore.Time);
+                    UpdateScoreBoardLine(row, row, entries[i].DisplayName, GameState.CarNames[entries[i].Highscore.CarPrefab], entries[i].Highscore.Time);
                 }
                 else
                 {
-                    UpdateScoreBoardLine(row, row, obj[i].DisplayName, MenuController.CarNames[obj[i].Highscore.CarPrefab], obj[i].Highscore.Time);
+                    UpdateScoreBoardLine(row, row, entries[i].DisplayName, MenuController.CarNames[entries[i].Highscore.CarPrefab], entries[i].Highscore.Time);
                 }
-                if (obj[i].ItsMe)
+                if (entries[i].ItsMe)
                 {
 
                     Numbers[row].fontStyle = FontStyle.Bold;
