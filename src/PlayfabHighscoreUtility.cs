@@ -42,7 +42,7 @@ public static class PlayfabHighscoreUtility
     {
         // Slot index packs two variants per track: track 3, variant 1 gives slot 7. All the
         // per-variant arrays share this index, so variant must be 0 or 1.
-        int tempGlobalVariant = track * 2 + (int)variant;
+        int tempGlobalVariant = track * 2 + variant;
         if (!isChallenge)
         {
             // Outside the main menu the cache is bypassed and a request is always sent; in the
@@ -144,7 +144,7 @@ public static class PlayfabHighscoreUtility
                 new StatisticUpdate
                 {
                     StatisticName = leaderboardName,
-                    Value = unchecked((int)highscore.ToInt())
+                    Value = highscore.ToInt()
                 }
             }
         };
