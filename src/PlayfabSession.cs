@@ -103,7 +103,7 @@ public class PlayfabUserSession : MonoBehaviour
 
     public static void OnPlayfabError(PlayFabError error)
     {
-        if(error.Error == PlayFabErrorCode.ConnectionError || (int)error.Error == 1123)
+        if(error.Error == PlayFabErrorCode.ConnectionError || error.Error == PlayFabErrorCode.ServiceUnavailable)
         {
             ImNetworked = false;
         }
@@ -113,7 +113,7 @@ public class PlayfabUserSession : MonoBehaviour
 
     public static void OnPlayfabLoginError(PlayFabError error)
     {
-        if (error.Error == PlayFabErrorCode.ConnectionError || (int)error.Error == 1123)
+        if (error.Error == PlayFabErrorCode.ConnectionError || error.Error == PlayFabErrorCode.ServiceUnavailable)
         {
             ImNetworked = false;
         }
