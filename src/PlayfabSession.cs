@@ -359,29 +359,29 @@ public class DefaultFileAccessor : IFileAccess, IDisposable, IFileAccessProvider
         return FileAccessUtility.ReadStrings(_reader);
     }
 
-    public void WriteBools(Dictionary<string, bool> val)
+    public void WriteBools(Dictionary<string, bool> values)
     {
-        FileAccessUtility.WriteBools(val, _writer);
+        FileAccessUtility.WriteBools(values, _writer);
     }
 
-    public void WriteFloats(Dictionary<string, float> val)
+    public void WriteFloats(Dictionary<string, float> values)
     {
-        FileAccessUtility.WriteFloats(val, _writer);
+        FileAccessUtility.WriteFloats(values, _writer);
     }
 
-    public void WriteInts(Dictionary<string, int> val)
+    public void WriteInts(Dictionary<string, int> values)
     {
-        FileAccessUtility.WriteInts(val, _writer);
+        FileAccessUtility.WriteInts(values, _writer);
     }
 
-    public void WriteObjects(Dictionary<string, IBytesSerializable> val)
+    public void WriteObjects(Dictionary<string, IBytesSerializable> values)
     {
-        FileAccessUtility.WriteObjects(val, _writer);
+        FileAccessUtility.WriteObjects(values, _writer);
     }
 
-    public void WriteStrings(Dictionary<string, string> val)
+    public void WriteStrings(Dictionary<string, string> values)
     {
-        FileAccessUtility.WriteStrings(val, _writer);
+        FileAccessUtility.WriteStrings(values, _writer);
     }
 
     public IFileAccess GetReader()
@@ -478,59 +478,59 @@ public static class FileAccessUtility
         return result;
     }
 
-    public static void WriteBools(Dictionary<string, bool> val, BinaryWriter writer)
+    public static void WriteBools(Dictionary<string, bool> values, BinaryWriter writer)
     {
-        writer.Write(val.Count);
+        writer.Write(values.Count);
 
-        foreach (KeyValuePair<string, bool> b in val)
+        foreach (KeyValuePair<string, bool> pair in values)
         {
-            writer.Write(b.Key);
-            writer.Write(b.Value);
+            writer.Write(pair.Key);
+            writer.Write(pair.Value);
         }
     }
 
-    public static void WriteFloats(Dictionary<string, float> val, BinaryWriter writer)
+    public static void WriteFloats(Dictionary<string, float> values, BinaryWriter writer)
     {
-        writer.Write(val.Count);
+        writer.Write(values.Count);
 
-        foreach (KeyValuePair<string, float> b in val)
+        foreach (KeyValuePair<string, float> pair in values)
         {
-            writer.Write(b.Key);
-            writer.Write(b.Value);
+            writer.Write(pair.Key);
+            writer.Write(pair.Value);
         }
     }
 
-    public static void WriteInts(Dictionary<string, int> val, BinaryWriter writer)
+    public static void WriteInts(Dictionary<string, int> values, BinaryWriter writer)
     {
-        writer.Write(val.Count);
+        writer.Write(values.Count);
 
-        foreach (KeyValuePair<string, int> b in val)
+        foreach (KeyValuePair<string, int> pair in values)
         {
-            writer.Write(b.Key);
-            writer.Write(b.Value);
+            writer.Write(pair.Key);
+            writer.Write(pair.Value);
         }
     }
 
-    public static void WriteObjects(Dictionary<string, IBytesSerializable> val, BinaryWriter writer)
+    public static void WriteObjects(Dictionary<string, IBytesSerializable> values, BinaryWriter writer)
     {
-        writer.Write(val.Count);
+        writer.Write(values.Count);
 
-        foreach (KeyValuePair<string, IBytesSerializable> b in val)
+        foreach (KeyValuePair<string, IBytesSerializable> pair in values)
         {
-            writer.Write(b.Key);
-            writer.Write(b.Value.GetType().Name);
-            b.Value.Serialize(writer);
+            writer.Write(pair.Key);
+            writer.Write(pair.Value.GetType().Name);
+            pair.Value.Serialize(writer);
         }
     }
 
-    public static void WriteStrings(Dictionary<string, string> val, BinaryWriter writer)
+    public static void WriteStrings(Dictionary<string, string> values, BinaryWriter writer)
     {
-        writer.Write(val.Count);
+        writer.Write(values.Count);
 
-        foreach (KeyValuePair<string, string> b in val)
+        foreach (KeyValuePair<string, string> pair in values)
         {
-            writer.Write(b.Key);
-            writer.Write(b.Value);
+            writer.Write(pair.Key);
+            writer.Write(pair.Value);
         }
     }
 }

@@ -14,10 +14,10 @@ namespace LeaderboardHandling
         Dictionary<string, IBytesSerializable> ReadObjects();
         Dictionary<string, string> ReadStrings();
 
-        void WriteBools(Dictionary<string, bool> val);
-        void WriteFloats(Dictionary<string, float> val);
-        void WriteInts(Dictionary<string, int> val);
-        void WriteObjects(Dictionary<string, IBytesSerializable> val);
-        void WriteStrings(Dictionary<string, string> val);
+        void WriteBools(Dictionary<string, bool> values);
+        void WriteFloats(Dictionary<string, float> values);
+        void WriteInts(Dictionary<string, int> values);
+        void WriteObjects(Dictionary<string, IBytesSerializable> values);
+        void WriteStrings(Dictionary<string, string> values);
     }
 }
