@@ -13,9 +13,9 @@ namespace UnityStandardAssets.Vehicles.Car {
     private CarController carController;
     private CarResetScript carReseter;
     public bool IsSteeringWheel;
-    private float b;
-    private float a;
-    private float h;
+    private float brake;
+    private float accel;
+    private float steering;
     private bool handbrake;
     private Player player;
     private void Start() {
@@ -86,9 +86,9 @@ namespace UnityStandardAssets.Vehicles.Car {
         return;
       }
 
-      a = player.GetAxis("Accelerator");
-      b = player.GetAxis("Brake");
-      h = player.GetAxisRaw("Steering");
+      accel = player.GetAxis("Accelerator");
+      brake = player.GetAxis("Brake");
+      steering = player.GetAxisRaw("Steering");
       handbrake = player.GetButton("Handbrake");
 
 #region PhotoMode
@@ -107,9 +107,9 @@ namespace UnityStandardAssets.Vehicles.Car {
         carController.isSteeringWheel = true;
         // On these devices each pedal seems to rest at -1, so while both read nonzero they are
         // moved into 0..1: -1 becomes 0, 0 becomes 0.5, 1 stays 1.
-        if (a != 0 && b != 0) {
-          a = (a + 1) / 2;
-          b = (b + 1) / 2;
+        if (accel != 0 && brake != 0) {
+          accel = (accel + 1) / 2;
+          brake = (brake + 1) / 2;
         }
       }
       else {
@@ -119,10 +119,10 @@ namespace UnityStandardAssets.Vehicles.Car {
       // Steering passes through even when input is disabled, while throttle, brake and handbrake
       // are forced off.
       if (carController.IsInputEnable) {
-        carController.Move(h, a, b, handbrake,deltaTime);
+        carController.Move(steering, accel, brake, handbrake,deltaTime);
       }
       else {
-        carController.Move(h, 0, 0, false,deltaTime);
+        carController.Move(steering, 0, 0, false,deltaTime);
       }
     }
   }
