@@ -181,8 +181,7 @@ namespace UnityStandardAssets.Vehicles.Car
 			get {
 				// Speed shown and used for logic is m/s times 3.6 to give km/h, scaled by
 				// SpeedCheatPar. At 50 m/s it gives 50 * 3.6 * 0.7 = 126.
-				float retVel = velocityMagnitude * 3.6f * SpeedCheatPar;
-				return retVel;
+				return velocityMagnitude * 3.6f * SpeedCheatPar;
 			}
 		}
 		[HideInInspector] public float MaxSpeed { get { return m_Topspeed; } } // down shifts from AI, max speed for Car
@@ -406,19 +405,19 @@ namespace UnityStandardAssets.Vehicles.Car
 			m_WheelColliders[0].radius = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_radius");
 			m_WheelColliders[1].radius = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_radius");
 
-			JointSpring js1 = m_WheelColliders[0].suspensionSpring;
-			js1.spring = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_spring"); // 11 // (38000)
-			js1.damper = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_damper"); // 12
+			JointSpring frontSpring = m_WheelColliders[0].suspensionSpring;
+			frontSpring.spring = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_spring"); // 11 // (38000)
+			frontSpring.damper = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_damper"); // 12
 
 
-			springFromBalance[0] = js1.spring;
-			damperFromBalance[0] = js1.damper;
+			springFromBalance[0] = frontSpring.spring;
+			damperFromBalance[0] = frontSpring.damper;
 
-			springFromBalance[1] = js1.spring;
-			damperFromBalance[1] = js1.damper;
+			springFromBalance[1] = frontSpring.spring;
+			damperFromBalance[1] = frontSpring.damper;
 
-			m_WheelColliders[0].suspensionSpring = js1;
-			m_WheelColliders[1].suspensionSpring = js1; // 13 // (0.35f)
+			m_WheelColliders[0].suspensionSpring = frontSpring;
+			m_WheelColliders[1].suspensionSpring = frontSpring; // 13 // (0.35f)
 
 			m_WheelColliders[0].wheelDampingRate = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_dampingRate"); // 14 // (maks: 10, default: 0.25
 			m_WheelColliders[1].wheelDampingRate = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_dampingRate");
@@ -428,24 +427,24 @@ namespace UnityStandardAssets.Vehicles.Car
 			m_WheelColliders[1].suspensionDistance = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_suspensionDistance");
 
 
-			WheelFrictionCurve wfc = m_WheelColliders[0].forwardFriction;
+			WheelFrictionCurve frontForwardCurve = m_WheelColliders[0].forwardFriction;
 
 			startFrontForwardStiff = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_forwardStiffness"); // 16 // default 1
-			wfc.stiffness = startFrontForwardStiff;
+			frontForwardCurve.stiffness = startFrontForwardStiff;
 
-			m_WheelColliders[0].forwardFriction = wfc;
+			m_WheelColliders[0].forwardFriction = frontForwardCurve;
 
-			m_WheelColliders[1].forwardFriction = wfc;
+			m_WheelColliders[1].forwardFriction = frontForwardCurve;
 
 
-			WheelFrictionCurve wfc2 = m_WheelColliders[0].sidewaysFriction;
+			WheelFrictionCurve frontSidewaysCurve = m_WheelColliders[0].sidewaysFriction;
 
 			startFrontSideStiff = BalanceManager.GetCarsBalanceFloatValue(CarName, "FrontWheel_sidewaysStiffness"); // 17 // default 1.5f
-			wfc2.stiffness = startFrontSideStiff;
+			frontSidewaysCurve.stiffness = startFrontSideStiff;
 
-			m_WheelColliders[0].sidewaysFriction = wfc2;
+			m_WheelColliders[0].sidewaysFriction = frontSidewaysCurve;
 
-			m_WheelColliders[1].sidewaysFriction = wfc2;
+			m_WheelColliders[1].sidewaysFriction = frontSidewaysCurve;
 
 
 
@@ -456,21 +455,21 @@ namespace UnityStandardAssets.Vehicles.Car
 			m_WheelColliders[2].radius = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_radius");
 			m_WheelColliders[3].radius = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_radius");
 
-			JointSpring js2 = m_WheelColliders[2].suspensionSpring;
-			js2.spring = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_spring"); // 21 // 36000
-			js2.damper = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_damper"); // 22
+			JointSpring backSpring = m_WheelColliders[2].suspensionSpring;
+			backSpring.spring = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_spring"); // 21 // 36000
+			backSpring.damper = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_damper"); // 22
 
 
 
-			springFromBalance[2] = js2.spring;
-			damperFromBalance[2] = js2.damper;
+			springFromBalance[2] = backSpring.spring;
+			damperFromBalance[2] = backSpring.damper;
 
-			springFromBalance[3] = js2.spring;
-			damperFromBalance[3] = js2.damper;
+			springFromBalance[3] = backSpring.spring;
+			damperFromBalance[3] = backSpring.damper;
 
 
-			m_WheelColliders[2].suspensionSpring = js2;
-			m_WheelColliders[3].suspensionSpring = js2; // 23 // default 0.4
+			m_WheelColliders[2].suspensionSpring = backSpring;
+			m_WheelColliders[3].suspensionSpring = backSpring; // 23 // default 0.4
 
 			m_WheelColliders[2].wheelDampingRate= BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_dampingRate"); // 24 // default 0.25
 			m_WheelColliders[3].wheelDampingRate = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_dampingRate");
@@ -480,23 +479,23 @@ namespace UnityStandardAssets.Vehicles.Car
 			m_WheelColliders[3].suspensionDistance = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_suspensionDistance");
 
 
-			WheelFrictionCurve wfc3 = m_WheelColliders[2].forwardFriction;
+			WheelFrictionCurve backForwardCurve = m_WheelColliders[2].forwardFriction;
 
 			startBackForwardStiff = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_forwardStiffness"); // 26
-			wfc3.stiffness = startBackForwardStiff;
+			backForwardCurve.stiffness = startBackForwardStiff;
 
-			m_WheelColliders[2].forwardFriction = wfc3;
-			m_WheelColliders[3].forwardFriction = wfc3;
+			m_WheelColliders[2].forwardFriction = backForwardCurve;
+			m_WheelColliders[3].forwardFriction = backForwardCurve;
 
 
 
-			WheelFrictionCurve wfc4 = m_WheelColliders[2].sidewaysFriction;
+			WheelFrictionCurve backSidewaysCurve = m_WheelColliders[2].sidewaysFriction;
 
 			startBackSideStiff = BalanceManager.GetCarsBalanceFloatValue(CarName, "BackWheel_sidewaysStiffness"); // 27
-			wfc4.stiffness = startBackSideStiff;
+			backSidewaysCurve.stiffness = startBackSideStiff;
 
-			m_WheelColliders[2].sidewaysFriction = wfc4;
-			m_WheelColliders[3].sidewaysFriction = wfc4;
+			m_WheelColliders[2].sidewaysFriction = backSidewaysCurve;
+			m_WheelColliders[3].sidewaysFriction = backSidewaysCurve;
 		}
 
 
