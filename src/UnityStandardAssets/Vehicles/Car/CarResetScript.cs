@@ -19,8 +19,8 @@ namespace UnityStandardAssets.Vehicles.Car {
     private FlightScript flyControl;
     private bool flippingInProgress;
     private float spawnDistance = 1.2f;
-    private RaycastHit hit1;
-    private RaycastHit hit2;
+    private RaycastHit trackHit;
+    private RaycastHit carHit;
     private float trashhold;
     [SerializeField]
     private Collider[] collidersTab;
@@ -154,15 +154,15 @@ namespace UnityStandardAssets.Vehicles.Car {
 
       // The ray starts 2.4 above the waypoint (2 * 1.2) and reaches 10 down; on a hit the car is
       // placed 1.2 above the track. On a miss the car keeps its old position.
-      if (Physics.Raycast(new Vector3(posFromWaypoint.x, posFromWaypoint.y + 2 * spawnDistance, posFromWaypoint.z), -Vector3.up, out hit1, 10, (int)TrackLayers)) {
-        posFromWaypoint.y = hit1.point.y + spawnDistance;
+      if (Physics.Raycast(new Vector3(posFromWaypoint.x, posFromWaypoint.y + 2 * spawnDistance, posFromWaypoint.z), -Vector3.up, out trackHit, 10, TrackLayers)) {
+        posFromWaypoint.y = trackHit.point.y + spawnDistance;
         myTransform.position = posFromWaypoint;
       }
 
       yield return fixedUpdateWait;
       // Aligns the car's up with the track normal from the ray, so it sits flat on a slope. If the
-      // ray missed, hit1 still holds the normal from an earlier reset.
-      myTransform.rotation = Quaternion.FromToRotation(myTransform.up, hit1.normal) * myTransform.rotation;
+      // ray missed, trackHit still holds the normal from an earlier reset.
+      myTransform.rotation = Quaternion.FromToRotation(myTransform.up, trackHit.normal) * myTransform.rotation;
       car.m_WheelColliders[0].motorTorque = 0;
       car.m_WheelColliders[1].motorTorque = 0;
       car.m_WheelColliders[2].motorTorque = 0;
@@ -291,7 +291,7 @@ namespace UnityStandardAssets.Vehicles.Car {
         // Sphere of radius 4 cast 4 down from 2 above the car, against the normal car layer only;
         // a cast misses what overlaps its starting sphere, so that sphere is checked as well.
         // This car's colliders are on the other layer, so only other cars are found.
-        if (Physics.CheckSphere(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, 1 << LayerMask.NameToLayer(NormalCarLayer)) || Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out hit2, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
+        if (Physics.CheckSphere(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, 1 << LayerMask.NameToLayer(NormalCarLayer)) || Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out carHit, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
           collisionCheck = StartCoroutine(CollisionCheck());
         }
         else {
@@ -306,7 +306,7 @@ namespace UnityStandardAssets.Vehicles.Car {
     /// collisions back on never leaves two cars overlapping.
     /// </summary>
     IEnumerator CollisionCheck() {
-      while (Physics.CheckSphere(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, 1 << LayerMask.NameToLayer(NormalCarLayer)) || Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out hit2, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
+      while (Physics.CheckSphere(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, 1 << LayerMask.NameToLayer(NormalCarLayer)) || Physics.SphereCast(new Vector3(myTransform.position.x, myTransform.position.y + 2, myTransform.position.z), 4, -myTransform.up, out carHit, 4, 1 << LayerMask.NameToLayer(NormalCarLayer))) {
         yield return new WaitForSeconds(0.25f);
       }
       IsImmune = false;
