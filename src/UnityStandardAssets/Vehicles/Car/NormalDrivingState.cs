@@ -87,7 +87,7 @@ namespace UnityStandardAssets.Vehicles.Car {
         private float CautiousSpeedFactor;
         private float cautiousnessRequired;
         private float otherCarAngle;
-        private float circuit;
+        private float circuitLength;
         private float myDist;
         private float hisDist;
         private Vector3 sensorStartPos = Vector3.zero;
@@ -110,15 +110,15 @@ namespace UnityStandardAssets.Vehicles.Car {
         }
 
         /// <summary>
-        /// Distance is measured in track units as (LapProgress + Lap - 1) * circuit, e.g. lap 2 at
+        /// Distance is measured in track units as (LapProgress + Lap - 1) * circuitLength, e.g. lap 2 at
         /// 0.5 on a 1000 circuit gives 1500. Positive means this bot is ahead.
         /// </summary>
         private void CountDistanceToPlayer () {
             distanceDiff = 0;
-            circuit = AIController.waypointProgressTracker.CircutLength;
+            circuitLength = AIController.waypointProgressTracker.CircutLength;
             if (AIController.CloserPlayerWaypointProgressTracker != null) {
-                myDist = (AIController.waypointProgressTracker.LapProgress + AIController.waypointProgressTracker.Lap - 1) * circuit;
-                hisDist = (AIController.CloserPlayerWaypointProgressTracker.LapProgress + AIController.CloserPlayerWaypointProgressTracker.Lap - 1) * circuit;
+                myDist = (AIController.waypointProgressTracker.LapProgress + AIController.waypointProgressTracker.Lap - 1) * circuitLength;
+                hisDist = (AIController.CloserPlayerWaypointProgressTracker.LapProgress + AIController.CloserPlayerWaypointProgressTracker.Lap - 1) * circuitLength;
 
                 distanceDiff = myDist - hisDist;
             } else {
@@ -221,9 +221,9 @@ namespace UnityStandardAssets.Vehicles.Car {
 
             // Braking and accelerating use separate gains; the result is limited to -1..1, with
             // negatives sent as the brake.
-            var p = desiredSpeed < m_CarController.CurrentSpeed ? AIController.m_BrakeSensitivity : AIController.m_AccelSensitivity;
+            var sensitivity = desiredSpeed < m_CarController.CurrentSpeed ? AIController.m_BrakeSensitivity : AIController.m_AccelSensitivity;
             accel = 0f;
-            accel = Mathf.Clamp ((desiredSpeed - m_CarController.CurrentSpeed) * p, -1f, 1f);
+            accel = Mathf.Clamp ((desiredSpeed - m_CarController.CurrentSpeed) * sensitivity, -1f, 1f);
 
             if (AIController.ImBoss) {
                 // Bosses keep only 5% throttle noise, whatever the settings gave.
@@ -525,7 +525,7 @@ namespace UnityStandardAssets.Vehicles.Car {
             // Slows down only when ahead by less than a lap (distanceDiff counts laps, so a bot
             // just over the line before the player is here); a lead of a whole lap or more goes
             // to the speedup branch.
-            if (distanceDiff > 0 && distanceDiff < circuit) {
+            if (distanceDiff > 0 && distanceDiff < circuitLength) {
                 m_CarController.m_Topspeed = m_CarController.m_Topspeed_AIBackup;
                 rubberbandingModifier = Mathf.Lerp (1f, maxHandicap, distanceDiff / bandingDistanceBack);
             } else {
