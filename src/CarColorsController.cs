@@ -124,7 +124,6 @@ public class CarColorsController : MonoBehaviour
             RaycastHit hit;
             if (Physics.SphereCast(new Vector3(m_Transform.position.x, m_Transform.position.y + 4f, m_Transform.position.z), NitroSphereCastRadious, -m_Transform.up, out hit, 10, NitroZoneLayer))
             {
-                Vector3 hitPosition = hit.point;
                 {
                     if (hit.collider.CompareTag("BoostZone"))
                     {
