@@ -28,24 +28,24 @@ namespace Assets.Scripts.AI
         public float MaxWanderDistance;
 
         /** @brief Constructor */
-        public RoutePositionSlice(Vector3 p,
-                                  Vector3 d,
-                                  Vector3 l,
-                                  Vector3 r,
-                                  Vector3 e,
+        public RoutePositionSlice(Vector3 position,
+                                  Vector3 direction,
+                                  Vector3 leftEdge,
+                                  Vector3 rightEdge,
+                                  Vector3 evadeVector,
                                   Vector3 currentPos,
                                   Quaternion rot, 
                                   float maxWanderDistance)
         {
-            Position = p;
-            Direction = d;
-            LeftEdge = l;
-            RightEdge = r;
-            EvadeVector = e;
+            Position = position;
+            Direction = direction;
+            LeftEdge = leftEdge;
+            RightEdge = rightEdge;
+            EvadeVector = evadeVector;
             CurrentPos = currentPos;
             // A struct constructor must assign every field before it can call an instance method.
             // This placeholder is set here and then replaced by the value computed two lines down.
-            ClosestPoint = p;
+            ClosestPoint = position;
             Rotation = rot;
             MaxWanderDistance = maxWanderDistance;
 
