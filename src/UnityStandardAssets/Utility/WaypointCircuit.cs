@@ -283,7 +283,7 @@ namespace UnityStandardAssets.Utility
                 Vector3 prev = Waypoints[0].position;
                 Vector3 prev1 = Waypoints[0].position;
                 Vector3 prev2 = Waypoints[0].position;
-                Vector3 cross, p5;
+                Vector3 cross, edge;
                 if (smoothRoute)
                 {
                     // Each step is Length / editorVisualisationSubsteps, so 100 substeps draw
@@ -303,23 +303,23 @@ namespace UnityStandardAssets.Utility
                         // Crossing with up gives a sideways vector. Red and white lines trace the
                         // edges at the route width, and blue lines reach 2 units beyond them.
                         cross = Vector3.Cross(prev - next, Vector3.up).normalized;
-                        p5 = (next + cross * GetRouteWide(dist + 1f));
+                        edge = (next + cross * GetRouteWide(dist + 1f));
                         Gizmos.color = Color.red;
-                        Gizmos.DrawLine(prev2, p5);
-                        prev2 = p5;
+                        Gizmos.DrawLine(prev2, edge);
+                        prev2 = edge;
 
-                        p5 = (next + -cross * GetRouteWide(dist + 1f));
+                        edge = (next + -cross * GetRouteWide(dist + 1f));
                         Gizmos.color = Color.white;
-                        Gizmos.DrawLine(prev1, p5);
-                        prev1 = p5;
+                        Gizmos.DrawLine(prev1, edge);
+                        prev1 = edge;
 
-                        p5 = (next + -cross * (GetRouteWide(dist + 1f) + 2f));
+                        edge = (next + -cross * (GetRouteWide(dist + 1f) + 2f));
                         Gizmos.color = Color.blue;
-                        Gizmos.DrawLine(prev1, p5);
+                        Gizmos.DrawLine(prev1, edge);
 
-                        p5 = (next + cross * (GetRouteWide(dist + 1f) + 2f));
+                        edge = (next + cross * (GetRouteWide(dist + 1f) + 2f));
                         Gizmos.color = Color.blue;
-                        Gizmos.DrawLine(prev2, p5);
+                        Gizmos.DrawLine(prev2, edge);
 
                         prev = next;
                     }
