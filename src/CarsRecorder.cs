@@ -106,7 +106,6 @@ public class CarsRecorder : MonoBehaviour
         data.BestLapTime = MaxRecordedLapTime;
         data.CarPrefabNr = RecordedCarPrefabNr;
         data.CarName = RecordedCarName;
-        data.RecordedTab = new CarRecordFrame[playerRecList.Count];
         // A deep copy keeps later changes to playerRecList from altering the stored ghost.
         data.RecordedTab = LevelParameters.DeepCopyTab(playerRecList.ToArray());
         LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).GhostRecordData = data;
@@ -262,7 +261,7 @@ public class CarsRecorder : MonoBehaviour
         {
             Destroy(GhostCar);
         }
-        GhostCar = (GameObject)Instantiate(GhostPrefab, GhostPlayList[0].position, GhostPlayList[0].rotation);
+        GhostCar = Instantiate(GhostPrefab, GhostPlayList[0].position, GhostPlayList[0].rotation);
         GhostCarController = GhostCar.GetComponent<GhostController>();
         GhostCarTrans = GhostCar.transform;
     }
@@ -274,7 +273,6 @@ public class CarsRecorder : MonoBehaviour
         }
     }
     float _playerFrameTimer;
-    CarRecordFrame temp;
     void Tick(float deltaTime)
     {
         // RECORDING
@@ -292,14 +290,13 @@ public class CarsRecorder : MonoBehaviour
                     // Paused time is not counted.
                     if (CurrentLapTime - _lastSnapshotTime > SNAPSHOT_INTERVAL)
                     {
-                        temp = new CarRecordFrame()
+                        playerRecList.Add(new CarRecordFrame()
                         {
                             position = CarToRecord.position,
                             rotation = CarToRecord.rotation,
                             lapProgress = CarToRecordController.ProgressTracker.LapProgress,
                             timeStamp = CurrentLapTime
-                        };
-                        playerRecList.Add(temp);
+                        });
                         _lastSnapshotTime = CurrentLapTime;
                     }
                 }

@@ -69,9 +69,9 @@ public class CarRecordFrame : IBytesSerializable
 
     public void Deserialize(BinaryReader reader)
     {
-        // The casts rely on conversions between the Unity types and the serializable wrappers.
-        position = (SerializableVector3)DeserializeVector3(reader);
-        rotation = (SerializableQuaternion)DeserializeQuaternion(reader);
+        // Implicit conversions turn the Unity types into the serializable wrappers.
+        position = DeserializeVector3(reader);
+        rotation = DeserializeQuaternion(reader);
 
         lapProgress = reader.ReadSingle();
         timeStamp = reader.ReadSingle();
