@@ -112,21 +112,21 @@ namespace ElectroRide.InGame
                 Debug.LogWarning("Car icon prefab can not be null");
             }
 
-            GameObject temp;
+            GameObject icon;
             if (carOwner == 1) {
-                temp = Instantiate(player1IconPrefab);
+                icon = Instantiate(player1IconPrefab);
             } else if (carOwner == 2) {
-                temp = Instantiate(player2IconPrefab);
+                icon = Instantiate(player2IconPrefab);
             } else {
-                temp = Instantiate(botIconPrefab);
+                icon = Instantiate(botIconPrefab);
             }
             
-            temp.transform.SetParent(startIcon.parent.transform);            
-            temp.transform.localPosition = tempPos;
-            temp.transform.localScale = new Vector3(1, 1, 1);
-            temp.transform.rotation = new Quaternion(0, 0, 0, 0);
-            carIcons.Add(temp.GetComponent<Image>());
-            carIconsTrans.Add(temp.transform);           
+            icon.transform.SetParent(startIcon.parent.transform);            
+            icon.transform.localPosition = tempPos;
+            icon.transform.localScale = new Vector3(1, 1, 1);
+            icon.transform.rotation = new Quaternion(0, 0, 0, 0);
+            carIcons.Add(icon.GetComponent<Image>());
+            carIconsTrans.Add(icon.transform);           
 
             // The colour code follows the owner: player 1 uses 2, player 2 uses 3, and owner -1
             // uses 1. Only these three owners advance ID.
@@ -234,7 +234,7 @@ namespace ElectroRide.InGame
 
             // This toggles the ancestor four levels up, so moving the bar to a different depth in
             // the hierarchy changes which object gets hidden.
-            base.gameObject.transform.parent.parent.parent.parent.gameObject.SetActive(value);   
+            transform.parent.parent.parent.parent.gameObject.SetActive(value);   
         }      
     }
 }
