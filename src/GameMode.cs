@@ -180,17 +180,17 @@ public abstract class GameMode : MonoBehaviour
 
             carsRecorder.StopRecording(Laptime);
             carsRecorder.StopPlaying();
-            float t = (lineTime - Gamestate.CarsList[n].Car.GlobalTimeAtLastLap);
+            float lapTime = (lineTime - Gamestate.CarsList[n].Car.GlobalTimeAtLastLap);
 
 
 
             // Example: recorded best 62.0 and this lap 60.5, so SecondBestLapTime becomes 62.0 and
             // the recorder best becomes 60.5.
-            if (t < carsRecorder.MaxRecordedLapTime)
+            if (lapTime < carsRecorder.MaxRecordedLapTime)
             {
                 Gamestate.CarsList[n].SecondBestLapTime = carsRecorder.MaxRecordedLapTime;
 
-                carsRecorder.MaxRecordedLapTime = t;
+                carsRecorder.MaxRecordedLapTime = lapTime;
                 carsRecorder.SaveBestRecordFromThatTrackToLevelParameters();
                 carsRecorder.SwitchList();
             }

@@ -117,7 +117,6 @@ public class GhostMode : GameMode
         else
         {
             int i = 0;
-            i = 0;
             for (; i < gameState.CarsList.Count; i++)
             {
                 if (gameState.CarsList[i].Id == car.CarID) break;
@@ -202,7 +201,6 @@ public class GhostMode : GameMode
         else
         {
             int i = 0;
-            i = 0;
             for (; i < gameState.CarsList.Count; i++)
             {
                 if (gameState.CarsList[i].Id == car.CarID) break;

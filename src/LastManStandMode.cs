@@ -56,7 +56,6 @@ public class LastManStandMode : GameMode
         base.CarOnFinish(car, lineTime);
 
         int n = 0;
-        n = 0;
         for (; n < Gamestate.CarsList.Count; n++)
         {
             if (Gamestate.CarsList[n].Id == car.CarID) break;
@@ -92,7 +91,6 @@ public class LastManStandMode : GameMode
         base.CarNextLap(car, lineTime);
 
         int n = 0;
-        n = 0;
         for (; n < Gamestate.CarsList.Count; n++)
         {
             if (Gamestate.CarsList[n].Id == car.CarID) break;
