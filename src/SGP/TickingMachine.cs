@@ -25,10 +25,10 @@ namespace SGP
 		public static Action<float> OnPauseGame;
 		public static Action<float> OnResumeGame;
 
-		float counter0;
-		float counter1;
-		float counter2;
-		float counter3;
+		float oneHzCounter;
+		float aiCounter;
+		float oneFifthSecCounter;
+		float nonPauseOneFifthSecCounter;
 
 		public static bool isPause;
 		private static bool _isLoadingScene = false;
@@ -62,16 +62,16 @@ namespace SGP
 		/// </summary>
 		void OnSceneLoaded(Scene scene)
 		{
-			GameObject tempObj = GameObject.Find("TrackLogic");
-			isMainMenuScene = tempObj == null;
+			GameObject trackLogic = GameObject.Find("TrackLogic");
+			isMainMenuScene = trackLogic == null;
 			wasSceneEverLoaded = true;
 			if(!isMainMenuScene)
 			{
-				gameState = tempObj.GetComponent<GameState>();
+				gameState = trackLogic.GetComponent<GameState>();
 
 				//work around! we need register pause for all rigidbody!
-				Rigidbody[] rbc = (Rigidbody[])GameObject.FindObjectsOfType(typeof(Rigidbody));        
-				foreach (Rigidbody rbody in rbc)
+				Rigidbody[] rigidbodies = (Rigidbody[])GameObject.FindObjectsOfType(typeof(Rigidbody));        
+				foreach (Rigidbody rbody in rigidbodies)
 				{                
 					// Adds PhisPause only once per rigidbody, and only to rigidbodies that exist
 					// when the scene loads.
@@ -124,14 +124,14 @@ namespace SGP
 
 				// Firing frames reset without adding delta, so at 60 fps the counter exceeds 1
 				// after 61 frames and the event fires about every 62 frames.
-				if(OneHzTick != null && counter0 > 1)
+				if(OneHzTick != null && oneHzCounter > 1)
 				{
-					counter0 = 0;
+					oneHzCounter = 0;
 					OneHzTick(Time.deltaTime);
 				}
 				else
 				{
-					counter0 += Time.deltaTime;
+					oneHzCounter += Time.deltaTime;
 				}
 
 				if(!isMainMenuScene)
@@ -170,37 +170,37 @@ namespace SGP
 
 				// With the default 0.5 and a 0.02 fixed step, the counter exceeds 0.5 after about
 				// 26 steps, so AITick fires roughly every 27.
-				if(AITick != null && counter1 > AIReactionTime)
+				if(AITick != null && aiCounter > AIReactionTime)
 				{
-					counter1 = 0;
+					aiCounter = 0;
 					AITick(_fDeltaTime);
 				}
 				else
 				{
-					counter1 += _fDeltaTime;
+					aiCounter += _fDeltaTime;
 				}
 
-				if(OneFifthSecTick != null && counter2 > 0.2f)
+				if(OneFifthSecTick != null && oneFifthSecCounter > 0.2f)
 				{
-					counter2 = 0;
+					oneFifthSecCounter = 0;
 					OneFifthSecTick(_fDeltaTime);
 				}
 				else
 				{
-					counter2 += _fDeltaTime;
+					oneFifthSecCounter += _fDeltaTime;
 				}
 			}
 
 
 			// Runs outside the pause check, so it keeps firing while paused.
-			if (NP_OneFifthSecTick != null && counter3 > 0.2f)
+			if (NP_OneFifthSecTick != null && nonPauseOneFifthSecCounter > 0.2f)
 			{
-				counter3 = 0;
+				nonPauseOneFifthSecCounter = 0;
 				NP_OneFifthSecTick(_fDeltaTime);
 			}
 			else
 			{
-				counter3 += _fDeltaTime;
+				nonPauseOneFifthSecCounter += _fDeltaTime;
 			}
 		}
 
