@@ -48,7 +48,7 @@ public class PauseMenuController : MonoBehaviour
     public bool IsSomeDropdownOpen;
     #endregion
 
-    Rewired.Player[] player;
+    Rewired.Player[] players;
 
     #region Initialization method
 
@@ -87,10 +87,10 @@ public class PauseMenuController : MonoBehaviour
     /// </summary>
     void Start()
     {
-        player = new Rewired.Player[gameState.CurrentMode.PlayersNr];
+        players = new Rewired.Player[gameState.CurrentMode.PlayersNr];
         for (int i = 0; i < gameState.CurrentMode.PlayersNr; i++)
         {
-            player[i] = Rewired.ReInput.players.GetPlayer(i);
+            players[i] = Rewired.ReInput.players.GetPlayer(i);
         }
         TickingMachine.TickWhenPause += TickWithPause;
 
@@ -126,23 +126,23 @@ public class PauseMenuController : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        player = new Rewired.Player[gameState.CurrentMode.PlayersNr];
+        players = new Rewired.Player[gameState.CurrentMode.PlayersNr];
         for (int i = 0; i < gameState.CurrentMode.PlayersNr; i++)
         {
-            player[i] = Rewired.ReInput.players.GetPlayer(i);
+            players[i] = Rewired.ReInput.players.GetPlayer(i);
         }
-        for (int i = 0; i < player.Length; i++)
+        for (int i = 0; i < players.Length; i++)
         {
-            player[i].controllers.maps.mapEnabler.ruleSets.Clear();
+            players[i].controllers.maps.mapEnabler.ruleSets.Clear();
         }
-        for (int i = 0; i < player.Length; i++)
+        for (int i = 0; i < players.Length; i++)
         {
             Debug.Log(" @@@@ Ruleset inMenu");
-            player[i].controllers.maps.mapEnabler.ruleSets.Add(Rewired.ReInput.mapping.GetControllerMapEnablerRuleSetInstance("inMenu"));
+            players[i].controllers.maps.mapEnabler.ruleSets.Add(Rewired.ReInput.mapping.GetControllerMapEnablerRuleSetInstance("inMenu"));
         }
-        for (int i = 0; i < player.Length; i++)
+        for (int i = 0; i < players.Length; i++)
         {
-            player[i].controllers.maps.mapEnabler.Apply();
+            players[i].controllers.maps.mapEnabler.Apply();
         }
         // Same photo mode rule as in Start, applied again on every opening because race state may
         // have changed.
@@ -199,9 +199,9 @@ public class PauseMenuController : MonoBehaviour
         if (!TickingMachine.isLoadingScene && gameObject.activeInHierarchy)
         {
             // sprawdzanie przycisków czy użyte przyciski pause w dowolnym padzie lub ctrl w klawiaturze
-            for (int i = 0; i < player.Length; i++)
+            for (int i = 0; i < players.Length; i++)
             {
-                if (player[i].GetButtonDown("Cancel") || player[i].GetButtonDown("Pause"))
+                if (players[i].GetButtonDown("Cancel") || players[i].GetButtonDown("Pause"))
                 {
                     CancelBackPause = true;
                     break;
