@@ -1072,8 +1072,7 @@ public class GameState : MonoBehaviour
             this.ScoreBoardController.TriggerRulesetMulti(finishedPlayerCar.CarOwnerID);
         }
 
-        var scoreboardController=this.ScoreBoardController;
-        scoreboardController.gameObject.SetActive(true);
+        this.ScoreBoardController.gameObject.SetActive(true);
         int carInFinishedCarsList = 0;
         for (; carInFinishedCarsList < FinishedCarsList.Count; ++carInFinishedCarsList)
         {
@@ -1467,8 +1466,8 @@ public class GameState : MonoBehaviour
         {
             // Both unlocks run on every call. The two branches below then do the same thing; only
             // the return value differs.
-            bool hasCarUnlocked = UnlockMyNewCar(); // bool1
-            bool itIsUnlockNextRace = UnlockNextRace(); // bool2
+            bool hasCarUnlocked = UnlockMyNewCar();
+            bool itIsUnlockNextRace = UnlockNextRace();
             LevelParameters.FreshTrackUnlock = itIsUnlockNextRace;
             if (hasCarUnlocked | itIsUnlockNextRace)
             {
