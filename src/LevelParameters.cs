@@ -632,38 +632,38 @@ public class LevelParameters : MonoBehaviour {
     {
         SelectedController = LevelParameters.SteeringControllerEnum.Keyboard;
 
-        var p = Rewired.ReInput.players.GetPlayer(0);
-        Rewired.Controller c = p.controllers.GetLastActiveController();
+        var player = Rewired.ReInput.players.GetPlayer(0);
+        Rewired.Controller controller = player.controllers.GetLastActiveController();
 
-        if (c == null)
+        if (controller == null)
         {
-            if (p.controllers.joystickCount > 0)
-                c = p.controllers.Joysticks[0];
+            if (player.controllers.joystickCount > 0)
+                controller = player.controllers.Joysticks[0];
             else
-                c = p.controllers.Keyboard;
+                controller = player.controllers.Keyboard;
         }
 
-        if (c.type == ControllerType.Keyboard)
+        if (controller.type == ControllerType.Keyboard)
         {
             SelectedController = LevelParameters.SteeringControllerEnum.Keyboard;
             // Keyboard returns early. Joysticks are classified by hardware GUID below.
             lastControllerSettup = SelectedController;
             return;
         }
-        else if (c.type == ControllerType.Joystick)
+        else if (controller.type == ControllerType.Joystick)
         {
             // Set first so any joystick ends up with a controller type. Unknown GUIDs fall through
             // to PS4LikePad.
             SelectedController = LevelParameters.SteeringControllerEnum.SwitchJoyCon_Vertical;
-            if (c.hardwareTypeGuid == Guid.Parse("3eb01142-da0e-4a86-8ae8-a15c2b1f2a04") || c.hardwareTypeGuid == Guid.Parse("605dc720-1b38-473d-a459-67d5857aa6ea"))
+            if (controller.hardwareTypeGuid == Guid.Parse("3eb01142-da0e-4a86-8ae8-a15c2b1f2a04") || controller.hardwareTypeGuid == Guid.Parse("605dc720-1b38-473d-a459-67d5857aa6ea"))
             {
                 SelectedController = LevelParameters.SteeringControllerEnum.SwitchJoyCon_Vertical;
             }
-            else if(c.hardwareTypeGuid == Guid.Parse("521b808c-0248-4526-bc10-f1d16ee76bf1") || c.hardwareTypeGuid == Guid.Parse("1fbdd13b-0795-4173-8a95-a2a75de9d204") || c.hardwareTypeGuid == Guid.Parse("7bf3154b-9db8-4d52-950f-cd0eed8a5819"))
+            else if(controller.hardwareTypeGuid == Guid.Parse("521b808c-0248-4526-bc10-f1d16ee76bf1") || controller.hardwareTypeGuid == Guid.Parse("1fbdd13b-0795-4173-8a95-a2a75de9d204") || controller.hardwareTypeGuid == Guid.Parse("7bf3154b-9db8-4d52-950f-cd0eed8a5819"))
             {
                 SelectedController = LevelParameters.SteeringControllerEnum.SwitchDouble;
             }
-            else if(c.hardwareTypeGuid == Guid.Parse("d74a350e-fe8b-4e9e-bbcd-efff16d34115") || c.hardwareTypeGuid == Guid.Parse("19002688-7406-4f4a-8340-8d25335406c8") || c.hardwareTypeGuid == Guid.Parse("49d3b7cb-2572-454e-bdd1-ea83e1d744e8") || c.hardwareTypeGuid == Guid.Parse("83b427e4-086f-47f3-bb06-be266abd1ca5"))
+            else if(controller.hardwareTypeGuid == Guid.Parse("d74a350e-fe8b-4e9e-bbcd-efff16d34115") || controller.hardwareTypeGuid == Guid.Parse("19002688-7406-4f4a-8340-8d25335406c8") || controller.hardwareTypeGuid == Guid.Parse("49d3b7cb-2572-454e-bdd1-ea83e1d744e8") || controller.hardwareTypeGuid == Guid.Parse("83b427e4-086f-47f3-bb06-be266abd1ca5"))
             {
                 SelectedController = LevelParameters.SteeringControllerEnum.XboxLikePad;
             }
