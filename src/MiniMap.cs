@@ -145,7 +145,7 @@ public class MiniMap : MonoBehaviour
 
         return transformationMatrix.MultiplyPoint3x4
         (
-            new Vector2(worldPos2D.x, worldPos2D.y)
+            worldPos2D
         );
     }
 
