@@ -45,19 +45,19 @@ public class UIText : MonoBehaviour
 
 	private void Awake()
 	{
-		textTo = ((Component)this).gameObject.GetComponent<Text>();
-		if ((bool)textTo)
+		textTo = gameObject.GetComponent<Text>();
+		if (textTo)
 		{
-			scale = ((Component)textTo).transform.localScale.x;
-			textTrans = ((Component)textTo).transform;
+			scale = textTo.transform.localScale.x;
+			textTrans = textTo.transform;
 		}
 		else
 		{
 			scale = 1f;
 		}
-		if ((bool)textTo)
+		if (textTo)
 		{
-			startColor = ((Graphic)textTo).color;
+			startColor = textTo.color;
 		}
 		else
 		{
@@ -65,10 +65,10 @@ public class UIText : MonoBehaviour
 		}
 		// GetComponentInParent also searches this object, so a CanvasGroup here or on any ancestor
 		// switches every effect to group alpha instead of text colour.
-		OurGroup = ((Component)this).GetComponentInParent<CanvasGroup>();
-		if ((bool)OurGroup)
+		OurGroup = GetComponentInParent<CanvasGroup>();
+		if (OurGroup)
 		{
-			groupTrans = ((Component)OurGroup).transform;
+			groupTrans = OurGroup.transform;
 		}
 		// An all-zero colour is treated as unset, so the fade target becomes the starting colour
 		// with alpha zero; a colour that is truly transparent black cannot be chosen in the
@@ -85,21 +85,21 @@ public class UIText : MonoBehaviour
 		// CanvasGroup this path reads textTo and needs a Text on the object.
 		if (StartAsOff)
 		{
-			if ((bool)OurGroup)
+			if (OurGroup)
 			{
-				groupTrans = ((Component)OurGroup).transform;
+				groupTrans = OurGroup.transform;
 				OurGroup.alpha = 0f;
 			}
 			else
 			{
-				((Graphic)textTo).color = alphaColor;
+				textTo.color = alphaColor;
 			}
 		}
 	}
 
 	public void UpdateText(string value)
 	{
-		if ((bool)textTo)
+		if (textTo)
 		{
 			textTo.text = value;
 		}
@@ -114,73 +114,73 @@ public class UIText : MonoBehaviour
 	{
 		// Each effect kills only the sequence carrying its own ID, without completing it, so an
 		// interrupted run leaves alpha and scale wherever they stopped.
-		DOTween.Kill($"{((Component)this).GetInstanceID()} Pulse", false);
-		Sequence val = DOTween.Sequence();
-		if ((Object)(object)textTo == (Object)null)
+		DOTween.Kill($"{GetInstanceID()} Pulse", false);
+		Sequence sequence = DOTween.Sequence();
+		if (textTo == null)
 		{
-			textTo = ((Component)this).gameObject.GetComponent<Text>();
+			textTo = gameObject.GetComponent<Text>();
 		}
-		if ((bool)OurGroup)
+		if (OurGroup)
 		{
 			// A zero-length tween at time 0 snaps the group visible as soon as the sequence
 			// starts, before the delay runs.
-			val.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, 0f));
-			val.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration / 4f));
 			// Pulse scales the text transform even when a CanvasGroup drives alpha, so textTrans
 			// must exist, which needs a Text on this object at Awake.
-			val.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
+			sequence.Insert(delay + effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
 			// The group fades out on the first and third steps and back in on the others, so it
 			// blinks twice, as the text colour branch does.
-			val.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, textTrans.DOScale(maxScale, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay + 2f * effectDuration / 4f, textTrans.DOScale(maxScale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
 		}
 		else
 		{
-			val.Insert(0f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(0f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, 0f));
-			val.Insert(delay, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration / 4f));
-			val.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
+			sequence.Insert(delay + effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, textTrans.DOScale(maxScale, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay + 2f * effectDuration / 4f, textTrans.DOScale(maxScale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
 		}
-		val.SetId($"{((Component)this).GetInstanceID()} Pulse");
+		sequence.SetId($"{GetInstanceID()} Pulse");
 	}
 
 	/// <summary>
@@ -189,80 +189,80 @@ public class UIText : MonoBehaviour
 	/// </summary>
 	public void PulseIn(float delay)
 	{
-		if ((bool)animToPlayonEffect)
+		if (animToPlayonEffect)
 		{
-			((Component)animToPlayonEffect).gameObject.SetActive(true);
+			animToPlayonEffect.gameObject.SetActive(true);
 			return;
 		}
-		DOTween.Kill($"{((Component)this).GetInstanceID()} PulseIn", false);
-		Sequence val = DOTween.Sequence();
-		if ((bool)OurGroup)
+		DOTween.Kill($"{GetInstanceID()} PulseIn", false);
+		Sequence sequence = DOTween.Sequence();
+		if (OurGroup)
 		{
 			// The fade-in takes delay / 3, so it ends before the pulse begins at delay; with delay
 			// 0 it is instant.
-			val.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, delay / 3f));
-			val.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration / 4f));
-			val.Insert(delay, groupTrans.DOScale(minScale, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay, groupTrans.DOScale(minScale, effectDuration / 4f));
+			sequence.Insert(delay + effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, groupTrans.DOScale(scale, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay + effectDuration / 4f, groupTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, groupTrans.DOScale(maxScale, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay + 2f * effectDuration / 4f, groupTrans.DOScale(maxScale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, groupTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, groupTrans.DOScale(scale, effectDuration / 4f));
 			// A fifth step at delay + effectDuration leaves the target hidden, so unlike Pulse
 			// this effect ends invisible.
-			val.Insert(delay + 4f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay + 4f * effectDuration / 4f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration / 4f));
 		}
 		else
 		{
-			val.Insert(0f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(0f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, delay / 3f));
-			val.Insert(delay, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration / 4f));
-			val.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, textTrans.DOScale(minScale, effectDuration / 4f));
+			sequence.Insert(delay + effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, effectDuration / 4f));
-			val.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay + effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 2f * effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration / 4f));
-			val.Insert(delay + 2f * effectDuration / 4f, textTrans.DOScale(maxScale, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay + 2f * effectDuration / 4f, textTrans.DOScale(maxScale, effectDuration / 4f));
+			sequence.Insert(delay + 3f * effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, effectDuration / 4f));
-			val.Insert(delay + 3f * effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
-			val.Insert(delay + 4f * effectDuration / 4f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay + 3f * effectDuration / 4f, textTrans.DOScale(scale, effectDuration / 4f));
+			sequence.Insert(delay + 4f * effectDuration / 4f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration / 4f));
 		}
-		val.SetId($"{((Component)this).GetInstanceID()} PulseIn");
+		sequence.SetId($"{GetInstanceID()} PulseIn");
 	}
 
 	/// <summary>
@@ -271,57 +271,57 @@ public class UIText : MonoBehaviour
 	/// </summary>
 	public void PulseTextUpdate(string newText)
 	{
-		DOTween.Kill($"{((Component)this).GetInstanceID()} ScaleFade", false);
-		Sequence val = DOTween.Sequence();
-		if ((Object)(object)textTo == (Object)null)
+		DOTween.Kill($"{GetInstanceID()} ScaleFade", false);
+		Sequence sequence = DOTween.Sequence();
+		if (textTo == null)
 		{
-			textTo = ((Component)this).gameObject.GetComponent<Text>();
+			textTo = gameObject.GetComponent<Text>();
 		}
-		if ((bool)OurGroup)
+		if (OurGroup)
 		{
-			val.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, 0f));
-			val.Insert(0f, groupTrans.DOScale(maxScale, effectDuration / 2f));
-			val.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(0f, groupTrans.DOScale(maxScale, effectDuration / 2f));
+			sequence.Insert(0f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration / 2f));
 			// The text is swapped by a zero-length string tween at the midpoint, while the target
 			// is fully faded and at maxScale, so the change is not seen.
-			val.Insert(effectDuration / 2f, DOTween.To(() => textTo.text, delegate(string x)
+			sequence.Insert(effectDuration / 2f, DOTween.To(() => textTo.text, delegate(string x)
 			{
 				textTo.text = x;
 			}, newText, 0f));
-			val.Insert(effectDuration / 2f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(effectDuration / 2f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, effectDuration / 2f));
-			val.Insert(effectDuration / 2f, groupTrans.DOScale(scale, effectDuration / 2f));
+			sequence.Insert(effectDuration / 2f, groupTrans.DOScale(scale, effectDuration / 2f));
 		}
 		else
 		{
-			val.Insert(0f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(0f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, 0f));
-			val.Insert(0f, textTrans.DOScale(maxScale, effectDuration / 2f));
-			val.Insert(0f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(0f, textTrans.DOScale(maxScale, effectDuration / 2f));
+			sequence.Insert(0f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration / 2f));
-			val.Insert(effectDuration / 2f, DOTween.To(() => textTo.text, delegate(string x)
+			sequence.Insert(effectDuration / 2f, DOTween.To(() => textTo.text, delegate(string x)
 			{
 				textTo.text = x;
 			}, newText, 0f));
-			val.Insert(effectDuration / 2f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(effectDuration / 2f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, effectDuration / 2f));
-			val.Insert(effectDuration / 2f, textTrans.DOScale(scale, effectDuration / 2f));
+			sequence.Insert(effectDuration / 2f, textTrans.DOScale(scale, effectDuration / 2f));
 		}
-		val.SetId($"{((Component)this).GetInstanceID()} ScaleFade");
+		sequence.SetId($"{GetInstanceID()} ScaleFade");
 	}
 
 	/// <summary>
@@ -330,36 +330,36 @@ public class UIText : MonoBehaviour
 	/// </summary>
 	public void SetAlfaVisible(bool value, float delay = 0f)
 	{
-		DOTween.Kill($"{((Component)this).GetInstanceID()} Fade", false);
-		Sequence val = DOTween.Sequence();
-		if ((Object)(object)textTo == (Object)null)
+		DOTween.Kill($"{GetInstanceID()} Fade", false);
+		Sequence sequence = DOTween.Sequence();
+		if (textTo == null)
 		{
-			textTo = ((Component)this).gameObject.GetComponent<Text>();
+			textTo = gameObject.GetComponent<Text>();
 		}
-		if ((bool)animToPlayonEffect)
+		if (animToPlayonEffect)
 		{
 			if (value)
 			{
-				((Component)animToPlayonEffect).gameObject.SetActive(true);
+				animToPlayonEffect.gameObject.SetActive(true);
 			}
 			else
 			{
-				((Component)animToPlayonEffect).gameObject.SetActive(false);
+				animToPlayonEffect.gameObject.SetActive(false);
 			}
 			return;
 		}
-		else if ((bool)OurGroup)
+		else if (OurGroup)
 		{
 			if (!value)
 			{
-				val.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
+				sequence.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
 				{
 					OurGroup.alpha = x;
 				}, 0f, effectDuration));
 			}
 			else
 			{
-				val.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
+				sequence.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
 				{
 					OurGroup.alpha = x;
 				}, 1f, effectDuration));
@@ -367,19 +367,19 @@ public class UIText : MonoBehaviour
 		}
 		else if (!value)
 		{
-			val.Insert(delay, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration));
 		}
 		else
 		{
-			val.Insert(delay, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, effectDuration));
 		}
-		val.SetId($"{((Component)this).GetInstanceID()} Fade");
+		sequence.SetId($"{GetInstanceID()} Fade");
 	}
 
 	/// <summary>
@@ -388,47 +388,47 @@ public class UIText : MonoBehaviour
 	/// </summary>
 	public void ScaleFadeInOutTextUpdate(string value)
 	{
-		DOTween.Kill($"{((Component)this).GetInstanceID()} ScaleFade", false);
-		Sequence val = DOTween.Sequence();
-		if ((Object)(object)textTo == (Object)null)
+		DOTween.Kill($"{GetInstanceID()} ScaleFade", false);
+		Sequence sequence = DOTween.Sequence();
+		if (textTo == null)
 		{
-			textTo = ((Component)this).gameObject.GetComponent<Text>();
+			textTo = gameObject.GetComponent<Text>();
 		}
-		if ((bool)animToPlayonEffect)
+		if (animToPlayonEffect)
 		{
 			textTo.text = value;
-			((Component)animToPlayonEffect).gameObject.SetActive(true);
+			animToPlayonEffect.gameObject.SetActive(true);
 		}
-		else if ((bool)OurGroup)
+		else if (OurGroup)
 		{
 			textTo.text = value;
 			OurGroup.alpha = 1f;
 			// The first step targets an absolute scale of 1, not the scale captured in Awake.
-			val.Insert(0f, groupTrans.DOScale(1f, effectDuration * 0.2f));
-			val.Insert(effectDuration * 0.2f, groupTrans.DOScale(minScale, effectDuration * 0.4f));
-			val.Insert(effectDuration * 0.6f, groupTrans.DOScale(maxScale, effectDuration * 0.4f));
-			val.Insert(effectDuration * 0.6f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(0f, groupTrans.DOScale(1f, effectDuration * 0.2f));
+			sequence.Insert(effectDuration * 0.2f, groupTrans.DOScale(minScale, effectDuration * 0.4f));
+			sequence.Insert(effectDuration * 0.6f, groupTrans.DOScale(maxScale, effectDuration * 0.4f));
+			sequence.Insert(effectDuration * 0.6f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration * 0.4f));
 			// At the end scale snaps to 0.5 while the target is invisible, so the next run grows
 			// from 0.5 toward 1.
-			val.Insert(effectDuration, groupTrans.DOScale(0.5f, 0f));
+			sequence.Insert(effectDuration, groupTrans.DOScale(0.5f, 0f));
 		}
 		else
 		{
 			textTo.text = value;
-			((Graphic)textTo).color = startColor;
-			val.Insert(0f, textTrans.DOScale(1f, effectDuration * 0.2f));
-			val.Insert(effectDuration * 0.2f, textTrans.DOScale(minScale, effectDuration * 0.4f));
-			val.Insert(effectDuration * 0.6f, textTrans.DOScale(maxScale, effectDuration * 0.4f));
-			val.Insert(effectDuration * 0.6f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			textTo.color = startColor;
+			sequence.Insert(0f, textTrans.DOScale(1f, effectDuration * 0.2f));
+			sequence.Insert(effectDuration * 0.2f, textTrans.DOScale(minScale, effectDuration * 0.4f));
+			sequence.Insert(effectDuration * 0.6f, textTrans.DOScale(maxScale, effectDuration * 0.4f));
+			sequence.Insert(effectDuration * 0.6f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration * 0.4f));
-			val.Insert(effectDuration, textTrans.DOScale(0.5f, 0f));
+			sequence.Insert(effectDuration, textTrans.DOScale(0.5f, 0f));
 		}
-		val.SetId($"{((Component)this).GetInstanceID()} ScaleFade");
+		sequence.SetId($"{GetInstanceID()} ScaleFade");
 	}
 
 	/// <summary>
@@ -437,60 +437,60 @@ public class UIText : MonoBehaviour
 	/// </summary>
 	public void DelayedScaleFadeInOutTextUpdate(string value, float delay)
 	{
-		DOTween.Kill($"{((Component)this).GetInstanceID()} DelayedScaleFade", false);
-		Sequence val = DOTween.Sequence();
-		if ((Object)(object)textTo == (Object)null)
+		DOTween.Kill($"{GetInstanceID()} DelayedScaleFade", false);
+		Sequence sequence = DOTween.Sequence();
+		if (textTo == null)
 		{
-			textTo = ((Component)this).gameObject.GetComponent<Text>();
+			textTo = gameObject.GetComponent<Text>();
 		}
-		if ((bool)OurGroup)
+		if (OurGroup)
 		{
-			val.Insert(delay, DOTween.To(() => textTo.text, delegate(string x)
+			sequence.Insert(delay, DOTween.To(() => textTo.text, delegate(string x)
 			{
 				textTo.text = x;
 			}, value, 0f));
-			val.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 1f, 0f));
-			val.Insert(delay, groupTrans.DOScale(1f, effectDuration * 0.2f));
-			val.Insert(delay + effectDuration * 0.2f, groupTrans.DOScale(minScale, effectDuration * 0.4f));
-			val.Insert(delay + effectDuration * 0.6f, groupTrans.DOScale(maxScale, effectDuration * 0.4f));
-			val.Insert(delay + effectDuration * 0.6f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay, groupTrans.DOScale(1f, effectDuration * 0.2f));
+			sequence.Insert(delay + effectDuration * 0.2f, groupTrans.DOScale(minScale, effectDuration * 0.4f));
+			sequence.Insert(delay + effectDuration * 0.6f, groupTrans.DOScale(maxScale, effectDuration * 0.4f));
+			sequence.Insert(delay + effectDuration * 0.6f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, effectDuration * 0.4f));
 			// The reset happens at 1.1 × effectDuration, a tenth after the fade ends; with
 			// effectDuration 1 and delay 2 the fade finishes at 3 and the reset runs at 3.1.
-			val.Insert(delay + effectDuration * 1.1f, groupTrans.DOScale(0.5f, 0f));
-			val.Insert(delay + effectDuration * 1.1f, DOTween.To(() => OurGroup.alpha, delegate(float x)
+			sequence.Insert(delay + effectDuration * 1.1f, groupTrans.DOScale(0.5f, 0f));
+			sequence.Insert(delay + effectDuration * 1.1f, DOTween.To(() => OurGroup.alpha, delegate(float x)
 			{
 				OurGroup.alpha = x;
 			}, 0f, 0f));
 		}
 		else
 		{
-			val.Insert(delay, DOTween.To(() => textTo.text, delegate(string x)
+			sequence.Insert(delay, DOTween.To(() => textTo.text, delegate(string x)
 			{
 				textTo.text = x;
 			}, value, 0f));
-			val.Insert(delay, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, startColor, 0f));
-			val.Insert(delay, textTrans.DOScale(1f, effectDuration * 0.2f));
-			val.Insert(delay + effectDuration * 0.2f, textTrans.DOScale(minScale, effectDuration * 0.4f));
-			val.Insert(delay + effectDuration * 0.6f, textTrans.DOScale(maxScale, effectDuration * 0.4f));
-			val.Insert(delay + effectDuration * 0.6f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay, textTrans.DOScale(1f, effectDuration * 0.2f));
+			sequence.Insert(delay + effectDuration * 0.2f, textTrans.DOScale(minScale, effectDuration * 0.4f));
+			sequence.Insert(delay + effectDuration * 0.6f, textTrans.DOScale(maxScale, effectDuration * 0.4f));
+			sequence.Insert(delay + effectDuration * 0.6f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, effectDuration * 0.4f));
-			val.Insert(delay + effectDuration * 1.1f, textTrans.DOScale(0.5f, 0f));
-			val.Insert(delay + effectDuration * 1.1f, DOTween.To(() => ((Graphic)textTo).color, delegate(Color x)
+			sequence.Insert(delay + effectDuration * 1.1f, textTrans.DOScale(0.5f, 0f));
+			sequence.Insert(delay + effectDuration * 1.1f, DOTween.To(() => textTo.color, delegate(Color x)
 			{
-				((Graphic)textTo).color = x;
+				textTo.color = x;
 			}, alphaColor, 0f));
 		}
-		val.SetId($"{((Component)this).GetInstanceID()} DelayedScaleFade");
+		sequence.SetId($"{GetInstanceID()} DelayedScaleFade");
 	}
 }
