@@ -514,32 +514,31 @@ public class MainMenuController : MonoBehaviour
         player4 = ReInput.players.GetPlayer(3);
         // Every Rewired player gets only the "inMenu" controller map rule set. The rule sets are
         // cleared first, so maps from an earlier race scene do not stay enabled.
-        var controllerMapEnablerRuleSetInstance = ReInput.mapping.GetControllerMapEnablerRuleSetInstance("inMenu");
-        ControllerMapEnabler.RuleSet item = controllerMapEnablerRuleSetInstance;
+        ControllerMapEnabler.RuleSet inMenuRuleSet = ReInput.mapping.GetControllerMapEnablerRuleSetInstance("inMenu");
         Debug.Log("@@@@ Ruleset inMenu");
         if (player != null)
         {
             player.controllers.maps.mapEnabler.ruleSets.Clear();
-            player.controllers.maps.mapEnabler.ruleSets.Add(item);
+            player.controllers.maps.mapEnabler.ruleSets.Add(inMenuRuleSet);
             player.controllers.maps.mapEnabler.Apply();
         }
         if (player2 != null)
         {
             player2.controllers.maps.mapEnabler.ruleSets.Clear();
-            player2.controllers.maps.mapEnabler.ruleSets.Add(item);
+            player2.controllers.maps.mapEnabler.ruleSets.Add(inMenuRuleSet);
             player2.controllers.maps.mapEnabler.Apply();
         }
 
         if (player3 != null)
         {
             player3.controllers.maps.mapEnabler.ruleSets.Clear();
-            player3.controllers.maps.mapEnabler.ruleSets.Add(item);
+            player3.controllers.maps.mapEnabler.ruleSets.Add(inMenuRuleSet);
             player3.controllers.maps.mapEnabler.Apply();
         }
         if (player4 != null)
         {
             player4.controllers.maps.mapEnabler.ruleSets.Clear();
-            player4.controllers.maps.mapEnabler.ruleSets.Add(item);
+            player4.controllers.maps.mapEnabler.ruleSets.Add(inMenuRuleSet);
             player4.controllers.maps.mapEnabler.Apply();
         }
 
@@ -745,7 +744,7 @@ public class MainMenuController : MonoBehaviour
             }
             AudioController.PlayOnceRewardCoins();
             // LastHeatUse is set to 60 seconds ahead.
-            LastHeatUse = Time.time + 60f;
+            LastHeatUse = Time.time + HeatCooldown;
             cheatInfoText.SetActive(value: true);
             LastMove = Time.time + InputCooldownTime;
         }
@@ -958,10 +957,9 @@ public class MainMenuController : MonoBehaviour
                 menuCameraQuickRaceMovement.SwitchPlayersCarSelection(LevelParameters.currentPlayer, LevelParameters.NearestRace_CarsTuningTab[LevelParameters.currentPlayer].CarPrefab);
                 menuQuickRaceCarsTab[LevelParameters.NearestRace_CarsTuningTab[LevelParameters.currentPlayer].CarPrefab].VisualTuning.SetFullTuningOnCar(LevelParameters.NearestRace_CarsTuningTab[LevelParameters.currentPlayer].TuningElements, LevelParameters.NearestRace_CarsTuningTab[LevelParameters.currentPlayer].ElementsColor);
                 SetCurrentPanelEnum(currentActivePanel);
-                GameObject[] array = currentPlayerLabels;
-                foreach (GameObject val in array)
+                foreach (GameObject label in currentPlayerLabels)
                 {
-                    val.SetActive(value: false);
+                    label.SetActive(value: false);
                 }
                 currentPlayerLabels[LevelParameters.currentPlayer].SetActive(value: true);
             }
@@ -1288,18 +1286,14 @@ public class MainMenuController : MonoBehaviour
                     // going back.
                     if (CurrentPanel == MainMenuPanelEnum.QuickRaceGamemodePanel)
                     {
-                        int joystickCount = player.controllers.joystickCount;
-                        int joystickCount2 = player2.controllers.joystickCount;
-                        int joystickCount3 = player3.controllers.joystickCount;
-                        int joystickCount4 = player4.controllers.joystickCount;
-                        int num = joystickCount + joystickCount2 + joystickCount3 + joystickCount4;
-                        if (LevelParameters.SelectedPlayers == 3 && num < 1)
+                        int joystickCount = player.controllers.joystickCount + player2.controllers.joystickCount + player3.controllers.joystickCount + player4.controllers.joystickCount;
+                        if (LevelParameters.SelectedPlayers == 3 && joystickCount < 1)
                         {
                             SwitchToNextPanel(Splitscreen_ControllerPopup_Panel);
                             LastMove = Time.time + InputCooldownTime;
                             return;
                         }
-                        if (LevelParameters.SelectedPlayers == 4 && num < 2)
+                        if (LevelParameters.SelectedPlayers == 4 && joystickCount < 2)
                         {
                             SwitchToNextPanel(Splitscreen_ControllerPopup_Panel);
                             LastMove = Time.time + InputCooldownTime;
@@ -1348,10 +1342,9 @@ public class MainMenuController : MonoBehaviour
             carSelectQuickRaceGO.SetActive(value: true);
             carSelectCameraGO.SetActive(value: true);
             trackSelectGO.SetActive(value: false);
-            GameObject[] array = currentPlayerLabels;
-            foreach (GameObject val in array)
+            foreach (GameObject label in currentPlayerLabels)
             {
-                val.SetActive(value: false);
+                label.SetActive(value: false);
             }
             currentPlayerLabels[LevelParameters.currentPlayer].SetActive(value: true);
         }
@@ -1511,10 +1504,9 @@ public class MainMenuController : MonoBehaviour
                 menuCameraQuickRaceMovement.SwitchPlayersCarSelection(0, LevelParameters.NearestRace_CarsTuningTab[LevelParameters.currentPlayer].CarPrefab);
             }
             trackSelectGO.SetActive(value: false);
-            GameObject[] array = currentPlayerLabels;
-            foreach (GameObject val in array)
+            foreach (GameObject label in currentPlayerLabels)
             {
-                val.SetActive(value: false);
+                label.SetActive(value: false);
             }
             currentPlayerLabels[LevelParameters.currentPlayer].SetActive(value: true);
             return;
@@ -1625,7 +1617,7 @@ public class MainMenuController : MonoBehaviour
         // The grand prix detail always uses the race under the camera, whatever variant was chosen
         // before.
         LevelParameters.LastSelected_My_GlobalVariantID = (int)SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].My_Variant;
-        int num = -1;
+        int unlockedRaceVariant = -1;
         quickRacePanelMan.FillCarCard(0, LevelParameters.LastSelected_My_TunedCarID, LocalizationManager.Localize(key), LevelParameters.PlayerOwned_CarsTuningTab(LevelParameters.LastSelected_My_TunedCarID).TuningElements, LevelParameters.PlayerOwned_CarsTuningTab(LevelParameters.LastSelected_My_TunedCarID).ElementsColor);
         // The race slot for player one is filled from the player's owned car. The race then runs
         // with the saved tuning, not with parts left from earlier multiplayer selections.
@@ -1640,15 +1632,15 @@ public class MainMenuController : MonoBehaviour
         }
         GP_DetailController.FillTrackCard(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackName, SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].RaceName, SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].Laps, SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].Layout);
         GP_DetailController.SetPassTimes(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].TimeforGold, SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].TimeforSilver, SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].TimeforBrown);
-        // A RaceToUnlock_ID of -1 means this race unlocks no other race, and num stays -1. The
-        // unlock icon check then stops at the ID test before num is used.
+        // A RaceToUnlock_ID of -1 means this race unlocks no other race, and unlockedRaceVariant
+        // stays -1. The unlock icon check then stops at the ID test before it is used.
         if (SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].RaceToUnlock_ID != -1)
         {
-            num = (int)SceneManagment.instance.GrandPrix_RaceContionTab[SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].RaceToUnlock_ID].My_Variant;
+            unlockedRaceVariant = (int)SceneManagment.instance.GrandPrix_RaceContionTab[SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].RaceToUnlock_ID].My_Variant;
         }
         // The reward icons are filled in the order 3, 2, 1 from MoneyToEarn, each reduced by the
         // podiums already earned on this variant.
-        GP_DetailController.SetRewandIcon(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].CarToUnlock_ID != -1 && !LevelParameters.UnlockedCars[SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].CarToUnlock_ID], SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].RaceToUnlock_ID != -1 && !LevelParameters.VariantsData(num).Unlocked(num), LevelParameters.RepeatingMoneyDiscount(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].MoneyToEarn3, LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).PodiumsInGP), LevelParameters.RepeatingMoneyDiscount(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].MoneyToEarn2, LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).PodiumsInGP), LevelParameters.RepeatingMoneyDiscount(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].MoneyToEarn1, LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).PodiumsInGP));
+        GP_DetailController.SetRewandIcon(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].CarToUnlock_ID != -1 && !LevelParameters.UnlockedCars[SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].CarToUnlock_ID], SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].RaceToUnlock_ID != -1 && !LevelParameters.VariantsData(unlockedRaceVariant).Unlocked(unlockedRaceVariant), LevelParameters.RepeatingMoneyDiscount(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].MoneyToEarn3, LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).PodiumsInGP), LevelParameters.RepeatingMoneyDiscount(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].MoneyToEarn2, LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).PodiumsInGP), LevelParameters.RepeatingMoneyDiscount(SceneManagment.instance.GrandPrix_RaceContionTab[menuCameraSwitch.currentNr].MoneyToEarn1, LevelParameters.VariantsData(LevelParameters.LastSelected_My_GlobalVariantID).PodiumsInGP));
         int track_ID = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].Track_ID;
         int variant_ID = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].Variant_ID;
         // BestTimesOnTrackVariants is indexed by track and variant, not by the global variant ID.
@@ -2034,15 +2026,15 @@ public class MainMenuController : MonoBehaviour
 
     public void PlayScene()
     {
-        int num = 0;
-        int num2 = 0;
+        int environmentSceneId = 0;
+        int logicSceneId = 0;
         switch (LevelParameters.SelectedGameplayMode)
         {
             // Only quick races save their settings to the QR copies, which the menu restores after
             // the race. Challenge and grand prix races use fixed settings from their race tables.
             case LevelParameters.GameplayModeEnum.QuickRace:
-                num = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID;
-                num2 = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].SceneID;
+                environmentSceneId = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID;
+                logicSceneId = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].SceneID;
                 LevelParameters.LastSelected_My_TunedCarID = LevelParameters.NearestRace_CarsTuningTab[0].CarPrefab;
                 LevelParameters.LastSelectedQRTrackIndex = LevelParameters.LastSelectedTrackIndex;
                 LevelParameters.LastSelectedQRVariantIndex = LevelParameters.LastSelectedVariantIndex;
@@ -2085,8 +2077,8 @@ public class MainMenuController : MonoBehaviour
                     LevelParameters.NearestRace_CarsTuningTab[3].TuningElements[m] = 0;
                     LevelParameters.NearestRace_CarsTuningTab[3].ElementsColor[m] = 0;
                 }
-                num = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID;
-                num2 = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].SceneID;
+                environmentSceneId = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID;
+                logicSceneId = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].SceneID;
                 break;
             case LevelParameters.GameplayModeEnum.GranPrix:
                 // The grand prix race index is saved so that the return from the race can show its
@@ -2114,21 +2106,21 @@ public class MainMenuController : MonoBehaviour
                     LevelParameters.NearestRace_CarsTuningTab[2].ElementsColor[n] = 0;
                 }
                 LevelParameters.NearestRace_CarsTuningTab[3].CarPrefab = 0;
-                for (int num3 = 0; num3 < LevelParameters.NearestRace_CarsTuningTab[3].TuningElements.Length; num3++)
+                for (int slot = 0; slot < LevelParameters.NearestRace_CarsTuningTab[3].TuningElements.Length; slot++)
                 {
-                    LevelParameters.NearestRace_CarsTuningTab[3].TuningElements[num3] = 0;
-                    LevelParameters.NearestRace_CarsTuningTab[3].ElementsColor[num3] = 0;
+                    LevelParameters.NearestRace_CarsTuningTab[3].TuningElements[slot] = 0;
+                    LevelParameters.NearestRace_CarsTuningTab[3].ElementsColor[slot] = 0;
                 }
-                num = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID;
-                num2 = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].SceneID;
+                environmentSceneId = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackSceneID;
+                logicSceneId = SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].SceneID;
                 break;
         }
-        UnityEngine.Debug.Log($"SelectedTrackNr= {LevelParameters.LastSelectedTrackIndex} SelectedTrackVariant= {LevelParameters.LastSelectedVariantIndex} envScene= {num} logicScene= {num2}");
-        UnityEngine.Debug.Log($"enviroScene= {num} logicScene= {num2}");
+        UnityEngine.Debug.Log($"SelectedTrackNr= {LevelParameters.LastSelectedTrackIndex} SelectedTrackVariant= {LevelParameters.LastSelectedVariantIndex} envScene= {environmentSceneId} logicScene= {logicSceneId}");
+        UnityEngine.Debug.Log($"enviroScene= {environmentSceneId} logicScene= {logicSceneId}");
         // The environment scene is loaded first. The logic scene loads second with both flags set
         // to true.
-        MELMERENSceneManager.LoadScene(num, false, false);
-        MELMERENSceneManager.LoadScene(num2, true, true);
+        MELMERENSceneManager.LoadScene(environmentSceneId, false, false);
+        MELMERENSceneManager.LoadScene(logicSceneId, true, true);
     }
 
     public void PlaySelectedScene()
