@@ -110,23 +110,21 @@ public class GrandPrixWorldCanvasController : MonoBehaviour
                 break;
         }
 
-        // -1 means this race unlocks no other race. d stays at -1 in that case, and it is only
-        // used when the race ID is not -1.
-        var race = SceneManagment.instance.GrandPrix_RaceContionTab[My_ID].RaceToUnlock_ID;
-        int d;
-        if (race == -1)
+        // -1 means this race unlocks no other race. unlockedRaceVariant stays at -1 in that case,
+        // and it is only used when the race ID is not -1.
+        int raceToUnlock = SceneManagment.instance.GrandPrix_RaceContionTab[My_ID].RaceToUnlock_ID;
+        int unlockedRaceVariant;
+        if (raceToUnlock == -1)
         {
-            d = -1;
+            unlockedRaceVariant = -1;
         }
         else
         {
-            SceneManagment instance = SceneManagment.instance;
-            int record = (int)instance.GrandPrix_RaceContionTab[race].My_Variant;
-            d = record;
+            unlockedRaceVariant = (int)SceneManagment.instance.GrandPrix_RaceContionTab[raceToUnlock].My_Variant;
         }
         SetRewandIcon(
               (SceneManagment.instance.GrandPrix_RaceContionTab[My_ID].CarToUnlock_ID != -1 && !LevelParameters.UnlockedCars[SceneManagment.instance.GrandPrix_RaceContionTab[My_ID].CarToUnlock_ID]),
-              (SceneManagment.instance.GrandPrix_RaceContionTab[My_ID].RaceToUnlock_ID != -1 && !LevelParameters.VariantsData(d).Unlocked(d)));
+              (SceneManagment.instance.GrandPrix_RaceContionTab[My_ID].RaceToUnlock_ID != -1 && !LevelParameters.VariantsData(unlockedRaceVariant).Unlocked(unlockedRaceVariant)));
 
         // SetStars must run before the card is enabled again, because a change in the count sets
         // pingStarsWhenVisible for OnEnable to pick up.
