@@ -36,18 +36,18 @@ public class DropdownAutoScroll : MonoBehaviour
     private void OnEnable()
     {
         // Subscribed only while enabled; OnDisable also hides the list so it is not left open.
-        SGP.TickingMachine.TickNonPause += NoPause_OneFifthSecTick;
+        SGP.TickingMachine.TickNonPause += NoPauseTick;
     }
 
     private void OnDisable()
     {
-        SGP.TickingMachine.TickNonPause -= NoPause_OneFifthSecTick;
+        SGP.TickingMachine.TickNonPause -= NoPauseTick;
 
         dropdown.Hide();
         IsOpen = false;
     }
 
-    private void NoPause_OneFifthSecTick(float deltaTime)
+    private void NoPauseTick(float deltaTime)
     {
         // Cancel from player 0 closes the list.
         if (player.GetButtonDown("Cancel"))
@@ -58,8 +58,8 @@ public class DropdownAutoScroll : MonoBehaviour
         {
 
 
-            GameObject helptranform = EventSystem.current.currentSelectedGameObject;
-            if (helptranform != null && helptranform.transform.IsChildOf(myTransform))
+            GameObject selected = EventSystem.current.currentSelectedGameObject;
+            if (selected != null && selected.transform.IsChildOf(myTransform))
             {
                 // Finds the scrollbar by name in the whole scene, so it may hit another object
                 // named "Scrollbar".
@@ -72,14 +72,14 @@ public class DropdownAutoScroll : MonoBehaviour
                     if (EventSystem.current.currentSelectedGameObject.name.StartsWith("Item "))
                     {
                         // find out the index in its parent (the content of the scroll rect)
-                        Transform parent = helptranform.transform.parent;
+                        Transform parent = selected.transform.parent;
                         int childCount = parent.childCount;
                         int i;
 
                         // i ends as the selected item's index among its siblings.
                         for (i = 0; i < childCount; i++)
                         {
-                            if (parent.GetChild(i).gameObject == helptranform)
+                            if (parent.GetChild(i).gameObject == selected)
                             {
                                 break;
                             }

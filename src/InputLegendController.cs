@@ -26,12 +26,12 @@ public class InputLegendController : MonoBehaviour
         SetLegend(LevelParameters.SelectedController);
         // Refreshes on the TickingMachine five-times-a-second tick so the legend follows a change
         // of controller while it is shown; unsubscribed in OnDestroy.
-        SGP.TickingMachine.NP_OneFifthSecTick += OneHerzUpdate;
+        SGP.TickingMachine.NP_OneFifthSecTick += OneFifthSecUpdate;
     }
 
     private void OnDestroy()
     {
-        SGP.TickingMachine.NP_OneFifthSecTick -= OneHerzUpdate;
+        SGP.TickingMachine.NP_OneFifthSecTick -= OneFifthSecUpdate;
     }
     private void OnEnable()
     {
@@ -43,7 +43,7 @@ public class InputLegendController : MonoBehaviour
         SetLegend(LevelParameters.SelectedController);
     }
 
-    void OneHerzUpdate(float deltaTime)
+    void OneFifthSecUpdate(float deltaTime)
     {
         SetLegend(LevelParameters.SelectedController);
     }

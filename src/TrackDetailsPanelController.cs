@@ -389,8 +389,8 @@ public class TrackDetailsPanelController : MonoBehaviour
     public void ChangePlayers(bool UpDown)
     {
 
-        int TempBots = mainMenuController.ChangePlayers(UpDown);
-        changePlayersText.text = TempBots.ToString();
+        int TempPlayers = mainMenuController.ChangePlayers(UpDown);
+        changePlayersText.text = TempPlayers.ToString();
 
         if (LevelParameters.SelectedRaceMode == LevelParameters.RaceModeEnum.LastManStand)
         {          
