@@ -63,7 +63,7 @@ public class MenuChallangeCard : MonoBehaviour
         ChallangeName.text = SceneManagment.instance.Challange_RaceContionTab[My_ID].RaceName;
         myTrackID = SceneManagment.instance.GlobalTrackVariants[(int)SceneManagment.instance.Challange_RaceContionTab[My_ID].My_Variant].Track_ID;
         myVariantID = SceneManagment.instance.GlobalTrackVariants[(int)SceneManagment.instance.Challange_RaceContionTab[My_ID].My_Variant].Variant_ID;
-        // This uses LastSelectedChallangeIndex, and line 357 overwrites it with this card's car,
+        // This uses LastSelectedChallangeIndex, and a line below overwrites it with this card's car,
         // so only the second value is shown.
         CarName.text = Assets.SimpleLocalization.LocalizationManager.Localize(mainMenuController.CarNames[SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RequaredCar]);
 
