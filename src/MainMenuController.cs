@@ -1276,8 +1276,8 @@ public class MainMenuController : MonoBehaviour
                 {
                     for (int k = 0; k < LevelParameters.SelectedPlayers; k++)
                     {
-                        string key3 = CarNames[LevelParameters.NearestRace_CarsTuningTab[k].CarPrefab];
-                        quickRacePanelMan.FillCarCard(k, LevelParameters.NearestRace_CarsTuningTab[k].CarPrefab, LocalizationManager.Localize(key3), LevelParameters.NearestRace_CarsTuningTab[k].TuningElements, LevelParameters.NearestRace_CarsTuningTab[k].ElementsColor);
+                        string key = CarNames[LevelParameters.NearestRace_CarsTuningTab[k].CarPrefab];
+                        quickRacePanelMan.FillCarCard(k, LevelParameters.NearestRace_CarsTuningTab[k].CarPrefab, LocalizationManager.Localize(key), LevelParameters.NearestRace_CarsTuningTab[k].TuningElements, LevelParameters.NearestRace_CarsTuningTab[k].ElementsColor);
                     }
                     // Going back from the game mode panel is also the moment a multiplayer quick
                     // race is confirmed. Three players need at least one joystick across all four
@@ -1306,9 +1306,9 @@ public class MainMenuController : MonoBehaviour
             }
             if (LevelParameters.SelectedGameplayMode == LevelParameters.GameplayModeEnum.GranPrix)
             {
-                string key4 = CarNames[LevelParameters.NearestRace_CarsTuningTab[0].CarPrefab];
-                quickRacePanelMan.FillCarCard(0, LevelParameters.NearestRace_CarsTuningTab[0].CarPrefab, LocalizationManager.Localize(key4), LevelParameters.NearestRace_CarsTuningTab[0].TuningElements, LevelParameters.NearestRace_CarsTuningTab[0].ElementsColor);
-                GP_DetailController.SelectedCarName.text = LocalizationManager.Localize(key4);
+                string key = CarNames[LevelParameters.NearestRace_CarsTuningTab[0].CarPrefab];
+                quickRacePanelMan.FillCarCard(0, LevelParameters.NearestRace_CarsTuningTab[0].CarPrefab, LocalizationManager.Localize(key), LevelParameters.NearestRace_CarsTuningTab[0].TuningElements, LevelParameters.NearestRace_CarsTuningTab[0].ElementsColor);
+                GP_DetailController.SelectedCarName.text = LocalizationManager.Localize(key);
             }
         }
         // Car select returns directly to its own previous panel and exits early. This skips the
@@ -1547,9 +1547,9 @@ public class MainMenuController : MonoBehaviour
             {
                 for (int i = 0; i < LevelParameters.SelectedPlayers; i++)
                 {
-                    string key2 = CarNames[LevelParameters.NearestRace_CarsTuningTab[i].CarPrefab];
+                    string key = CarNames[LevelParameters.NearestRace_CarsTuningTab[i].CarPrefab];
                     Debug.Log("FillCarCard    LevelParameters.GameplayCarsConfigTab[i].ElementsColor[0] = " + LevelParameters.NearestRace_CarsTuningTab[i].ElementsColor[0]);
-                    quickRacePanelMan.FillCarCard(i, LevelParameters.NearestRace_CarsTuningTab[i].CarPrefab, LocalizationManager.Localize(key2), LevelParameters.NearestRace_CarsTuningTab[i].TuningElements, LevelParameters.NearestRace_CarsTuningTab[i].ElementsColor);
+                    quickRacePanelMan.FillCarCard(i, LevelParameters.NearestRace_CarsTuningTab[i].CarPrefab, LocalizationManager.Localize(key), LevelParameters.NearestRace_CarsTuningTab[i].TuningElements, LevelParameters.NearestRace_CarsTuningTab[i].ElementsColor);
                 }
             }
             UpdateQRRaceCard();
@@ -1597,8 +1597,8 @@ public class MainMenuController : MonoBehaviour
             LevelParameters.SelectedPlayers = 1;
             SetSplitscreen(1);
             LevelParameters.LastSelected_My_GlobalVariantID = (int)SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].My_Variant;
-            string key3 = CarNames[SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RequaredCar];
-            challangeDetailFiller.FillTrackCard(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackName, SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RaceName, SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].Layout, LocalizationManager.Localize(key3), SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RequaredCar);
+            string key = CarNames[SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RequaredCar];
+            challangeDetailFiller.FillTrackCard(SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].TrackName, SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RaceName, SceneManagment.instance.GlobalTrackVariants[LevelParameters.LastSelected_My_GlobalVariantID].Layout, LocalizationManager.Localize(key), SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].RequaredCar);
             // The same best time is passed for both time arguments.
             challangeDetailFiller.SetTimes(LevelParameters.ChallengePlayerBestTimes[LevelParameters.LastSelectedChallangeIndex], LevelParameters.ChallengePlayerBestTimes[LevelParameters.LastSelectedChallangeIndex]);
             challangeDetailFiller.SetPassTimes(SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].TimeforGold, SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].TimeforSilver, SceneManagment.instance.Challange_RaceContionTab[LevelParameters.LastSelectedChallangeIndex].TimeforBrown);
