@@ -87,7 +87,7 @@ namespace UnityStandardAssets.Cameras
         protected override void FollowTarget(float deltaTime)
         {
             // A zero step or a dropped target (DropTarget) leaves the camera where it is.
-            if (deltaTime <= 0 || (UnityEngine.Object)m_Target == (UnityEngine.Object)null)
+            if (deltaTime <= 0 || m_Target == null)
                 return;
             Vector3 forward = m_Target.forward;
             Vector3 axis = m_Target.up;
@@ -106,23 +106,23 @@ namespace UnityStandardAssets.Cameras
             }
             else
             {
-                float num1 = Mathf.Atan2(forward.x, forward.z) * 57.29578f;
+                float currentFlatAngle = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
                 if (m_SpinTurnLimit > 0)
                 {
                     // Heading change in degrees per second. With a limit of 90, spinning at 90°/s
                     // or faster gives t = 0 and at 67.5°/s or slower gives t = 1.
-                    float num2 = Mathf.Abs(Mathf.DeltaAngle(m_LastFlatAngle, num1)) / deltaTime;
-                    float t = Mathf.InverseLerp(m_SpinTurnLimit, m_SpinTurnLimit * 0.75f, num2);
+                    float spinSpeed = Mathf.Abs(Mathf.DeltaAngle(m_LastFlatAngle, currentFlatAngle)) / deltaTime;
+                    float t = Mathf.InverseLerp(m_SpinTurnLimit, m_SpinTurnLimit * 0.75f, spinSpeed);
                     // Turn amount drops within about 0.1 s but recovers over about 1 s.
-                    float num3 = m_CurrentTurnAmount > t ? 0.1f : 1f;
+                    float turnReactTime = m_CurrentTurnAmount > t ? 0.1f : 1f;
                     if (Application.isPlaying)
-                        m_CurrentTurnAmount = Mathf.SmoothDamp(m_CurrentTurnAmount, t, ref m_TurnSpeedVelocityChange, num3);
+                        m_CurrentTurnAmount = Mathf.SmoothDamp(m_CurrentTurnAmount, t, ref m_TurnSpeedVelocityChange, turnReactTime);
                     else
                         m_CurrentTurnAmount = t;
                 }
                 else
                     m_CurrentTurnAmount = 1f;
-                m_LastFlatAngle = num1;
+                m_LastFlatAngle = currentFlatAngle;
             }
             if (!IsCarStaticCamera)
             {
@@ -154,33 +154,33 @@ namespace UnityStandardAssets.Cameras
             if (!IsCarStaticCamera)
             {
                 m_RollUp = m_RollSpeed <= 0.0 ? Vector3.up : Vector3.Slerp(m_RollUp, axis, m_RollSpeed * deltaTime);
-                float t1 = m_TurnSpeed * deltaTime * 0.5f;
-                Quaternion to = Quaternion.LookRotation(forward, m_RollUp);
-                transform.rotation = Quaternion.Slerp(transform.rotation, to, t1);
+                float turnStep = m_TurnSpeed * deltaTime * 0.5f;
+                Quaternion lookRotation = Quaternion.LookRotation(forward, m_RollUp);
+                transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, turnStep);
                 if (LevelParameters.SelectedController == LevelParameters.SteeringControllerEnum.Keyboard)
                 {
                     // Keyboard with no X input drops the rate for both look steps below to almost
                     // nothing.
                     if (Mathf.Abs(FotoModeInputX) == 0f)
-                        t1 = deltaTime * 0.01f;
+                        turnStep = deltaTime * 0.01f;
                     FotoModeInputX = Mathf.Clamp(FotoModeInputX, -1f, 1f);
-                    Vector3 eulerAngles1 = transform.rotation.eulerAngles;
-                    Quaternion to1 = Quaternion.Euler(eulerAngles1.x, 330f * FotoModeInputX + eulerAngles1.y, eulerAngles1.z);
-                    transform.rotation = Quaternion.Slerp(transform.rotation, to1, t1);
+                    Vector3 angles = transform.rotation.eulerAngles;
+                    Quaternion yawRotation = Quaternion.Euler(angles.x, 330f * FotoModeInputX + angles.y, angles.z);
+                    transform.rotation = Quaternion.Slerp(transform.rotation, yawRotation, turnStep);
                 }
                 else
                 {
-                    Vector3 eulerAngles2 = transform.rotation.eulerAngles;
-                    Quaternion to2 = Quaternion.Euler(eulerAngles2.x, 330f * FotoModeInputX + eulerAngles2.y, eulerAngles2.z);
-                    transform.rotation = Quaternion.Slerp(transform.rotation, to2, t1);
+                    Vector3 angles = transform.rotation.eulerAngles;
+                    Quaternion yawRotation = Quaternion.Euler(angles.x, 330f * FotoModeInputX + angles.y, angles.z);
+                    transform.rotation = Quaternion.Slerp(transform.rotation, yawRotation, turnStep);
                 }
                 // Y inside ±0.1 is ignored and the pitch step is skipped.
                 if (Mathf.Abs(FotoModeInputY) <= 0.1f)
                     return;
                 Vector3 eulerAngles = transform.rotation.eulerAngles;
                 // The pitch offset is Y × 45°, floored at -35°, so Y = -1 gives -35°.
-                Quaternion to3 = Quaternion.Euler(Mathf.Clamp(FotoModeInputY * 45f, -35f, 360f) + eulerAngles.x, eulerAngles.y, eulerAngles.z);
-                transform.rotation = Quaternion.Slerp(transform.rotation, to3, t1);
+                Quaternion pitchRotation = Quaternion.Euler(Mathf.Clamp(FotoModeInputY * 45f, -35f, 360f) + eulerAngles.x, eulerAngles.y, eulerAngles.z);
+                transform.rotation = Quaternion.Slerp(transform.rotation, pitchRotation, turnStep);
             }
             else
             {
@@ -189,13 +189,13 @@ namespace UnityStandardAssets.Cameras
                 {
                     // Looks out of the car's right or left side by the sign of X. Y alone gives a
                     // rate of 0 and changes nothing.
-                    Quaternion b = Quaternion.LookRotation(m_Target.right * (float)(FotoModeInputX > 0.0 ? 1 : -1), Vector3.up);
-                    transform.rotation = Quaternion.Lerp(transform.rotation, b, m_TurnSpeed * Mathf.Abs(FotoModeInputX) * deltaTime);
+                    Quaternion sideLook = Quaternion.LookRotation(m_Target.right * (FotoModeInputX > 0.0 ? 1 : -1), Vector3.up);
+                    transform.rotation = Quaternion.Lerp(transform.rotation, sideLook, m_TurnSpeed * Mathf.Abs(FotoModeInputX) * deltaTime);
                 }
             }
         }
 
-        public void DropTarget() => m_Target = (Transform)null;
+        public void DropTarget() => m_Target = null;
 
         private void NewUpdate(float deltaTime)
         {
@@ -204,30 +204,30 @@ namespace UnityStandardAssets.Cameras
                 float t = targetCar.CurrentSpeed / targetCar.MaxSpeed;
                 // Sine easing. At half of max speed, sin(π/4) ≈ 0.707 gives 50 + 25 × 0.707 ≈
                 // 67.7°.
-                float num1 = Mathf.Sin(t * 3.14159274f * 0.5f);
-                float num2 = Mathf.Lerp(minFOV, maxFOV, num1);
+                float speedEase = Mathf.Sin(t * Mathf.PI * 0.5f);
+                float speedFov = Mathf.Lerp(minFOV, maxFOV, speedEase);
                 // Boost adds nitroFOV − maxFOV (10° by default) on top of the speed FOV.
-                float num3 = num2 + (nitroFOV - maxFOV);
+                float boostFov = speedFov + (nitroFOV - maxFOV);
                 if (nitroFlag)
                 {
-                    currentSpeedFov = Mathf.Lerp(num2, num3, FromNormalToNitroLerpTime);
-                    if ((double)FromNormalToNitroLerpTime < 1.0)
+                    currentSpeedFov = Mathf.Lerp(speedFov, boostFov, FromNormalToNitroLerpTime);
+                    if (FromNormalToNitroLerpTime < 1f)
                     {
                         // Progress grows over nitroInLerpTimeAmount seconds and is re-eased
                         // through a sine each step.
                         FromNormalToNitroLerpTime += Time.deltaTime / nitroInLerpTimeAmount;
-                        FromNormalToNitroLerpTime = Mathf.Sin(FromNormalToNitroLerpTime * 3.14159274f * 0.5f);
+                        FromNormalToNitroLerpTime = Mathf.Sin(FromNormalToNitroLerpTime * Mathf.PI * 0.5f);
                     }
                 }
                 else
                 {
                     // Exits from the current FOV rather than the boost value, so leaving boost has
                     // no jump.
-                    currentSpeedFov = Mathf.Lerp(currentSpeedFov, num2, FromNitroToNormalLerpTime);
-                    if ((double)FromNitroToNormalLerpTime < 1.0)
+                    currentSpeedFov = Mathf.Lerp(currentSpeedFov, speedFov, FromNitroToNormalLerpTime);
+                    if (FromNitroToNormalLerpTime < 1f)
                     {
                         FromNitroToNormalLerpTime += Time.deltaTime / nitroOutLerpTimeAmount;
-                        FromNitroToNormalLerpTime = Mathf.Sin(FromNitroToNormalLerpTime * 3.14159274f * 0.5f);
+                        FromNitroToNormalLerpTime = Mathf.Sin(FromNitroToNormalLerpTime * Mathf.PI * 0.5f);
                     }
                 }
                 CameraToSteer.fieldOfView = currentSpeedFov;
