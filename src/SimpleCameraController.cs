@@ -33,10 +33,10 @@ using UnityEngine;
 
 			public void Translate(Vector3 translation)
 			{
-				Vector3 vector = Quaternion.Euler(this.pitch, this.yaw, this.roll) * translation;
-				this.x += vector.x;
-				this.y += vector.y;
-				this.z += vector.z;
+				Vector3 rotatedTranslation = Quaternion.Euler(this.pitch, this.yaw, this.roll) * translation;
+				this.x += rotatedTranslation.x;
+				this.y += rotatedTranslation.y;
+				this.z += rotatedTranslation.z;
 			}
 
 			public void LerpTowards(SimpleCameraController.CameraState target, float positionLerpPct, float rotationLerpPct)
@@ -169,8 +169,8 @@ using UnityEngine;
 
 		private Vector3 GetInputTranslationDirection()
 		{
-			Vector3 vector = new Vector3(0, 0, 0);
-            if (!CanMoveFlag) return vector;
+			Vector3 direction = new Vector3(0, 0, 0);
+            if (!CanMoveFlag) return direction;
             if (this.CanUseMouse && Input.GetMouseButton(2))
             {
                 float x = axis.x * this._MoveMouseSensitivity;
@@ -183,26 +183,26 @@ using UnityEngine;
 				{
 					y *= -1f;
 				}
-				vector += Vector3.up * y;
-				vector += Vector3.right * x;
+				direction += Vector3.up * y;
+				direction += Vector3.right * x;
 			}
 			if (Input.GetKey(KeyCode.A))
 			{
-				vector += Vector3.left;
+				direction += Vector3.left;
 			}
 			if (Input.GetKey(KeyCode.D))
 			{
-				vector += Vector3.right;
+				direction += Vector3.right;
 			}
 			if (Input.GetKey(KeyCode.Q))
 			{
-				vector += Vector3.down;
+				direction += Vector3.down;
 			}
 			if (Input.GetKey(KeyCode.E))
 			{
-				vector += Vector3.up;
+				direction += Vector3.up;
 			}
-			return vector;
+			return direction;
 		}
 
 		public void SetRot(Quaternion newRot)
@@ -229,15 +229,15 @@ using UnityEngine;
 					Cursor.visible = false;
 				}
 			}
-            Vector3 vector = this.GetInputTranslationDirection() * Time.deltaTime;
+            Vector3 translation = this.GetInputTranslationDirection() * Time.deltaTime;
 			if (this.IsBoostPressed())
 			{
-				vector *= 10f;
+				translation *= 10f;
 
 			}
 			// boost is an exponent: 3.5 gives a multiplier of about 11.3.
-			vector *= Mathf.Pow(2f, boost);
-			m_TargetCameraState.Translate(vector);
+			translation *= Mathf.Pow(2f, boost);
+			m_TargetCameraState.Translate(translation);
 			// Frame-rate independent smoothing that covers 99% of the distance in
 			// positionLerpTime. For example, with a time of 0.02 and dt 0.01 the result is 1 -
 			// 0.01^0.5 = 0.9.
@@ -253,20 +253,20 @@ using UnityEngine;
                 {
                     if (Input.GetMouseButton(1) )
                     {
-                        float num2 = axis.y * this._pivotRelatedMouseSensitivity;
-                        float num3 = axis.x * this._pivotRelatedMouseSensitivity;
+                        float pitchDelta = axis.y * this._pivotRelatedMouseSensitivity;
+                        float yawDelta = axis.x * this._pivotRelatedMouseSensitivity;
                         if (this.invertRotateAroundX)
                         {
-                            num2 *= -1f;
+                            pitchDelta *= -1f;
                         }
                         if (this.invertRotateAroundY)
                         {
-                            num3 *= -1f;
+                            yawDelta *= -1f;
                         }
-                        _rotationY += num3;
-                        _rotationX += num2;
-                        Vector3 vector2 = new Vector3(_rotationX, _rotationY);
-                        _currentRotation = Vector3.SmoothDamp(_currentRotation, vector2, ref _smoothVelocity, _pivotSmoothTime);
+                        _rotationY += yawDelta;
+                        _rotationX += pitchDelta;
+                        Vector3 targetRotation = new Vector3(_rotationX, _rotationY);
+                        _currentRotation = Vector3.SmoothDamp(_currentRotation, targetRotation, ref _smoothVelocity, _pivotSmoothTime);
                         this.transform.localEulerAngles = _currentRotation;
                     }
                 }
