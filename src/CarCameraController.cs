@@ -129,9 +129,9 @@ public class CarCameraController : MonoBehaviour
                 this.AutoCam.nitroFOV = 75f;
                 this.AutoCam.IsCarStaticCamera = true;
                 this.AutoCam.IsSpeedFovChangeAvalible = false;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[7].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[7].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[7].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[7].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[7].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[7].localRotation;
 				this.isSpeedShake = false;
 				this.isNitroShake = false;
 				this.AutoCam.m_TurnSpeed = 5f;
@@ -151,9 +151,9 @@ public class CarCameraController : MonoBehaviour
 				this.AutoCam.nitroFOV = 60f;
                 this.AutoCam.IsCarStaticCamera = true;
                 this.AutoCam.IsSpeedFovChangeAvalible = false;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[6].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[6].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[6].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[6].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[6].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[6].localRotation;
 				this.isSpeedShake = false;
 				this.isNitroShake = false;
 				this.AutoCam.m_TurnSpeed = 5f;
@@ -171,9 +171,9 @@ public class CarCameraController : MonoBehaviour
                 this.AutoCam.nitroFOV = 60f;
                 this.AutoCam.IsCarStaticCamera = true;
                 this.AutoCam.IsSpeedFovChangeAvalible = false;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[5].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[5].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[5].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[5].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[5].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[5].localRotation;
 				this.isSpeedShake = false;
 				this.isNitroShake = false;
 				this.AutoCam.m_TurnSpeed = 5f;
@@ -191,9 +191,9 @@ public class CarCameraController : MonoBehaviour
 				this.AutoCam.nitroFOV = 95f;
                 this.AutoCam.IsCarStaticCamera = false;
                 this.AutoCam.IsSpeedFovChangeAvalible = true;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[4].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[4].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[4].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[4].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[4].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[4].localRotation;
 				this.isSpeedShake = true;
 				this.isNitroShake = true;
 				this.AutoCam.m_TurnSpeed = 5f;
@@ -211,9 +211,9 @@ public class CarCameraController : MonoBehaviour
 				this.AutoCam.nitroFOV = 95f;
                 this.AutoCam.IsCarStaticCamera = false;
                 this.AutoCam.IsSpeedFovChangeAvalible = true;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[3].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[3].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[3].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[3].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[3].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[3].localRotation;
 				this.isSpeedShake = true;
 				this.isNitroShake = true;
 				this.AutoCam.m_TurnSpeed = 5f;
@@ -231,9 +231,9 @@ public class CarCameraController : MonoBehaviour
 				this.AutoCam.nitroFOV = 55f;
                 this.AutoCam.IsCarStaticCamera = true;
                 this.AutoCam.IsSpeedFovChangeAvalible = false;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[2].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[2].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[2].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[2].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[2].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[2].localRotation;
 				this.isSpeedShake = false;
 				this.isNitroShake = false;
 				this.AutoCam.m_TurnSpeed = 30f;
@@ -251,9 +251,9 @@ public class CarCameraController : MonoBehaviour
 				this.AutoCam.nitroFOV = 70f;
                 this.AutoCam.IsCarStaticCamera = true;
                 this.AutoCam.IsSpeedFovChangeAvalible = false;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[1].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[1].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[1].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[1].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[1].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[1].localRotation;
 				this.isSpeedShake = false;
 				this.isNitroShake = false;
 				this.AutoCam.m_TurnSpeed = 30f;
@@ -271,9 +271,9 @@ public class CarCameraController : MonoBehaviour
 				this.AutoCam.nitroFOV = 82f;
                 this.AutoCam.IsCarStaticCamera = true;
                 this.AutoCam.IsSpeedFovChangeAvalible = false;
-                ((Component)this.Camera).transform.parent.localPosition = this.car.CameraPositions[0].GetChild(0).localPosition;
-				((Component)this.Camera).transform.parent.parent.localPosition = this.car.CameraPositions[0].localPosition;
-				((Component)this.Camera).transform.parent.parent.localRotation = this.car.CameraPositions[0].localRotation;
+                this.Camera.transform.parent.localPosition = this.car.CameraPositions[0].GetChild(0).localPosition;
+				this.Camera.transform.parent.parent.localPosition = this.car.CameraPositions[0].localPosition;
+				this.Camera.transform.parent.parent.localRotation = this.car.CameraPositions[0].localRotation;
 				this.isSpeedShake = false;
 				this.isNitroShake = false;
 				this.AutoCam.m_TurnSpeed = 22f;
@@ -376,7 +376,7 @@ public class CarCameraController : MonoBehaviour
 			this.nitroShakeInstance = this.MyShaker.Shake(this.nitroShakePreset,null);
 			// The shake factor is a percentage of the preset strength. For example, a factor of 50
 			// gives half the preset strength.
-			this.nitroShakeInstance.StrengthScale = this.nitroShakePreset.Strength * ((float)this.screenshakeFactor / 100f);
+			this.nitroShakeInstance.StrengthScale = this.nitroShakePreset.Strength * (this.screenshakeFactor / 100f);
         }
 	}
 
@@ -393,7 +393,7 @@ public class CarCameraController : MonoBehaviour
 				this.speedShakeInstance.Start(0.05f);
 			}
 			this.speedShakeInstance.RoughnessScale = Mathf.Lerp(0f, this.speedShakePreset.Roughness, Speed_t);
-			this.speedShakeInstance.StrengthScale = this.speedShakePreset.Strength * ((float)this.screenshakeFactor / 100f);
+			this.speedShakeInstance.StrengthScale = this.speedShakePreset.Strength * (this.screenshakeFactor / 100f);
         }
 	}
 
@@ -403,7 +403,7 @@ public class CarCameraController : MonoBehaviour
 			this.collisionShakeInstance = this.MyShaker.Shake(this.collisionShakePreset, null);
 			// The clamp holds force at 0..50, but it is divided by 100, so roughness reaches at
 			// most half the preset roughness.
-			this.collisionShakeInstance.StrengthScale = Mathf.Lerp(0f, this.collisionShakePreset.Strength, (float)this.screenshakeFactor / 100f);
+			this.collisionShakeInstance.StrengthScale = Mathf.Lerp(0f, this.collisionShakePreset.Strength, this.screenshakeFactor / 100f);
 			this.collisionShakeInstance.RoughnessScale = Mathf.Lerp(0f, this.collisionShakePreset.Roughness, force / 100f);
         }
 	}
@@ -411,14 +411,14 @@ public class CarCameraController : MonoBehaviour
 	public void CarFlightCameraEffect() {
 		if (this.screenshakeFactor != 0) {
 			this.landingShakeInstance = this.MyShaker.Shake(this.landingShakePreset, null);
-			this.landingShakeInstance.StrengthScale = this.landingShakePreset.Strength * ((float)this.screenshakeFactor / 100f);
+			this.landingShakeInstance.StrengthScale = this.landingShakePreset.Strength * (this.screenshakeFactor / 100f);
         }
 	}
 
 	public void CarBurnoutCameraEffect() {
 		if (this.screenshakeFactor != 0) {
 			this.burnoutShakeInstance = this.MyShaker.Shake(this.burnoutShakePreset, null);
-			this.burnoutShakeInstance.StrengthScale = this.burnoutShakePreset.Strength * ((float)this.screenshakeFactor / 100f);
+			this.burnoutShakeInstance.StrengthScale = this.burnoutShakePreset.Strength * (this.screenshakeFactor / 100f);
         }
 	}
 
@@ -445,9 +445,6 @@ public class CarCameraController : MonoBehaviour
 		if (this.nitroShakeInstance != null) {
 			this.nitroShakeInstance.Stop(0f, true);
 		}
-	}
-
-	public CarCameraController() {
 	}
 
 	private GameState gameState;
