@@ -60,10 +60,7 @@ public class CameraSwitchTrigger : MonoBehaviour
     /// </summary>
     IEnumerable Waiting(float value)
     {
-        for (bool flag = true; flag; flag = false)
-        {
-            yield return new WaitForSeconds(value);
-        }
+        yield return new WaitForSeconds(value);
         GOtoOn.SetActive(false);
     }
 }
