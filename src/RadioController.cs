@@ -121,82 +121,82 @@ public class RadioController : MonoBehaviour
     /// the next pass. Random.Range(0, i) excludes i, so an element never stays in its own slot, for
     /// example the last song always moves.
     /// </summary>
-    void ShuffleMusic(Song[] a)
+    void ShuffleMusic(Song[] playlist)
     {
-        for (var i = a.Length - 1; i > 0; i--)
+        for (var i = playlist.Length - 1; i > 0; i--)
         {
             int swapIndex = Random.Range(0, i);
-            Song tmp = (a[i]);
-            a[i] = a[swapIndex];
-            a[swapIndex] = tmp;
+            Song tmp = playlist[i];
+            playlist[i] = playlist[swapIndex];
+            playlist[swapIndex] = tmp;
         }
-        StartCoroutine("PlayMusic", a);
+        StartCoroutine("PlayMusic", playlist);
     }
-    void ShuffleMusicFixedFirstSong(Song[] a)
+    void ShuffleMusicFixedFirstSong(Song[] playlist)
     {
-        Song fixedSong = a[0];
+        Song fixedSong = playlist[0];
 
         // Index 0 is left out of the swaps, so only songs 1..n-1 are reordered. Arrays shorter
         // than 3 keep their order.
-        for (var i = a.Length - 1; i > 1; i--)
+        for (var i = playlist.Length - 1; i > 1; i--)
         {
             int swapIndex = Random.Range(1, i);
-            Song tmp = (a[i]);
-            a[i] = a[swapIndex];
-            a[swapIndex] = tmp;
+            Song tmp = playlist[i];
+            playlist[i] = playlist[swapIndex];
+            playlist[swapIndex] = tmp;
         }
-        // a[0] was never swapped, so this reassignment makes no difference.
-        a[0] = fixedSong;
-        StartCoroutine("PlayMusic", a);
+        // playlist[0] was never swapped, so this reassignment makes no difference.
+        playlist[0] = fixedSong;
+        StartCoroutine("PlayMusic", playlist);
     }
-    Song[] FilterOnlyStreamSave(Song[] a)
+    Song[] FilterOnlyStreamSave(Song[] playlist)
     {
         List<Song> songs = new List<Song>();
         // Iterating backward reverses the order of the kept songs relative to the shuffled array.
         // The result can be empty, and then nothing plays on this station.
-        for (int i = a.Length - 1; i >= 0; i--)
+        for (int i = playlist.Length - 1; i >= 0; i--)
         {
-            if (a[i].IsStreamSave) 
+            if (playlist[i].IsStreamSave) 
             { 
-                songs.Add(a[i]);
+                songs.Add(playlist[i]);
             }        
         }
         return songs.ToArray();
     }
 
-    IEnumerator PlayMusic(Song[] a)
+    IEnumerator PlayMusic(Song[] playlist)
     {
         int counter = 0; // 0 = start
         
         if (UseOnlySteamSave)
         {
-            a = FilterOnlyStreamSave(a);
+            playlist = FilterOnlyStreamSave(playlist);
         }
         // With no song to play the playlist ends here; restarting it would recurse without a yield.
-        if (a.Length == 0) { yield break; }
+        if (playlist.Length == 0) { yield break; }
 
-        for (int i = 0; i < a.Length; i++)
+        for (int i = 0; i < playlist.Length; i++)
         {
-            currentSongEvent = RuntimeManager.CreateInstance(a[i].musicPath);
+            currentSongEvent = RuntimeManager.CreateInstance(playlist[i].musicPath);
             PLAYBACK_STATE playbackState;
             currentSongEvent.getPlaybackState(out playbackState);
             if (playbackState != PLAYBACK_STATE.PLAYING) {
-                EventDescription eDescription;
-                int eProperty;
-                USER_PROPERTY[] USER_PROPERTIES;
+                EventDescription description;
+                int propertyCount;
+                USER_PROPERTY[] userProperties;
 
-                currentSongEvent.getDescription(out eDescription);
-                eDescription.getUserPropertyCount(out eProperty);
-                USER_PROPERTIES = new USER_PROPERTY[eProperty];
+                currentSongEvent.getDescription(out description);
+                description.getUserPropertyCount(out propertyCount);
+                userProperties = new USER_PROPERTY[propertyCount];
                 // The fixed indices 0..2 require each song event to declare at least three user
                 // properties (Album, Artist, Title), or the array is too short.
-                eDescription.getUserProperty("Album", out USER_PROPERTIES[0]);
-                eDescription.getUserProperty("Artist", out USER_PROPERTIES[1]);
-                eDescription.getUserProperty("Title", out USER_PROPERTIES[2]);
+                description.getUserProperty("Album", out userProperties[0]);
+                description.getUserProperty("Artist", out userProperties[1]);
+                description.getUserProperty("Title", out userProperties[2]);
 
-                CurrentTitle = USER_PROPERTIES[2].stringValue();
-                CurrentArtist = USER_PROPERTIES[1].stringValue();
-                CurrentAlbum = USER_PROPERTIES[0].stringValue();
+                CurrentTitle = userProperties[2].stringValue();
+                CurrentArtist = userProperties[1].stringValue();
+                CurrentAlbum = userProperties[0].stringValue();
 
                 // In a race the banner appears unless photo mode is on. In the menu it appears
                 // only after the first song and only during the first visit to the menu.
