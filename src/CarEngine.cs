@@ -243,15 +243,15 @@ public class CarEngine : MonoBehaviour
 
         // Positive while revs rise, clamped to ±1. Load follows it, fast with the pedal down when
         // rising and slower with the pedal down when falling.
-        float inrpm = Mathf.Clamp(Rpm - LastRPM, -1.0f, 1.0f);
+        float rpmChange = Mathf.Clamp(Rpm - LastRPM, -1.0f, 1.0f);
 
-        if (inrpm > 0)
+        if (rpmChange > 0)
         {
-            Load = Mathf.Lerp(Load, inrpm, Time.deltaTime * (0.5f + 0.5f * AcceleratorPedal));
+            Load = Mathf.Lerp(Load, rpmChange, Time.deltaTime * (0.5f + 0.5f * AcceleratorPedal));
         }
         else
         {
-            Load = Mathf.Lerp(Load, inrpm, Time.deltaTime * (1f - (0.75f * AcceleratorPedal)));
+            Load = Mathf.Lerp(Load, rpmChange, Time.deltaTime * (1f - (0.75f * AcceleratorPedal)));
         }
 
         // A firm throttle keeps at least 0.3 load. Zero or reverse input leaves Load unclamped, so
@@ -297,8 +297,8 @@ public class CarEngine : MonoBehaviour
     {
         // GearFactor is 0 at the gear's lower speed and 1 at its upper speed. For example, at 80
         // km/h in gear index 2, InverseLerp(43.3, 106, 80) ≈ 0.59.
-        float f = Mathf.InverseLerp(GearSpeeds[CurrentGear], GearSpeeds[CurrentGear + 1], Mathf.Abs(Speed));
-        GearFactor = Mathf.Lerp(GearFactor, f, Time.deltaTime * 2.5f);
+        float targetGearFactor = Mathf.InverseLerp(GearSpeeds[CurrentGear], GearSpeeds[CurrentGear + 1], Mathf.Abs(Speed));
+        GearFactor = Mathf.Lerp(GearFactor, targetGearFactor, Time.deltaTime * 2.5f);
     }
 
     void CalculateNeutralGearFactor()
